@@ -1,0 +1,443 @@
+using System;
+using System.Data;
+using System.Data.Entity;
+using System.Data.Entity.Validation;
+using System.Linq;
+using System.Web.Mvc;
+using QuadeVan.Models;
+using Microsoft.AspNet.Identity;
+
+namespace QuadeVan.Controllers
+{
+    public partial class CajaController : Controller
+    {
+
+        [System.Web.Mvc.HttpPost, System.Web.Mvc.ActionName("Delete")]
+        public ActionResult DeleteConfirmed(string id, string CONSECUTIVO)
+        {
+
+            DataTable dt_dv = new DataTable();
+            dt_dv.Columns.Add("PRESTAMO", typeof(int));
+            dt_dv.Columns.Add("CUOTA", typeof(int));
+
+
+            DataTable dt_dv_abono_adelantado = new DataTable();
+            dt_dv_abono_adelantado.Columns.Add("PERIODO", typeof(int));
+            dt_dv_abono_adelantado.Columns.Add("SOCIO_OCURRENCIA", typeof(int));
+            dt_dv_abono_adelantado.Columns.Add("SOCIO", typeof(int));
+
+
+            DateTime? FECHA_DF = null;
+            DataRow dr = null;
+
+            CAJA caja = db.CAJA.Where(p => p.ID == id && p.CONSECUTIVO == CONSECUTIVO).FirstOrDefault();
+            if (ModelState.IsValid)
+            {
+                if (caja.ANULADA == "S")
+                {
+                    ViewBag.Message = "Este Roc ya esta Anulado";
+                }
+                else
+                {
+                    int TIPO_PAGO(int id__)
+                    {
+                        return db.CAJA.Where(p => p.ID == id && p.CONSECUTIVO == CONSECUTIVO).Select(p => p.PERSONA.TIPO_PAGO).FirstOrDefault();
+                    }
+
+                    var tipoPago = TIPO_PAGO(Convert.ToInt32(id));
+
+                    var periodo = db.spGetPeriodo(DateTime.Now.Date, Convert.ToInt32(tipoPago), 1).Select(p => p).FirstOrDefault();
+                    if (periodo == null)
+                    {
+                        ViewBag.Message = "El periodo no es valido.";
+                    }
+                    else
+                    {
+                    string PERIODO_C(int id__)
+                        {
+                            return db.PERIODO.Where(p => p.ID == periodo && p.ESTADO == "C").Select(p => p.ID).FirstOrDefault();
+                        }
+
+                        var periodo_p = PERIODO_C(Convert.ToInt32(tipoPago));
+
+                        if (!string.IsNullOrEmpty(periodo_p))
+                        {
+                            
+                            ViewBag.Message = "El periodo se encuentra Cerrado";
+                        }
+                        else
+                        {
+
+                            db.Entry(caja).State = EntityState.Modified;
+                            caja.FECHA_MODIFICACION = DateTime.Now;
+                            caja.USUARIO_MODIFICACION = User.Identity.GetUserName();
+                            caja.FECHA_ANULACION = DateTime.Now;
+                            caja.USUARIO_ANULACION = User.Identity.GetUserName();
+                            caja.ANULADA = "S";
+
+
+                            using (var dbContextTransaction = db.Database.BeginTransaction())
+                            {
+                                try
+                                {
+                                    db.SaveChanges();
+
+                                    if (caja.TRANSACCION == 6)
+                                    {
+                                        var lstDetalle =
+                                            (from d in db.CAJA_DETALLE
+                                             where d.ID_CAJA == id && d.CONSECUTIVO == CONSECUTIVO
+                                             select d).ToList();
+
+                                        foreach (var d in lstDetalle)
+                                        {
+                                            dr = dt_dv.NewRow();
+                                            dt_dv.Rows.Add(d.PRESTAMO, d.CUOTA);
+
+                                        }
+
+                                        foreach (DataRow row in dt_dv.Rows)
+                                        {
+
+                                            var PRESTAMO = Convert.ToInt32(row["PRESTAMO"]);
+                                            var CUOTA = Convert.ToInt32(row["CUOTA"]);
+
+                                            var prestamo_det =
+                                                (from p in db.PRESTAMO_DETALLE
+                                                 where p.PRESTAMO == PRESTAMO && p.CANT_CUOTA == CUOTA
+                                                 select p.ID).FirstOrDefault();
+
+                                            PRESTAMO_DETALLE pre_det = db.PRESTAMO_DETALLE.Find(prestamo_det);
+                                            db.Entry(pre_det).State = EntityState.Modified;
+                                            pre_det.FECHA_MODIFICACION = DateTime.Now;
+                                            pre_det.USUARIO_MODIFICACION = User.Identity.GetUserName();
+                                            pre_det.PAGADA = "N";
+                                            pre_det.FECHA_PAGO = FECHA_DF;
+                                            pre_det.USUARIO_PAGO = null;
+                                            pre_det.ROC = null;
+                                            pre_det.CONSECUTIVO = null;
+                                            pre_det.TRANSACCION_CAJA = null;
+                                            pre_det.APLICA_INTERES = true;
+                                            
+                                            db.SaveChanges();
+                                        }
+
+                                        var ahorro_detalle =
+                                            (from d in db.AHORRO_DETALLE where d.ROC == id && d.CONSECUTIVO == CONSECUTIVO select d)
+                                            .FirstOrDefault();
+                                        var tipo_pago = (from p in db.PERSONA where p.ID == caja.SOCIO select p.TIPO_PAGO)
+                                            .FirstOrDefault();
+                                        var periodo1 =
+                                            db.spGetPeriodo(DateTime.Now.Date, Convert.ToInt32(tipo_pago), 1)
+                                                        .Select(p => p)
+                                                        .FirstOrDefault();
+
+                                        if (ahorro_detalle != null)
+                                        {
+
+                                            var idAhorro =
+                                                (from a in db.AHORRO where a.SOCIO == caja.SOCIO select a.ID)
+                                                .FirstOrDefault();
+
+                                            AHORRO_DETALLE ah_detalle = new AHORRO_DETALLE()
+                                            {
+                                                AHORRO = idAhorro,
+                                                TRANSACCION = "E",
+                                                MONTO = caja.DOLAR,
+                                                MONEDA = 1,
+                                                FECHA_TRANSACCION = DateTime.Now,
+                                                EXTRAORDINARIO = false,
+                                                USUARIO_TRANSACCION = User.Identity.GetUserName(),
+                                                ROC = id,
+                                                CONSECUTIVO = caja.CONSECUTIVO,
+                                                TRANSACCION_CAJA = caja.TRANSACCION,
+                                                PERIODO = periodo1,
+                                                TIPO_PAGO = tipo_pago,
+                                                CONCEPTO = "Anulacion de Roc#" + id
+                                            };
+                                            db.AHORRO_DETALLE.Add(ah_detalle);
+                                            db.SaveChanges();
+
+                                            var apa = db.APLICACION_AHORRO.Find(ahorro_detalle.PERIODO, ahorro_detalle.AHORRO1.SOCIO, ahorro_detalle.TIPO_PAGO);
+                                            if (apa != null)
+                                            {
+                                                db.Entry(apa).State = EntityState.Deleted;//Hacemos una eliminación
+                                                db.SaveChanges();
+                                            }
+                                        }
+
+
+
+                                    }
+                                    else if (caja.TRANSACCION == 10)
+                                    {
+                                        var lstDetalle =
+                                            (from d in db.CAJA_DETALLE
+                                             where d.ID_CAJA == id
+                                             select d).ToList();
+
+                                        foreach (var d in lstDetalle)
+                                        {
+                                            dr = dt_dv.NewRow();
+                                            dt_dv.Rows.Add(d.APORTACION, d.CUOTA);
+
+                                        }
+
+                                        foreach (DataRow row in dt_dv.Rows)
+                                        {
+
+                                            var APORTACION = Convert.ToInt32(row["APORTACION"]);
+                                            var CUOTA = Convert.ToInt32(row["CUOTA"]);
+
+                                            var aportDet =
+                                                (from p in db.APORTACION_DETALLE
+                                                 where p.APORTACION == APORTACION && p.CUOTA == CUOTA
+                                                 select p.ID).FirstOrDefault();
+
+                                            APORTACION_DETALLE apo_det = db.APORTACION_DETALLE.Find(aportDet);
+                                            db.Entry(apo_det).State = EntityState.Modified;
+                                            apo_det.PAGADO = "N";
+                                            apo_det.FECHA_PAGO = FECHA_DF;
+                                            apo_det.USUARIO_PAGO = "";
+                                            apo_det.ROC = "0";
+                                            db.SaveChanges();
+                                        }
+
+
+                                    }
+                                    else if (caja.TRANSACCION == 4) //AYUDA_FUNERAL_DET
+                                    {
+                                        var lstDetalle =
+                                            (from d in db.AYUDA_FUNERAL_DET where d.ROC == caja.ID && d.SOCIO == caja.SOCIO select d).ToList();
+
+
+                                        foreach (var d in lstDetalle)
+                                        {
+                                            dr = dt_dv_abono_adelantado.NewRow();
+                                            dt_dv_abono_adelantado.Rows.Add(d.PERIODO, d.SOCIO_OCURRENCIA, d.SOCIO);
+                                        }
+
+                                        foreach (DataRow row in dt_dv_abono_adelantado.Rows)
+                                        {
+
+                                            string periodoFila = row["PERIODO"].ToString();
+
+                                            int socio = Convert.ToInt32(row["SOCIO"]);
+
+                                            int socio_ocurrencia = Convert.ToInt32(row["SOCIO_OCURRENCIA"]);
+
+                                            var aportDet =
+                                                db.AYUDA_FUNERAL_DET.Where(p => p.PERIODO == periodoFila && p.SOCIO_OCURRENCIA == socio_ocurrencia
+                                                && p.SOCIO == socio).FirstOrDefault();
+
+                                            db.Entry(aportDet).State = EntityState.Modified;
+                                            aportDet.PAGADO = "N";
+                                            aportDet.FECHA_PAGO = FECHA_DF;
+                                            aportDet.USUARIO_PAGO = "";
+                                            aportDet.ROC = "0";
+                                            db.SaveChanges();
+                                        }
+
+
+                                    }
+                                    else if (caja.TRANSACCION == 7 || caja.TRANSACCION == 8)
+                                    {
+
+                                        int idAhorroDet = (from d in db.AHORRO_DETALLE where d.ROC == id select d.ID).FirstOrDefault();
+
+                                        var tipo_pago = (from p in db.PERSONA where p.ID == caja.SOCIO select p.TIPO_PAGO).FirstOrDefault();
+                                        var periodo1 =
+                                           db.spGetPeriodo(DateTime.Now.Date, Convert.ToInt32(tipo_pago), 1)
+                                                       .Select(p => p)
+                                                       .FirstOrDefault();
+
+                                        if (idAhorroDet > 0)
+                                        {
+
+                                            var idAhorro =
+                                          (from a in db.AHORRO where a.SOCIO == caja.SOCIO select a.ID)
+                                          .FirstOrDefault();
+
+                                            AHORRO_DETALLE ah_detalle = new AHORRO_DETALLE()
+                                            {
+                                                AHORRO = idAhorro,
+                                                TRANSACCION = "S",
+                                                MONTO = caja.DOLAR,
+                                                MONEDA = 1,
+                                                FECHA_TRANSACCION = DateTime.Now,
+                                                EXTRAORDINARIO = false,
+                                                USUARIO_TRANSACCION = User.Identity.GetUserName(),
+                                                ROC = id,
+                                              
+                                                PERIODO = periodo1,
+                                                
+                                                CONCEPTO = "Anulación de Roc#" + id
+                                            };
+                                            db.AHORRO_DETALLE.Add(ah_detalle);
+
+                                            db.SaveChanges();
+                                        }
+                                    }
+                                    else if (caja.TRANSACCION == 9)
+                                    {
+
+                                        int idAhorroDet = (from d in db.AHORRO_DETALLE where d.ROC == id && d.CONSECUTIVO == CONSECUTIVO select d.ID)
+                                            .FirstOrDefault();
+
+                                        var tipo_pago = (from p in db.PERSONA where p.ID == caja.SOCIO select p.TIPO_PAGO)
+                                            .FirstOrDefault();
+                                        var periodo1 =
+                                           db.spGetPeriodo(DateTime.Now.Date, Convert.ToInt32(tipo_pago), 1)
+                                                       .Select(p => p)
+                                                       .FirstOrDefault();
+
+
+                                        if (idAhorroDet > 0)
+                                        {
+                                            var idAhorro =
+                                          (from a in db.AHORRO where a.SOCIO == caja.SOCIO select a.ID)
+                                          .FirstOrDefault();
+
+                                            AHORRO_DETALLE ah_detalle = new AHORRO_DETALLE()
+                                            {
+                                                AHORRO = idAhorro,
+                                                TRANSACCION = "E",
+                                                MONTO = caja.DOLAR,
+                                                MONEDA = 1,
+                                                FECHA_TRANSACCION = DateTime.Now,
+                                                EXTRAORDINARIO = false,
+                                                USUARIO_TRANSACCION = User.Identity.GetUserName(),
+                                                ROC = id,
+                                                CONSECUTIVO = caja.CONSECUTIVO,
+                                                TRANSACCION_CAJA = caja.TRANSACCION,
+                                                PERIODO = periodo1,
+                                                TIPO_PAGO = tipo_pago,
+                                                CONCEPTO = "Anulacion de Roc#" + id
+                                            };
+                                            db.AHORRO_DETALLE.Add(ah_detalle);
+                                            db.SaveChanges();
+                                        }
+
+                                    }
+                                    else if (caja.TRANSACCION == 3 || caja.TRANSACCION == 5 || caja.TRANSACCION == 13 ||
+                                             caja.TRANSACCION == 15)
+                                    {
+                                        var fondo = (from f in db.TRANSACCION_CAJA
+                                                     where f.ID_TRANSACCION_CAJA == caja.TRANSACCION
+                                                     select f.FONDO).FirstOrDefault();
+                                        var moneda = (from f in db.TIPO_FONDO where f.ID == fondo select f.MONEDA)
+                                            .FirstOrDefault();
+                                        var fondoDiv = db.TIPO_FONDO.Find(fondo);
+
+                                        decimal? restar = 0;
+                                        decimal? sumar = 0;
+
+                                        if (moneda == 1)//DOLARES
+                                        {
+                                            restar = fondoDiv.SALDO_RESTANTE - caja.DOLAR;
+                                            sumar = fondoDiv.SALDO_ACTUAL + caja.DOLAR;
+                                            fondoDiv.SALDO_ACTUAL = sumar;
+                                            fondoDiv.SALDO_RESTANTE = restar;
+                                            fondoDiv.USUARIO_MODIFICACION = User.Identity.GetUserName();
+                                            fondoDiv.FECHA_MODIFICACION = DateTime.Now;
+                                            db.Entry(fondoDiv).State = EntityState.Modified;
+                                            db.SaveChanges();
+
+
+                                        }
+                                        else if (moneda == 2)//CORDOBAS
+                                        {
+                                            restar = fondoDiv.SALDO_RESTANTE - caja.CORDOBA;
+                                            sumar = fondoDiv.SALDO_ACTUAL + caja.CORDOBA;
+                                            fondoDiv.SALDO_ACTUAL = sumar;
+                                            fondoDiv.SALDO_RESTANTE = restar;
+                                            fondoDiv.USUARIO_MODIFICACION = User.Identity.GetUserName();
+                                            fondoDiv.FECHA_MODIFICACION = DateTime.Now;
+                                            db.Entry(fondoDiv).State = EntityState.Modified;
+                                            db.SaveChanges();
+                                        }
+
+
+
+                                    }
+                                    else if (caja.TRANSACCION == 14)
+                                    {
+                                        int? prestamo = (from d in db.CAJA_DETALLE where d.ID_CAJA == caja.ID select d.PRESTAMO).FirstOrDefault();
+
+                                        PRESTAMO pre = db.PRESTAMO.Find(prestamo);
+
+                                        pre.DESEMBOLSO = "N";
+
+                                        pre.FECHA_MODIFICACION = DateTime.Now;
+                                        pre.USUARIO_MODIFICACION = User.Identity.GetUserName();
+                                        db.Entry(pre).State = EntityState.Modified;
+                                        db.SaveChanges();
+
+
+                                        //ACTUALIZA SALDOS EN TIPO_FONDO
+                                        var fondo1 = (from f in db.TRANSACCION_CAJA
+                                                      where f.ID_TRANSACCION_CAJA == caja.TRANSACCION
+                                                      select f.FONDO).FirstOrDefault();
+
+                                        var fondoDiv1 = db.TIPO_FONDO.Find(fondo1);
+
+                                        decimal? restar = 0;
+                                        decimal? sumar = 0;
+
+                                        restar = fondoDiv1.SALDO_RESTANTE - caja.DOLAR;
+                                        sumar = fondoDiv1.SALDO_ACTUAL + caja.DOLAR;
+                                        fondoDiv1.SALDO_ACTUAL = sumar;
+                                        fondoDiv1.SALDO_RESTANTE = restar;
+
+                                        fondoDiv1.USUARIO_MODIFICACION = User.Identity.GetUserName();
+                                        fondoDiv1.FECHA_MODIFICACION = DateTime.Now;
+                                        db.Entry(fondoDiv1).State = EntityState.Modified;
+                                        db.SaveChanges();
+
+
+
+                                    }
+                                    else if (caja.TRANSACCION == 17)//ENTREGA DE UTILIDADES
+                                    {
+                                        var aportacion = (from p in db.APORTACION where p.SOCIO == caja.SOCIO select p).FirstOrDefault();
+
+                                        decimal? retiros = 0;
+
+                                        retiros = aportacion.RETIROS - caja.CORDOBA;
+
+                                        aportacion.RETIROS = retiros;
+
+                                        db.Entry(aportacion).State = EntityState.Modified;
+                                        db.SaveChanges();
+                                    }
+
+                                    dbContextTransaction.Commit();
+                                }
+                                catch (DbEntityValidationException e)
+                                {
+                                    dbContextTransaction.Rollback();
+                                    foreach (var eve in e.EntityValidationErrors)
+                                    {
+                                        var entry = eve.Entry;
+                                        string tipo = entry.Entity.GetType().Name;
+                                        foreach (var ve in eve.ValidationErrors)
+                                        {
+                                            string mensaje = $"Error '{ve.ErrorMessage}' occurred in {tipo} at {ve.PropertyName}";
+
+                                            ViewBag.Message += mensaje;
+                                        }
+                                    }
+                                }
+                            }
+
+
+                            return RedirectToAction("Index");
+                        }
+                    }
+                }
+            }
+
+            return View(caja);
+        }
+    }
+}

@@ -1,0 +1,125 @@
+using QuadeVan.Models;
+using QuadeVan.Models.LogicaNegocio;
+using QuadeVan.Models.ViewModels;
+using DevExpress.Web.Mvc;
+using DevExpress.XtraReports.UI;
+using Newtonsoft.Json;
+using System;
+using System.Data;
+using System.Data.Entity;
+using System.Linq;
+using System.Web;
+using System.Web.Mvc;
+
+namespace QuadeVan.Controllers
+{
+    public partial class PrestamosController : Controller
+    {
+        private QuadeVanEntities db = new QuadeVanEntities();
+
+        spRptAnalisisCredito report = new spRptAnalisisCredito();
+        public ActionResult RptAnalisisCredito(int Socio)
+        {
+            var aportaciones = SolicitudLogic.Aportaciones(Socio);
+            var ss = aportaciones.ToString("N2");
+
+            var ahorro = db.AHORRO.Where(a => a.SOCIO == Socio).Select(a => a.SALDO_ACTUAL).FirstOrDefault();
+            var AhorrosNormal = ahorro.ToString("N2");
+
+            var GastoSoporteML = Convert.ToDecimal(ss) + Convert.ToDecimal(AhorrosNormal);
+
+            decimal PrestamoSolicitado2 = SolicitudLogic.MontoPrestamo(Socio);
+
+            var socioS = db.PERSONA.Where(p => p.ID == Socio && p.FECHA_BAJA == null).FirstOrDefault();
+
+            var CuotaAhorro = socioS.CUOTA_AHORRO;
+            var ca = CuotaAhorro.ToString("N2");
+
+            var SalarioS = socioS.SALARIO;
+            var ss2 = SalarioS.ToString("N2");
+
+            var getPeriodo = db.spGetPeriodo(DateTime.Now.Date, socioS.TIPO_PAGO, 1).Select(p => p).FirstOrDefault();
+
+            var getMontoPeriodo = db.spGetAplicacionAhorro(Socio, getPeriodo, socioS.TIPO_PAGO).Select(p => p).FirstOrDefault();
+
+            decimal montoAhorrado = 0;
+            if (getMontoPeriodo > 0)
+            {
+                montoAhorrado = Convert.ToDecimal(getMontoPeriodo);
+            }
+
+            decimal suma2 = ((Convert.ToDecimal(ca) + montoAhorrado) / Convert.ToDecimal(ss2)) * 100;
+
+            var RelacionGastoSM = suma2.ToString("N2") + "%";
+
+            //Parameters
+            report.Parameters[0].Value = Socio;
+            report.Parameters[0].Visible = false;
+
+            report.Parameters[1].Value = GastoSoporteML;
+            report.Parameters[1].Visible = false;
+
+            report.Parameters[2].Value = PrestamoSolicitado2;
+            report.Parameters[2].Visible = false;
+
+            report.Parameters[3].Value = "Aun no funciona";
+            report.Parameters[3].Visible = false;
+
+            report.Parameters[4].Value = "Aun no funciona";
+            report.Parameters[4].Visible = false;
+
+            report.Parameters[5].Value = RelacionGastoSM;
+            report.Parameters[5].Visible = false;
+
+
+            return View(report);
+        }
+
+        public ActionResult DocumentViewerPartial()
+        {
+
+            return PartialView("_DocumentViewerPartial", report);
+        }
+
+        public ActionResult DocumentViewerPartialExport()
+        {
+
+            return DocumentViewerExtension.ExportTo(report, Request);
+        }
+
+    }
+
+    class getDetailsSolped
+    {
+        public int Id { get; set; }
+        public string Name { get; set; }
+    }
+
+    class getDetailsPrestamo
+    {
+        public int Id { get; set; }
+        public int Socio { get; set; }
+        public string Name { get; set; }
+        public string Cedula { get; set; }
+        public decimal? Monto { get; set; }
+        
+    }
+
+    class getDetailsPrestamoFiador
+    {
+        public int Id { get; set; }
+        public int Socio { get; set; }
+        public string Name { get; set; }
+        public int? Fiador { get; set; }
+        public string NameFiador { get; set; }
+        public string Cedula { get; set; }
+        public decimal? Monto { get; set; }
+
+    }
+
+    class getSocioPorTipoPago
+    {
+        public int Value { get; set; }
+        public string Text { get; set; }
+    }
+}
