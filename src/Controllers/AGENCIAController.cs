@@ -8,7 +8,7 @@ using System.Web;
 using QuadeVan.Models.ViewModels;
 using System.Web.Mvc;
 using QuadeVan.Models;
-using QuadeVan.Repositories;
+using QuadeVan.Repository;
 using Microsoft.AspNet.Identity;
 
 namespace QuadeVan.Controllers

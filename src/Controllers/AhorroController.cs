@@ -11,7 +11,6 @@ using Microsoft.AspNet.Identity;
 using QuadeVan.Models;
 using DevExpress.XtraReports;
 using DevExpress.XtraReports.UI;
-using DevExpress.XtraPivotGrid.Data;
 using QuadeVan.Models.LogicaNegocio;
 using QuadeVan.Reports.Ahorro;
 using QuadeVan.Models.ViewModels;

@@ -6,7 +6,6 @@ using System.Data;
 using System.Linq;
 using System.Web.Mvc;
 using QuadeVan.Models;
-using QuadeVan.Util;
 using System.Data.Entity;
 using System.Data.SqlClient;
 using Microsoft.AspNet.Identity;

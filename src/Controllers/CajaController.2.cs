@@ -1,6 +1,4 @@
 using QuadeVan.Models;
-using QuadeVan.Helpers;
-using QuadeVan.Models.FormatosCRUD;
 using DevExpress.XtraReports.UI;
 using Microsoft.AspNet.Identity;
 using Newtonsoft.Json;

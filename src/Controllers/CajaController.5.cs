@@ -4,7 +4,6 @@ using DevExpress.Web.Mvc;
 using Microsoft.AspNet.Identity;
 using Microsoft.AspNet.Identity.EntityFramework;
 using Microsoft.AspNet.Identity.Owin;
-using Microsoft.Owin.Security;
 using System.Collections.Generic;
 using System.Linq;
 using System.Security.Claims;

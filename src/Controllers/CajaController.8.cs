@@ -1,9 +1,5 @@
 using QuadeVan.Models;
 using QuadeVan.Models.LogicaNegocio;
-using CoreReport2;
-using CoreReport2.Printing;
-using DevExpress.XtraReports.Drawing;
-using DevExpress.XtraReports.Templates;
 using System;
 using System.Data;
 using System.Data.Entity.Validation;
@@ -12,7 +8,6 @@ using System.Web.Mvc;
 using QuadeVan.Models.ViewModels;
 using System.Data.SqlClient;
 using System.Data.Entity.Infrastructure;
-using QuadeVan.Models.LogicaNegocio.UtilidadesLogic;
 using Microsoft.AspNet.Identity;
 
 namespace QuadeVan.Controllers

@@ -7,12 +7,10 @@ using System.Data.SqlClient;
 using System.Data;
 using QuadeVan.Models;
 using Newtonsoft.Json;
-using AccesoPublico.Util;
 using System.ComponentModel.DataAnnotations;
 using System.Web.Helpers;
 using System.Data.Entity;
 using System.Security.Policy;
-using QuadeVan.Exceptions;
 
 namespace QuadeVan.Controllers
 {

@@ -6,9 +6,8 @@ using System.Web;
 using System.Web.Mvc;
 using QuadeVan.Models;
 using QuadeVan.Models.LogicaNegocio;
-using QuadeVan.Models.ViewModels.Mant;
+using static QuadeVan.Utilidades.stm3w_Enums;
 using QuadeVan.Reports.Planilla;
-using QuadeVan.Reports.Tesoreria;
 using QuadeVan.Models.ViewModels;
 using Microsoft.AspNet.Identity;
 

@@ -15,9 +15,7 @@ namespace QuadeVan.Controllers
 {
     public partial class PrestamosController : Controller
     {
-        private QuadeVanEntities db = new QuadeVanEntities();
 
-        spRptAnalisisCredito report = new spRptAnalisisCredito();
         public ActionResult RptAnalisisCredito(int Socio)
         {
             var aportaciones = SolicitudLogic.Aportaciones(Socio);

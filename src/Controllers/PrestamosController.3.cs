@@ -9,16 +9,10 @@ using System.Web.Mvc;
 using QuadeVan.Models;
 using System.Data.Entity.Infrastructure;
 using DevExpress.XtraReports.UI;
-using DevExpress.XtraPrinting;
 namespace QuadeVan.Controllers
 {
     public partial class PrestamosController : Controller
     {
-        /// <summary>
-        /// One context per controller instance, so every action in a request shares it and its
-        /// tracked entities.
-        /// </summary>
-        private QuadeVanEntities db = new QuadeVanEntities();
 
         [HttpPost]
         public JsonResult BuscarSolicitud(string nombre)

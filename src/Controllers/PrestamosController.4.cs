@@ -1,4 +1,3 @@
-using QuadeVan.Permissions;
 using System.Data;
 using System.Data.Entity;
 using System.Linq;

@@ -7,13 +7,11 @@ using QuadeVan.Models;
 using Microsoft.AspNet.Identity;
 using QuadeVan.Models.ViewModels;
 using QuadeVan.Reports.Formalizar;
-using QuadeVan.Reports.Desembolso;
 
 namespace QuadeVan.Controllers
 {
     public partial class PrestamosController : Controller
     {
-        private QuadeVanEntities db = new QuadeVanEntities();
 
         #region Operaciones
         [HttpPost]

@@ -3,14 +3,10 @@ using System.Data;
 using System.Web;
 using System.Web.Mvc;
 using QuadeVan.Models;
-using QuadeVan.Reportes;
 using System.Data.SqlClient;
 using DevExpress.XtraReports.UI;
-using QuadeVan.Reportes.Prestamos;
-using DevExpress.XtraPrinting;
 using DevExpress.Web;
 using DevExpress.Web.Mvc;
-using DevExpress.Web.Mvc.Native;
 using Microsoft.AspNet.Identity;
 using System.Drawing.Imaging;
 
@@ -19,7 +15,6 @@ namespace QuadeVan.Controllers
     [AccessDeniedAuthorize(Roles = "Administrador")]
     public partial class PrestamosController : Controller
     {
-        private QuadeVanEntities db = new QuadeVanEntities();
         [HttpPost]
         public ActionResult Edit([Bind(Include = "ID,SOLICITUD,SOCIO,FIADOR,TIPO_PRESTAMO,FECHA_INICIO,FECHA_FIN,MONTO,PLAZO,MONEDA,RAZON,REFERENCIA,ESTADO,INTERES_PRINCIPAL,TASA_INTERES,TOTAL,USUARIO_CREACION,FECHA_CREACION,USUARIO_MODIFICACION,FECHA_MODIFICACION")] PRESTAMO pRESTAMO)
         {

@@ -1,4 +1,3 @@
-using QuadeVan.Helpers;
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -11,16 +10,12 @@ using Microsoft.AspNet.Identity;
 //Agrege Librerias de usuario 24/10/2019
 using QuadeVan.Models;
 using QuadeVan.Models.ViewModels;
-using DevExpress.Data;
-using DevExpress.Data.Linq;
-using DevExpress.Data.Linq.Helpers;
 using DevExpress.Web.Mvc;
 
 namespace QuadeVan.Controllers
 {
     public partial class PrestamosController : Controller
     {
-        private QuadeVanEntities db = new QuadeVanEntities();
 
         [HttpPost]
         public JsonResult ChangeFiador(CambioFiadorViewModel change)

@@ -14,7 +14,6 @@ namespace QuadeVan.Controllers
     
     public partial class PrestamosController : Controller
     {
-        private QuadeVanEntities db = new QuadeVanEntities();
      
         [HttpPost]
         public JsonResult Reestructuracion(ReestructuracionViewModel res)

@@ -13,7 +13,6 @@ namespace QuadeVan.Controllers
 {
     public partial class PrestamosController : Controller
     {
-        private QuadeVanEntities db = new QuadeVanEntities();
 
         //ALL START HERE FOR THE PRINTING REPORT
         public ActionResult rptDetalleAplicaciones(string pInicio, string pFin, int pago)

@@ -542,7 +542,7 @@ namespace QuadeVan.Models
         /// periodoFin is an int. Callers must pass each in the form the procedure expects. A
         /// conversion mismatch surfaces as a database error, not a compile error.
         /// </summary>
-        public virtual ObjectResult<spAportacionesPeriodo_Result> spAportacionesPeriodo(string periodoInicio, Nullable<int> periodoFin)
+        public virtual ObjectResult<spAportacionesPeriodo_Socio_Result> spAportacionesPeriodo(string periodoInicio, Nullable<int> periodoFin)
         {
             var periodoInicioParameter = periodoInicio != null ?
                 new ObjectParameter("periodoInicio", periodoInicio) :
@@ -552,7 +552,7 @@ namespace QuadeVan.Models
                 new ObjectParameter("periodoFin", periodoFin) :
                 new ObjectParameter("periodoFin", typeof(int));
     
-            return ((IObjectContextAdapter)this).ObjectContext.ExecuteFunction<spAportacionesPeriodo_Result>("spAportacionesPeriodo", periodoInicioParameter, periodoFinParameter);
+            return ((IObjectContextAdapter)this).ObjectContext.ExecuteFunction<spAportacionesPeriodo_Socio_Result>("spAportacionesPeriodo", periodoInicioParameter, periodoFinParameter);
         }
     
         /// <summary>

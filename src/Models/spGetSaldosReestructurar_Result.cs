@@ -22,5 +22,9 @@ namespace QuadeVan.Models
         /// </summary>
         public string PPINICIO { get; set; }
         public string PPFIN { get; set; }
+        public Nullable<decimal> MONTO { get; set; }
+        public Nullable<int> PAGADOS { get; set; }
+        public Nullable<int> PENDIENTES { get; set; }
+        public Nullable<decimal> PRINCIPAL { get; set; }
     }
 }

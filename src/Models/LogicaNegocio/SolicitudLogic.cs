@@ -1,6 +1,3 @@
-using QuadeVan.Models.Results;
-using DevExpress.Data.Linq;
-using DevExpress.Data.Linq.Helpers;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;

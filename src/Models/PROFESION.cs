@@ -1,0 +1,14 @@
+namespace QuadeVan.Models
+{
+    using System;
+    
+    public class PROFESION
+    {
+        public int ID { get; set; }
+        public string DESCRIPCION { get; set; }
+        public string USUARIO_CREACION { get; set; }
+        public Nullable<System.DateTime> FECHA_CREACION { get; set; }
+        public string USUARIO_MODIFICACION { get; set; }
+        public Nullable<System.DateTime> FECHA_MODIFICACION { get; set; }
+    }
+}

@@ -1,0 +1,16 @@
+using DevExpress.XtraReports.Parameters;
+using DevExpress.XtraReports.UI;
+
+namespace QuadeVan.Models
+{
+    public class rptAyudaEntregada : XtraReport
+    {
+        public rptAyudaEntregada()
+        {
+            DisplayName = "Ayuda funeral entregada";
+            Parameters.Add(new Parameter { Name = "pPeriodo", Description = "Id del período", Type = typeof(string) });
+            Parameters.Add(new Parameter { Name = "descPeriodo", Description = "Período", Type = typeof(string) });
+            Parameters.Add(new Parameter { Name = "pTipoPago", Description = "Tipo de pago", Type = typeof(int) });
+        }
+    }
+}

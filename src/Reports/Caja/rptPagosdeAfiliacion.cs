@@ -1,0 +1,12 @@
+using DevExpress.XtraReports.UI;
+
+namespace QuadeVan.Models
+{
+    public class rptPagosdeAfiliacion : XtraReport
+    {
+        public rptPagosdeAfiliacion()
+        {
+            DisplayName = "Pagos de afiliación";
+        }
+    }
+}

@@ -1,0 +1,15 @@
+using DevExpress.XtraReports.Parameters;
+using DevExpress.XtraReports.UI;
+
+namespace QuadeVan.Reports.Planilla
+{
+    public class rptDetalle_Deduccion_Ahorro : XtraReport
+    {
+        public rptDetalle_Deduccion_Ahorro()
+        {
+            DisplayName = "Detalle de deducciones de ahorro";
+            Parameters.Add(new Parameter { Name = "pPeriodo", Description = "Período", Type = typeof(string) });
+            Parameters.Add(new Parameter { Name = "pTipoPago", Description = "Tipo de pago", Type = typeof(int) });
+        }
+    }
+}

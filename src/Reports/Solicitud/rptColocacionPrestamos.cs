@@ -1,0 +1,15 @@
+using DevExpress.XtraReports.Parameters;
+using DevExpress.XtraReports.UI;
+
+namespace QuadeVan.Reports.Solicitud
+{
+    public class rptColocacionPrestamos : XtraReport
+    {
+        public rptColocacionPrestamos()
+        {
+            DisplayName = "Colocación de préstamos";
+            Parameters.Add(new Parameter { Name = "pInicio", Description = "Período inicial", Type = typeof(string) });
+            Parameters.Add(new Parameter { Name = "pFin", Description = "Período final", Type = typeof(string) });
+        }
+    }
+}

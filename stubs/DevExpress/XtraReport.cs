@@ -1,0 +1,110 @@
+// Stand-in for DevExpress XtraReports (DevExpress.XtraReports.UI, .Parameters) and DevExpress.Web.Mvc's
+// DocumentViewerExtension, which are not served here: a report is a title, its parameters and the rows of its
+// DataSource, rendered as an HTML table.
+using System;
+using System.Collections;
+using System.Collections.ObjectModel;
+using System.Data;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Text;
+using System.Web;
+using System.Web.Mvc;
+using DevExpress.XtraReports.Parameters;
+using DevExpress.XtraReports.UI;
+
+namespace DevExpress.XtraReports.Parameters
+{
+    public class Parameter
+    {
+        public Parameter()
+        {
+            Visible = true;
+        }
+
+        public string Name { get; set; }
+        public string Description { get; set; }
+        public Type Type { get; set; }
+        public object Value { get; set; }
+        public bool Visible { get; set; }
+    }
+
+    public class ParameterCollection : Collection<Parameter>
+    {
+    }
+}
+
+namespace DevExpress.XtraReports.UI
+{
+    public class XtraReport : IDisposable
+    {
+        public XtraReport()
+        {
+            Parameters = new ParameterCollection();
+            DisplayName = GetType().Name;
+        }
+
+        public string DisplayName { get; set; }
+        public ParameterCollection Parameters { get; private set; }
+        /// <summary>A DataTable or a list of objects whose public properties are the columns.</summary>
+        public object DataSource { get; set; }
+
+        public void ExportToHtml(Stream stream)
+        {
+            var bytes = Encoding.UTF8.GetBytes(ToHtml());
+            stream.Write(bytes, 0, bytes.Length);
+        }
+
+        public string ToHtml()
+        {
+            var html = new StringBuilder();
+            html.Append("<div class=\"report\"><h2>").Append(WebUtility.HtmlEncode(DisplayName)).Append("</h2>");
+            foreach (var p in Parameters)
+                html.Append("<p>").Append(WebUtility.HtmlEncode(p.Description ?? p.Name)).Append(": ")
+                    .Append(WebUtility.HtmlEncode(Convert.ToString(p.Value))).Append("</p>");
+            html.Append("<table border=\"1\">");
+            var table = DataSource as DataTable;
+            if (table != null)
+            {
+                Row(html, "th", table.Columns.Cast<DataColumn>().Select(c => (object)c.ColumnName));
+                foreach (DataRow row in table.Rows) Row(html, "td", row.ItemArray);
+            }
+            else if (DataSource is IEnumerable)
+            {
+                var items = ((IEnumerable)DataSource).Cast<object>().ToList();
+                if (items.Count > 0)
+                {
+                    var properties = items[0].GetType().GetProperties();
+                    Row(html, "th", properties.Select(p => (object)p.Name));
+                    foreach (var item in items) Row(html, "td", properties.Select(p => p.GetValue(item)));
+                }
+            }
+            return html.Append("</table></div>").ToString();
+        }
+
+        private static void Row(StringBuilder html, string cell, System.Collections.Generic.IEnumerable<object> values)
+        {
+            html.Append("<tr>");
+            foreach (var value in values)
+                html.Append('<').Append(cell).Append('>').Append(WebUtility.HtmlEncode(Convert.ToString(value))).Append("</").Append(cell).Append('>');
+            html.Append("</tr>");
+        }
+
+        public void Dispose()
+        {
+        }
+    }
+}
+
+namespace DevExpress.Web.Mvc
+{
+    public static class DocumentViewerExtension
+    {
+        /// <summary>The report as an HTML file download.</summary>
+        public static ActionResult ExportTo(XtraReport report, HttpRequestBase request)
+        {
+            return new FileContentResult(Encoding.UTF8.GetBytes(report.ToHtml()), "text/html") { FileDownloadName = report.DisplayName + ".html" };
+        }
+    }
+}
