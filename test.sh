@@ -3,6 +3,10 @@
 set -euo pipefail
 cd "$(dirname "$0")"
 dotnet build tests/QuadeVan.Tests/QuadeVan.Tests.csproj -nologo -v q
+# Throw-away databases for the tests, made anew from db/ and stubs/softland/.
+db/pg.sh up
+db/pg.sh create quadevan_test
+db/pg.sh create softland_test softland
 runner="$(dotnet nuget locals global-packages -l | sed 's/^global-packages: //')xunit.runner.console/2.9.3/tools/net48/xunit.console.exe"
 set +e
 MONO_IOMAP=all mono "$runner" tests/QuadeVan.Tests/bin/QuadeVan.Tests.dll -noshadow | tee .test-output

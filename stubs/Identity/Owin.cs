@@ -3,6 +3,7 @@
 // as app.CreatePerOwinContext does.
 using System;
 using System.Collections.Generic;
+using System.Runtime.CompilerServices;
 using System.Web;
 using Microsoft.AspNet.Identity.Owin;
 using Microsoft.Owin;
@@ -105,6 +106,7 @@ namespace System.Web
     public static class HttpContextBaseExtensions
     {
         private const string Key = "owin.Context";
+        private static readonly ConditionalWeakTable<HttpApplication, object> subscribed = new ConditionalWeakTable<HttpApplication, object>();
 
         public static IOwinContext GetOwinContext(this HttpContextBase context)
         {
@@ -113,7 +115,13 @@ namespace System.Web
             {
                 owin = new OwinContext();
                 context.Items[Key] = owin;
-                context.DisposeOnPipelineCompleted(owin);
+                var application = context.ApplicationInstance;
+                if (application != null)
+                    subscribed.GetValue(application, app =>
+                    {
+                        app.EndRequest += (sender, e) => (((HttpApplication)sender).Context.Items[Key] as OwinContext)?.Dispose();
+                        return app;
+                    });
             }
             return owin;
         }

@@ -1,0 +1,23 @@
+-- QuadeVan: opening a new member's savings account and contributions record.
+-- Nothing in the application inserts AHORRO or APORTACION, yet the cash, savings, loan and payroll jobs
+-- look them up for every member that Beneficiarios/SaveBeneficiarios registers (it inserts PERSONA only):
+--   AHORRO by SOCIO (SolicitudLogic.Ahorros, AhorroController BuscarSocio/GetDatoSocio, CajaController.2.cs
+--   deposit, 4.cs withdrawal, PlanillaController.cs:332); its SALDO_ACTUAL is added to (CajaController.2.cs:1326).
+--   APORTACION joined to PERSONA for the cash member search (CajaController.cs:89) and found by ID/SOCIO;
+--   RETIROS is added to and subtracted from (CajaController.4.cs:386, 10.cs:406), so it starts at 0, not NULL.
+-- This trigger opens both, one row each, when a PERSONA row is inserted: AHORRO with SALDO_ACTUAL 0 and
+-- APORTACION with TIPO_DEDUCCION 1 (deducción por planilla) and RETIROS 0.
+
+CREATE OR REPLACE FUNCTION "fn_persona_abrir_cuentas"() RETURNS trigger
+LANGUAGE plpgsql AS $$
+BEGIN
+  INSERT INTO "AHORRO" ("SOCIO", "SALDO_ACTUAL") VALUES (NEW."ID", 0);
+  INSERT INTO "APORTACION" ("SOCIO", "TIPO_DEDUCCION", "RETIROS") VALUES (NEW."ID", 1, 0);
+
+  RETURN NULL;
+END
+$$;
+
+CREATE TRIGGER "tr_persona_abrir_cuentas"
+AFTER INSERT ON "PERSONA"
+FOR EACH ROW EXECUTE FUNCTION "fn_persona_abrir_cuentas"();
