@@ -112,10 +112,20 @@ namespace Microsoft.AspNet.Identity
         protected RoleStore<TRole> Store { get; private set; }
         public IQueryable<TRole> Roles { get { return Store.Roles; } }
 
-        public Task<IdentityResult> CreateAsync(TRole role) { return Store.SaveAsync(role, EntityState.Added); }
-        public Task<IdentityResult> UpdateAsync(TRole role) { return Store.SaveAsync(role, EntityState.Modified); }
+        public Task<IdentityResult> CreateAsync(TRole role) { return Validate(role) ?? Store.SaveAsync(role, EntityState.Added); }
+        public Task<IdentityResult> UpdateAsync(TRole role) { return Validate(role) ?? Store.SaveAsync(role, EntityState.Modified); }
         public Task<IdentityResult> DeleteAsync(TRole role) { return Store.SaveAsync(role, EntityState.Deleted); }
         public Task<TRole> FindByIdAsync(string roleId) { return Task.FromResult(Store.Roles.FirstOrDefault(r => r.Id == roleId)); }
+
+        /// <summary>A failed result for an empty name or one that another role has, else null.</summary>
+        private Task<IdentityResult> Validate(TRole role)
+        {
+            if (string.IsNullOrWhiteSpace(role.Name))
+                return Task.FromResult(new IdentityResult("El nombre del rol es requerido."));
+            if (Store.Roles.Any(r => r.Name == role.Name && r.Id != role.Id))
+                return Task.FromResult(new IdentityResult("El rol " + role.Name + " ya existe."));
+            return null;
+        }
 
         public void Dispose()
         {

@@ -4,6 +4,7 @@ using System.Linq;
 using System.Web.Mvc;
 using QuadeVan.Controllers;
 using QuadeVan.Models;
+using Newtonsoft.Json.Linq;
 using Xunit;
 
 namespace QuadeVan.Tests
@@ -58,6 +59,68 @@ namespace QuadeVan.Tests
                 Assert.Equal("admin", editada.USUARIO_MODIFICACION);
                 Assert.Equal("admin", editada.USUARIO_CREACION);
             }
+        }
+    
+        private static JObject Json(ActionResult result)
+        {
+            return JObject.FromObject(((JsonResult)result).Data);
+        }
+
+        [Fact]
+        public void Agencia_create_refuses_an_empty_name_and_edit_keeps_the_creation_stamp()
+        {
+            var vacia = Json(Mvc.Post<AGENCIAController>("Create", new { NOMBRE = "", DIRECCION = "Km 5" }));
+            var creada = Json(Mvc.Post<AGENCIAController>("Create", new { NOMBRE = "Sucursal Masaya", DIRECCION = "Km 28", TELEFONO = "2522-0000" }));
+
+            Assert.False((bool)vacia["Result"]);
+            Assert.Equal("Debe llenar todos los campos requeridos", (string)vacia["Mensaje"]);
+            Assert.True((bool)creada["Result"]);
+            int id = (int)creada["idAgencia"];
+            var editada = Json(Mvc.Post<AGENCIAController>("Edit", new { ID = id, NOMBRE = "Sucursal Masaya Centro", DIRECCION = "Km 28", TELEFONO = "2522-0001" }));
+
+            Assert.True((bool)editada["Result"]);
+            using (var db = new QuadeVanEntities())
+            {
+                var agencia = db.AGENCIA.Find(id);
+                Assert.Equal("Sucursal Masaya Centro", agencia.NOMBRE);
+                Assert.Equal("admin", agencia.USUARIO_CREACION);
+                Assert.NotNull(agencia.FECHA_CREACION);
+                Assert.Equal("admin", agencia.USUARIO_MODIFICACION);
+            }
+        }
+
+        [Fact]
+        public void Referencia_prestamo_create_then_edit()
+        {
+            var creada = Json(Mvc.Post<Referencia_PrestamoController>("Create", new { DESCRIPCION = "Compra de vehículo" }));
+            int id = (int)creada["Id"];
+            REFERENCIA_PRESTAMO referencia;
+            using (var db = new QuadeVanEntities())
+                referencia = db.REFERENCIA_PRESTAMO.Find(id);
+
+            var editada = Json(Mvc.Post<Referencia_PrestamoController>("Edit", new
+            {
+                ID = id, DESCRIPCION = "Compra de motocicleta", referencia.USUARIO_CREACION, referencia.FECHA_CREACION
+            }));
+
+            Assert.True((bool)creada["Success"]);
+            Assert.True((bool)editada["Success"]);
+            using (var db = new QuadeVanEntities())
+                Assert.Equal("Compra de motocicleta", db.REFERENCIA_PRESTAMO.Find(id).DESCRIPCION);
+        }
+
+        [Fact]
+        public void Role_create_edit_and_delete()
+        {
+            Mvc.Post<RoleController>("Create", new { Name = "Cajero" });
+            var rol = ((List<RoleViewModel>)((ViewResult)Mvc.Get<RoleController>("Index")).Model).Single(r => r.Name == "Cajero");
+
+            Mvc.Post<RoleController>("Edit", new { rol.Id, Name = "Cajera" });
+            var editado = (RoleViewModel)((ViewResult)Mvc.Get<RoleController>("Details", new { id = rol.Id })).Model;
+            Assert.Equal("Cajera", editado.Name);
+
+            Mvc.Post<RoleController>("DeleteConfirmed", new { id = rol.Id });
+            Assert.DoesNotContain(((List<RoleViewModel>)((ViewResult)Mvc.Get<RoleController>("Index")).Model), r => r.Id == rol.Id);
         }
     }
 }

@@ -4,6 +4,7 @@ using System.Collections.Specialized;
 using System.Globalization;
 using System.IO;
 using System.Security.Principal;
+using System.Linq;
 using System.Web;
 using System.Web.Mvc;
 using System.Web.Mvc.Async;
@@ -14,11 +15,21 @@ namespace QuadeVan.Tests
     /// <summary>
     /// Runs a controller action the way MVC does (IAsyncController.BeginExecute: authorization filters,
     /// action selection by verb, model binding from the form and query values) and hands back the
-    /// action's result instead of executing it.
+    /// action's result instead of executing it. MVC's anti-forgery check is left out: it needs a request that only
+    /// the web server makes (it is tried against the running program).
     /// </summary>
     public static class Mvc
     {
         public static readonly IPrincipal Admin = new GenericPrincipal(new GenericIdentity("admin", "Forms"), new[] { "Administrador" });
+        public static readonly IPrincipal Anonymous = new GenericPrincipal(new GenericIdentity(""), new string[0]);
+        /// <summary>The response cookies of this thread's last request.</summary>
+        [ThreadStatic]
+        public static HttpCookieCollection Cookies;
+
+        static Mvc()
+        {
+            new Startup().ConfigureAuth(Owin.AppBuilder.Current);
+        }
 
         public static ActionResult Get<T>(string action, object query = null, IPrincipal user = null) where T : Controller, new()
         {
@@ -36,6 +47,7 @@ namespace QuadeVan.Tests
             routeData.Values["controller"] = typeof(T).Name.Replace("Controller", "");
             routeData.Values["action"] = action;
             var http = new Context(new Request(verb, query, form), user);
+            Cookies = http.Response.Cookies;
             var invoker = new CapturingInvoker();
             using (var controller = new T { ActionInvoker = invoker })
             {
@@ -62,6 +74,14 @@ namespace QuadeVan.Tests
         {
             public ActionResult Result;
 
+            protected override FilterInfo GetFilters(ControllerContext controllerContext, ActionDescriptor actionDescriptor)
+            {
+                var filters = base.GetFilters(controllerContext, actionDescriptor);
+                foreach (var antiForgery in filters.AuthorizationFilters.OfType<ValidateAntiForgeryTokenAttribute>().ToList())
+                    filters.AuthorizationFilters.Remove(antiForgery);
+                return filters;
+            }
+
             protected override void InvokeActionResult(ControllerContext controllerContext, ActionResult actionResult)
             {
                 Result = actionResult;
@@ -85,7 +105,6 @@ namespace QuadeVan.Tests
             public override IDictionary Items { get { return items; } }
             public override IPrincipal User { get; set; }
             public override HttpSessionStateBase Session { get { return null; } }
-            public override HttpApplication ApplicationInstance { get { return null; } }
         }
 
         private class Request : HttpRequestBase
@@ -142,7 +161,9 @@ namespace QuadeVan.Tests
         private class Response : HttpResponseBase
         {
             private readonly HttpCachePolicyBase cache = new CachePolicy();
+            private readonly HttpCookieCollection cookies = new HttpCookieCollection();
             public override HttpCachePolicyBase Cache { get { return cache; } }
+            public override HttpCookieCollection Cookies { get { return cookies; } }
         }
 
         private class CachePolicy : HttpCachePolicyBase
