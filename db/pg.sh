@@ -13,7 +13,7 @@ as_pg() { if [ "$(id -u)" = 0 ]; then su postgres -s /bin/bash -c "$*"; else bas
 psql_() { "$bin/psql" -h 127.0.0.1 -p $port -U postgres -v ON_ERROR_STOP=1 -q "$@"; }
 sql_files() {
   case "${1:-quadevan}" in
-    quadevan) echo "$root/db/schema.sql $root/db/rules.sql $root/db/functions.sql $root/db/seed.sql" ;;
+    quadevan) echo "$root/db/schema.sql $root/db/rules.sql $(ls "$root"/db/functions/*.sql 2>/dev/null) $root/db/seed.sql" ;;
     softland) echo "$root/stubs/softland/schema.sql" ;;
   esac
 }
