@@ -5,7 +5,6 @@ using System;
 using System.Collections;
 using System.Collections.ObjectModel;
 using System.Data;
-using System.IO;
 using System.Linq;
 using System.Net;
 using System.Text;
@@ -37,7 +36,7 @@ namespace DevExpress.XtraReports.Parameters
 
 namespace DevExpress.XtraReports.UI
 {
-    public class XtraReport : IDisposable
+    public class XtraReport
     {
         public XtraReport()
         {
@@ -49,12 +48,6 @@ namespace DevExpress.XtraReports.UI
         public ParameterCollection Parameters { get; private set; }
         /// <summary>A DataTable or a list of objects whose public properties are the columns.</summary>
         public object DataSource { get; set; }
-
-        public void ExportToHtml(Stream stream)
-        {
-            var bytes = Encoding.UTF8.GetBytes(ToHtml());
-            stream.Write(bytes, 0, bytes.Length);
-        }
 
         public string ToHtml()
         {
@@ -89,10 +82,6 @@ namespace DevExpress.XtraReports.UI
             foreach (var value in values)
                 html.Append('<').Append(cell).Append('>').Append(WebUtility.HtmlEncode(Convert.ToString(value))).Append("</").Append(cell).Append('>');
             html.Append("</tr>");
-        }
-
-        public void Dispose()
-        {
         }
     }
 }

@@ -67,7 +67,6 @@ namespace Microsoft.AspNet.Identity
 
         protected UserStore<TUser> Store { get; private set; }
         public PasswordHasher PasswordHasher { get; set; }
-        public IQueryable<TUser> Users { get { return Store.Users; } }
 
         public Task<TUser> FindByNameAsync(string userName)
         {

@@ -53,7 +53,6 @@ namespace Microsoft.Owin
         IAuthenticationManager Authentication { get; }
         IDictionary<string, object> Environment { get; }
         T Get<T>(string key);
-        IOwinContext Set<T>(string key, T value);
     }
 
     /// <summary>One request's objects: made on first use from the registered factory, disposed at the request's end.</summary>
@@ -80,12 +79,6 @@ namespace Microsoft.Owin
                 environment[key] = value;
             }
             return (T)value;
-        }
-
-        public IOwinContext Set<T>(string key, T value)
-        {
-            environment[key] = value;
-            return this;
         }
 
         public void Dispose()
