@@ -353,8 +353,9 @@ namespace QuadeVan.Controllers
                                     TIPO = "D"
                                 };
 
-                                // The receipt must be saved first. The savings detail references
-                                // caja.ID as ROC, and that id only exists after SaveChanges.
+                                // The receipt must be saved first: the savings detail references
+                                // caja.ID as ROC.
+                                Numerar(caja);
                                 entity.CAJA.Add(caja);
                                 entity.SaveChanges();
 
@@ -430,6 +431,7 @@ namespace QuadeVan.Controllers
                                 // The receipt is saved on the short-lived context. The instalment
                                 // below is updated through db, so the two writes are separate
                                 // commits.
+                                Numerar(caja);
                                 entity.CAJA.Add(caja);
                                 entity.SaveChanges();
 
@@ -488,6 +490,7 @@ namespace QuadeVan.Controllers
                                     PERIODO = PeriodoInicio
                                 };
 
+                                Numerar(caja);
                                 entity.CAJA.Add(caja);
                                 entity.SaveChanges();
 
@@ -545,6 +548,7 @@ namespace QuadeVan.Controllers
                                     PERIODO = PeriodoInicio
                                 };
 
+                                Numerar(caja);
                                 entity.CAJA.Add(caja);
                                 entity.SaveChanges();
 
@@ -601,6 +605,7 @@ namespace QuadeVan.Controllers
                                     PERIODO = PeriodoInicio
                                 };
 
+                                Numerar(caja);
                                 entity.CAJA.Add(caja);
                                 entity.SaveChanges();
 
@@ -654,6 +659,7 @@ namespace QuadeVan.Controllers
                                     PERIODO = PeriodoInicio
                                 };
 
+                                Numerar(caja);
                                 entity.CAJA.Add(caja);
                                 entity.SaveChanges();
 
@@ -889,6 +895,19 @@ namespace QuadeVan.Controllers
             ViewBag.pago = new SelectList(db.TIPO_PAGO, "ID", "DESCRIPCION");
             ViewBag.agencia = new SelectList(db.AGENCIA, "ID", "NOMBRE");
             return View();
+        }
+
+        /// <summary>
+        /// Gives a payroll receipt the next number of its transaction's cash sequence (the shared
+        /// "CAJA" sequence when the transaction has none), as the cash desk does, and advances it.
+        /// </summary>
+        private void Numerar(CAJA caja)
+        {
+            CONSECUTIVOS consec = db.CONSECUTIVOS.AsNoTracking().Where(p => p.TIPO == "CAJA" && p.TRANSACCION == caja.TRANSACCION).FirstOrDefault()
+                ?? db.CONSECUTIVOS.AsNoTracking().Where(p => p.TIPO == "CAJA" && p.TRANSACCION == null).FirstOrDefault();
+            caja.ID = consec.ULTIMO_VALOR;
+            caja.CONSECUTIVO = consec.CONSECUTIVO;
+            SolicitudLogic.ActualizarConsecutivo(caja.ID, "CAJA", caja.TRANSACCION, caja.CONSECUTIVO);
         }
 
         #region Dispose

@@ -1899,7 +1899,7 @@ namespace QuadeVan.Controllers
                         //Obetenemos la fecha del periodo de referencia
                         string[] fecha1 = Fecha_Inicio.Split('/');
                         //Obtenemos los periodos asociados al socio de acuerdo al tipo de pago
-                        var ppT = db.PERIODO.Where(p => p.ID.ToString() == PrestamoID).FirstOrDefault();
+                        var ppT = db.PERIODO.Where(p => p.ID.ToString() == PrestamoID && p.TIPO_PAGO == dato.TIPO_PAGO).FirstOrDefault();
 
                         //Si la cuenta esta cerrada, calculamos el proximo periodo
                         if (ppT.ESTADO == "C")

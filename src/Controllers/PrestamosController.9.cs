@@ -116,7 +116,7 @@ namespace QuadeVan.Controllers
                 if (!string.IsNullOrEmpty(PeriodoInicio))
                 {
                     ///validar si el ultimo periodo es correcto 
-                    var periodoUpdate = (from p in db.PERIODO where p.ID == PeriodoInicio && p.ESTADO == "C" select p).FirstOrDefault();
+                    var periodoUpdate = (from p in db.PERIODO where p.ID == PeriodoInicio && p.TIPO_PAGO == estado.TIPOPAGO && p.ESTADO == "C" select p).FirstOrDefault();
                     if (periodoUpdate != null)
                     {
                         resultado = false;
