@@ -9,6 +9,8 @@ using Xunit;
 
 namespace QuadeVan.Tests
 {
+    using static Mvc;
+
     public class CatalogueTests
     {
         [Fact]
@@ -61,11 +63,6 @@ namespace QuadeVan.Tests
             }
         }
     
-        private static JObject Json(ActionResult result)
-        {
-            return JObject.FromObject(((JsonResult)result).Data);
-        }
-
         [Fact]
         public void Agencia_create_refuses_an_empty_name_and_edit_keeps_the_creation_stamp()
         {

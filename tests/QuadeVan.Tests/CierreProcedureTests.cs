@@ -8,6 +8,9 @@ using Xunit;
 
 namespace QuadeVan.Tests
 {
+    using static Db;
+    using static Mvc;
+
     /// <summary>
     /// The annual closing functions (DIAS_ACTIVOS, spBorrar_Cierre, spListarTotalCalculoExcedente,
     /// spListarTotalSocioCalculoExcedente) reached through CierreController. Each test has its own fiscal year
@@ -142,23 +145,12 @@ namespace QuadeVan.Tests
             }
         }
 
-        private static JObject Json(ActionResult result)
-        {
-            return JObject.FromObject(((JsonResult)result).Data);
-        }
-
         private static CIERRE Cierre(int fiscal, string tipo, string aplicado, int lineas)
         {
             var cierre = new CIERRE { ANO_FISCAL = fiscal, TIPO = tipo, APLICADO = aplicado, UTILIDAD = 1m, NOTA = "Borrador" };
             for (int i = 1; i <= lineas; i++)
                 cierre.CIERRE_DETALLE.Add(new CIERRE_DETALLE { LINEA = i, ANO_FISCAL = fiscal, TIPO = tipo, SOCIO = 999999, BONO = 1m });
             return cierre;
-        }
-
-        private static int Scalar(string sql, params object[] values)
-        {
-            using (var db = new QuadeVanEntities())
-                return db.Database.SqlQuery<int>(sql, values).Single();
         }
 
         /// <summary>A member (the trigger in rules.sql opens his AHORRO and APORTACION).</summary>

@@ -9,6 +9,7 @@ using System.Web;
 using System.Web.Mvc;
 using System.Web.Mvc.Async;
 using System.Web.Routing;
+using Newtonsoft.Json.Linq;
 
 namespace QuadeVan.Tests
 {
@@ -39,6 +40,12 @@ namespace QuadeVan.Tests
         public static ActionResult Post<T>(string action, object form = null, object query = null, IPrincipal user = null) where T : Controller, new()
         {
             return Run<T>("POST", action, Values(query), Values(form), user ?? Admin);
+        }
+
+        /// <summary>The data of a JSON action result.</summary>
+        public static JObject Json(ActionResult result)
+        {
+            return JObject.FromObject(((JsonResult)result).Data);
         }
 
         public static ActionResult Run<T>(string verb, string action, NameValueCollection query, NameValueCollection form, IPrincipal user) where T : Controller, new()

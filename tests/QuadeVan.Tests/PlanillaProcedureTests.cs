@@ -9,6 +9,9 @@ using Xunit;
 
 namespace QuadeVan.Tests
 {
+    using static Db;
+    using static Mvc;
+
     /// <summary>
     /// The payroll functions (db/functions/planilla.sql) reached through Planilla/Generar and Planilla/Aplicar.
     /// Each test works on a pay type of its own (71..74) and on periods of 2063: Generar refuses while any
@@ -200,26 +203,10 @@ namespace QuadeVan.Tests
                 "VALUES ({0}, {0}, {1}, {2}, {3}, 'N')", id, periodo, socio, monto);
         }
 
-        private static void Sql(string sql, params object[] args)
-        {
-            using (var db = new QuadeVanEntities())
-                db.Database.ExecuteSqlCommand(sql, args);
-        }
-
-        private static int Scalar(string sql, params object[] args)
-        {
-            using (var db = new QuadeVanEntities())
-                return db.Database.SqlQuery<int>(sql, args).Single();
-        }
-
         private static string Money(decimal? value)
         {
             return value.Value.ToString("0.00", System.Globalization.CultureInfo.InvariantCulture);
         }
 
-        private static JObject Json(ActionResult result)
-        {
-            return JObject.FromObject(((JsonResult)result).Data);
-        }
     }
 }

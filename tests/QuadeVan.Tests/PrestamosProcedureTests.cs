@@ -9,6 +9,9 @@ using Xunit;
 
 namespace QuadeVan.Tests
 {
+    using static Db;
+    using static Mvc;
+
     /// <summary>
     /// The loan, period and savings functions of db/functions/prestamos.sql, reached through the actions and
     /// SolicitudLogic methods that call them. Each test uses pay types (81 to 86) and period years of its own, so the
@@ -200,21 +203,9 @@ namespace QuadeVan.Tests
 
         // ---- data helpers (plain SQL, values as parameters) ----
 
-        private static JObject Json(ActionResult result)
-        {
-            return JObject.FromObject(((JsonResult)result).Data);
-        }
-
-        private static void Sql(string sql, params object[] args)
-        {
-            using (var db = new QuadeVanEntities())
-                db.Database.ExecuteSqlCommand(sql, args);
-        }
-
         private static int Insert(string sql, params object[] args)
         {
-            using (var db = new QuadeVanEntities())
-                return db.Database.SqlQuery<int>(sql + " RETURNING \"ID\"", args).Single();
+            return Scalar(sql + " RETURNING \"ID\"", args);
         }
 
         private static void TipoPago(int id, string descripcion)
