@@ -452,12 +452,13 @@ namespace QuadeVan.Controllers
 
                 // The whole entity is marked modified, but these columns are then excluded from
                 // the update. The number, year, date range and creation date therefore keep their
-                // stored values whatever the form posts.
+                // stored values whatever the form posts, and so does the creating user.
                 db.Entry(pERIODO).Property(x => x.NUMERO).IsModified = false;
                 db.Entry(pERIODO).Property(x => x.YEAR).IsModified = false;
                 db.Entry(pERIODO).Property(x => x.FECHA_DESDE).IsModified = false;
                 db.Entry(pERIODO).Property(x => x.FECHA_HASTA).IsModified = false;
                 db.Entry(pERIODO).Property(x => x.FECHA_CREACION).IsModified = false;
+                db.Entry(pERIODO).Property(x => x.USUARIO_CREACION).IsModified = false;
 
                 // These values are assigned after the state change. They are still saved because
                 // the entity is already marked modified.
@@ -490,15 +491,14 @@ namespace QuadeVan.Controllers
         }
 
         
-        public ActionResult Delete(int? id)
+        public ActionResult Delete(string id, int? tipopago)
         {
             if (id == null)
             {
                 return new HttpStatusCodeResult(HttpStatusCode.BadRequest);
             }
-            // Find matches the key by value. Here an int is passed, while the other actions
-            // identify periods by a string ID and a pay type.
-            PERIODO pERIODO = db.PERIODO.Find(id);
+            // Find matches the key (ID, TIPO_PAGO) by value, like the other actions.
+            PERIODO pERIODO = db.PERIODO.Find(id, tipopago);
             if (pERIODO == null)
             {
                 return HttpNotFound();
@@ -509,9 +509,9 @@ namespace QuadeVan.Controllers
         // POST: PERIODOes/Delete/5
         [HttpPost, ActionName("Delete")]
         [ValidateAntiForgeryToken]
-        public ActionResult DeleteConfirmed(int id)
+        public ActionResult DeleteConfirmed(string id, int tipopago)
         {
-            PERIODO pERIODO = db.PERIODO.Find(id);
+            PERIODO pERIODO = db.PERIODO.Find(id, tipopago);
             db.PERIODO.Remove(pERIODO);
             db.SaveChanges();
             return RedirectToAction("Index");
