@@ -134,7 +134,7 @@ namespace QuadeVan.Controllers
                                     //SOCIOS
                                     List<PERSONA> datos = db.PERSONA.Where(s => s.TIPO_PAGO == planilla.pago && s.FECHA_BAJA == null).ToList();
                                     //PERIODO
-                                    DateTime fecha_pago = db.PERIODO.Where(f => f.ID == PeriodoInicio).Select(f => f.FECHA_HASTA).FirstOrDefault();
+                                    DateTime fecha_pago = db.PERIODO.Where(f => f.ID == PeriodoInicio && f.TIPO_PAGO == planilla.pago).Select(f => f.FECHA_HASTA).FirstOrDefault();
                                     //TIPO CAMBIO
                                     decimal tipocambio = db.TIPO_CAMBIO.Where(t => t.FECHA.Year == fecha_pago.Year && t.FECHA.Month == fecha_pago.Month && t.FECHA.Day == fecha_pago.Day).Select(t => t.VENTA).FirstOrDefault();
                                     // When no rate exists for the period's end date (FECHA_HASTA),
@@ -432,7 +432,11 @@ namespace QuadeVan.Controllers
                                 // below is updated through db, so the two writes are separate
                                 // commits.
                                 Numerar(caja);
+                                caja_detalle.ID_CAJA = caja.ID;
+                                caja_detalle.CONSECUTIVO = caja.CONSECUTIVO;
+                                caja_detalle.TRANSACCION_CAJA = caja.TRANSACCION;
                                 entity.CAJA.Add(caja);
+                                entity.CAJA_DETALLE.Add(caja_detalle);
                                 entity.SaveChanges();
 
                                 // LINEA is the primary key of the contribution instalment. If Find
@@ -443,6 +447,7 @@ namespace QuadeVan.Controllers
                                 entity2.FECHA_PAGO = fecha_pago;
                                 entity2.USUARIO_PAGO = User.Identity.GetUserName();
                                 entity2.PERIODO = PeriodoInicio;
+                                entity2.ROC = caja.ID;
                                 entity2.TIPO_PAGO_PLANILLA = planilla.pago;
                                 db.Entry(entity2).State = System.Data.Entity.EntityState.Modified;
                                 db.SaveChanges();
@@ -491,13 +496,20 @@ namespace QuadeVan.Controllers
                                 };
 
                                 Numerar(caja);
+                                caja_detalle.ID_CAJA = caja.ID;
+                                caja_detalle.CONSECUTIVO = caja.CONSECUTIVO;
+                                caja_detalle.TRANSACCION_CAJA = caja.TRANSACCION;
                                 entity.CAJA.Add(caja);
+                                entity.CAJA_DETALLE.Add(caja_detalle);
                                 entity.SaveChanges();
 
                                 // LINEA is the PRESTAMO_DETALLE key. PLANILLA "0" flags the
                                 // instalment as paid through payroll.
                                 PRESTAMO_DETALLE entity2 = db.PRESTAMO_DETALLE.Find(det.LINEA);
                                 entity2.PAGADA = "S";
+                                entity2.ROC = caja.ID;
+                                entity2.CONSECUTIVO = caja.CONSECUTIVO;
+                                entity2.TRANSACCION_CAJA = caja.TRANSACCION;
                                 entity2.FECHA_PAGO = fecha_pago;
                                 entity2.USUARIO_PAGO = User.Identity.GetUserName();
                                 entity2.PLANILLA = "0";  //Se estan aplicando x planilla
@@ -549,11 +561,18 @@ namespace QuadeVan.Controllers
                                 };
 
                                 Numerar(caja);
+                                caja_detalle.ID_CAJA = caja.ID;
+                                caja_detalle.CONSECUTIVO = caja.CONSECUTIVO;
+                                caja_detalle.TRANSACCION_CAJA = caja.TRANSACCION;
                                 entity.CAJA.Add(caja);
+                                entity.CAJA_DETALLE.Add(caja_detalle);
                                 entity.SaveChanges();
 
                                 PRESTAMO_DETALLE entity2 = db.PRESTAMO_DETALLE.Find(det.LINEA);
                                 entity2.PAGADA = "S";
+                                entity2.ROC = caja.ID;
+                                entity2.CONSECUTIVO = caja.CONSECUTIVO;
+                                entity2.TRANSACCION_CAJA = caja.TRANSACCION;
                                 // This section stamps the current time as the payment date, while
                                 // the other sections use fecha_pago.
                                 entity2.FECHA_PAGO = DateTime.Now;
@@ -606,13 +625,20 @@ namespace QuadeVan.Controllers
                                 };
 
                                 Numerar(caja);
+                                caja_detalle.ID_CAJA = caja.ID;
+                                caja_detalle.CONSECUTIVO = caja.CONSECUTIVO;
+                                caja_detalle.TRANSACCION_CAJA = caja.TRANSACCION;
                                 entity.CAJA.Add(caja);
+                                entity.CAJA_DETALLE.Add(caja_detalle);
                                 entity.SaveChanges();
 
                                 // Unlike the rapid and regular sections, PLANILLA is not set on
                                 // school instalments here.
                                 PRESTAMO_DETALLE entity2 = db.PRESTAMO_DETALLE.Find(det.LINEA);
                                 entity2.PAGADA = "S";
+                                entity2.ROC = caja.ID;
+                                entity2.CONSECUTIVO = caja.CONSECUTIVO;
+                                entity2.TRANSACCION_CAJA = caja.TRANSACCION;
                                 entity2.FECHA_PAGO = fecha_pago;
                                 entity2.USUARIO_PAGO = User.Identity.GetUserName();                                
                                 entity2.TIPO_PAGO_PLANILLA = planilla.pago;
@@ -660,7 +686,11 @@ namespace QuadeVan.Controllers
                                 };
 
                                 Numerar(caja);
+                                caja_detalle.ID_CAJA = caja.ID;
+                                caja_detalle.CONSECUTIVO = caja.CONSECUTIVO;
+                                caja_detalle.TRANSACCION_CAJA = caja.TRANSACCION;
                                 entity.CAJA.Add(caja);
+                                entity.CAJA_DETALLE.Add(caja_detalle);
                                 entity.SaveChanges();
 
                                 // The aid line is matched by period, member, unpaid state and the
@@ -670,6 +700,8 @@ namespace QuadeVan.Controllers
                                 entity2.PAGADO = "S";
                                 entity2.FECHA_PAGO = fecha_pago;
                                 entity2.USUARIO_PAGO = User.Identity.GetUserName();                                
+                                entity2.ROC = caja.ID;
+                                entity2.CONSECUTIVO = caja.CONSECUTIVO;
                                 db.Entry(entity2).State = System.Data.Entity.EntityState.Modified;
                                 db.SaveChanges();
                             }

@@ -14,7 +14,7 @@ namespace QuadeVan.Tests
 
     /// <summary>
     /// The payroll functions (db/functions/planilla.sql) reached through Planilla/Generar and Planilla/Aplicar.
-    /// Each test works on a pay type of its own (71..74) and on periods of 2063: Generar refuses while any
+    /// Each test works on a pay type of its own (71..76) and on periods of 2063: Generar refuses while any
     /// other period of the same pay type has an unapplied payroll, so a shared pay type would let the
     /// tests of other classes (run in parallel on the same database) get in the way.
     /// Rate 36.50 on each period's last day: C$ 365 = US$ 10, C$ 73 = US$ 2.
@@ -103,9 +103,30 @@ namespace QuadeVan.Tests
         }
 
         /// <summary>
-        /// Aplicar posts what spAplicacionPlanilla hands it: one numbered receipt per posting, the savings deposit,
-        /// and the period's contribution, instalments and funeral quota marked paid; the next period's instalment
-        /// stays unpaid and the payroll is flagged applied.
+        /// Generar takes the rate of the last day of the period of its own pay type, not of another pay type's
+        /// period with the same ID (Aplicar reads the same period).
+        /// </summary>
+        [Fact]
+        public void Generar_takes_the_rate_of_the_period_of_its_own_pay_type()
+        {
+            Periodo(76, 8, "A");
+            Sql("INSERT INTO \"TIPO_PAGO\" (\"ID\", \"DESCRIPCION\", \"DIAS\") VALUES (75, 'Prueba planilla 75', 15) ON CONFLICT DO NOTHING");
+            Sql("INSERT INTO \"PERIODO\" (\"ID\", \"TIPO_PAGO\", \"NUMERO\", \"YEAR\", \"FECHA_DESDE\", \"FECHA_HASTA\", \"FECHA_PAGO\", \"ESTADO\") " +
+                "VALUES ('082063', 75, '08', '2063', {0}, {1}, {1}, 'A')", Desde(8), Desde(8).AddDays(12));
+            Sql("INSERT INTO \"TIPO_CAMBIO\" (\"FECHA\", \"COMPRA\", \"VENTA\") VALUES ({0}, 29.90, 30.00)", Desde(8).AddDays(12));
+            Socio(76, 10m);
+
+            Assert.True((bool)Json(Mvc.Post<PlanillaController>("Generar", new { periodo = "08/2063", pago = 76 }))["status"]);
+
+            using (var db = new QuadeVanEntities())
+                Assert.Equal(36.5m, db.PLANILLA_DETALLE.Single(d => d.TIPO_PAGO == 76).TIPO_CAMBIO);
+        }
+
+        /// <summary>
+        /// Aplicar posts what spAplicacionPlanilla hands it: one numbered receipt per posting, with its receipt line,
+        /// the savings deposit, and the period's contribution, instalments and funeral quota marked paid and linked
+        /// to their receipt (the cash desk finds them by it when the receipt is annulled); the next period's
+        /// instalment stays unpaid and the payroll is flagged applied.
         /// </summary>
         [Fact]
         public void Aplicar_posts_and_marks_paid_what_the_payroll_deducted()
@@ -135,6 +156,15 @@ namespace QuadeVan.Tests
                 Assert.Equal(new[] { "S", "S", "S", "N" },
                     new[] { enPeriodo, cuotaEscolar, cuotaRapida, siguiente }.Select(id => db.PRESTAMO_DETALLE.Find(id).PAGADA));
                 Assert.Equal("S", db.AYUDA_FUNERAL_DET.Single(f => f.PERIODO == "062063" && f.TIPO_PAGO == 74).PAGADO);
+
+                var cuota = db.PRESTAMO_DETALLE.Find(enPeriodo);
+                var linea = db.CAJA_DETALLE.Single(d => d.ID_CAJA == cuota.ROC && d.CONSECUTIVO == cuota.CONSECUTIVO);
+                Assert.Equal(new object[] { regular, 4, 6, 6 }, new object[] { linea.PRESTAMO, linea.CUOTA, linea.TRANSACCION_CAJA, cuota.TRANSACCION_CAJA });
+                string roc = db.APORTACION_DETALLE.Find(-630401).ROC;
+                var aporte = db.CAJA_DETALLE.Single(d => d.ID_CAJA == roc && d.TRANSACCION_CAJA == 10 && d.APORTACION != null && d.PERIODO == "062063");
+                Assert.Equal(new int?[] { db.APORTACION.Single(x => x.SOCIO == a).ID, 1 }, new int?[] { aporte.APORTACION, aporte.CUOTA });
+                var funeral = db.AYUDA_FUNERAL_DET.Single(f => f.PERIODO == "062063" && f.TIPO_PAGO == 74);
+                Assert.Equal(73m, db.CAJA.Single(c => c.ID == funeral.ROC && c.CONSECUTIVO == funeral.CONSECUTIVO && c.SOCIO == a).CORDOBA);
             }
         }
 
