@@ -98,9 +98,10 @@ $$;
 
 -- spListarTotalCalculoExcedente: one row with the cooperative-wide totals of the three surplus bases of
 -- fiscal year ANIO, i.e. the sums of spListarTotalSocioCalculoExcedente's columns, so that the members'
--- shares add up to the whole surplus. The totals are NULL when no member has any base that year.
+-- shares add up to the whole surplus. No row when no member has any base that year (nothing to distribute).
 CREATE OR REPLACE FUNCTION "spListarTotalCalculoExcedente"("ANIO" text)
 RETURNS TABLE("AHORRO" numeric, "APORTACION" numeric, "INTERES" numeric) LANGUAGE sql STABLE AS $$
     SELECT sum(s."AHORRO"), sum(s."APORTACION"), sum(s."INTERES")
     FROM "spListarTotalSocioCalculoExcedente"("ANIO") s
+    HAVING count(*) > 0
 $$;

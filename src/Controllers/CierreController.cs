@@ -369,8 +369,8 @@ namespace QuadeVan.Controllers
                             // These are the cooperative-wide shares of the surplus for savings,
                             // contributions and interest, each in proportion to its part of the
                             // combined total. Example: 600/300/100 of a 1,000 total with a
-                            // 5,000.00 surplus gives 3,000.00, 1,500.00 and 500.00. A zero
-                            // subtotal raises DivideByZeroException.
+                            // 5,000.00 surplus gives 3,000.00, 1,500.00 and 500.00. A year with
+                            // nothing to distribute has no total row, so this loop does not run.
                             subtotal = Convert.ToDecimal(ahorro + aporte + interes);
                             porcentAhorroTotal = (ahorro / subtotal ) * 100;
                             porcentAporteTotal = (aporte / subtotal) * 100;
@@ -466,6 +466,10 @@ namespace QuadeVan.Controllers
                                 respuesta = true;
                             }
 
+                        }
+                        else
+                        {
+                            mensaje = "No hay ahorros, aportaciones ni intereses que distribuir en el año fiscal: " + bono.fiscal;
                         }
                     }
                 }

@@ -137,15 +137,15 @@ namespace QuadeVan.Controllers
                         dtRevalorizacionReporte.Rows.Add(drRevalorizacion);
 
                         DataRow drRevalorizacionGN = dtRevalorizacionGN.NewRow();
-                        drRevalorizacionGN["FECHA_INICIO"] = item.ID;
-                        drRevalorizacionGN["FECHA_FIN"] = PrestamoSaldoFechaFin;
-                        drRevalorizacionGN["SOCIO"] = item.ID;
-                        drRevalorizacionGN["PRESTAMOS"] = PrestamoSaldoFechaFin;
-                        drRevalorizacionGN["INTERES"] = InteresSaldoFechaFin;
-                        drRevalorizacionGN["AHORRO"] = Diferencia;
-                        drRevalorizacionGN["APORTACION"] = AportacionSaldoFechaFin;
+                        drRevalorizacionGN["FECHA_INICIO"] = reva.DESDE;
+                        drRevalorizacionGN["FECHA_FIN"] = reva.HASTA;
+                        drRevalorizacionGN["SOCIO_ID"] = item.ID;
+                        drRevalorizacionGN["AGENCIA"] = (object)item.AGENCIA ?? DBNull.Value;
+                        drRevalorizacionGN["TIPO_CAMBIO_D"] = TCUSDDate;
+                        drRevalorizacionGN["TIPO_CAMBIO_H"] = TCUSDLastDate;
                         dtRevalorizacionGN.Rows.Add(drRevalorizacionGN);
                     }
+                    res = true;
                 }
                 else
                 {

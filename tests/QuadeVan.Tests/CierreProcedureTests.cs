@@ -154,26 +154,26 @@ namespace QuadeVan.Tests
         }
 
         /// <summary>A member (the trigger in rules.sql opens his AHORRO and APORTACION).</summary>
-        private static int Socio(DateTime ingreso, DateTime? baja = null)
+        internal static int Socio(DateTime ingreso, DateTime? baja = null)
         {
             return Scalar("INSERT INTO \"PERSONA\" (\"NOMBRES\", \"FECHA_INGRESO\", \"FECHA_BAJA\", \"CUOTA_AHORRO\", \"SALARIO\", \"TIPO_PAGO\") " +
                           "VALUES ('Socio de cierre', {0}, {1}, 0, 0, 1) RETURNING \"ID\"", ingreso, (object)baja ?? DBNull.Value);
         }
 
-        private static void Cambio(DateTime fecha, decimal venta)
+        internal static void Cambio(DateTime fecha, decimal venta)
         {
             Scalar("INSERT INTO \"TIPO_CAMBIO\" (\"FECHA\", \"COMPRA\", \"VENTA\") VALUES ({0}, {1}, {1}) RETURNING \"ID\"", fecha, venta);
         }
 
         /// <summary>A savings movement in dollars: "E" deposit, "S" withdrawal.</summary>
-        private static void Deposito(int socio, string transaccion, decimal monto, DateTime fecha)
+        internal static void Deposito(int socio, string transaccion, decimal monto, DateTime fecha)
         {
             Scalar("INSERT INTO \"AHORRO_DETALLE\" (\"AHORRO\", \"TRANSACCION\", \"MONTO\", \"MONEDA\", \"FECHA_TRANSACCION\", \"EXTRAORDINARIO\") " +
                    "SELECT \"ID\", {1}, {2}, 1, {3}, false FROM \"AHORRO\" WHERE \"SOCIO\" = {0} RETURNING \"ID\"", socio, transaccion, monto, fecha);
         }
 
         /// <summary>A contribution instalment of year anio in córdobas, paid on pago (unpaid when null).</summary>
-        private static void Aporte(int socio, int anio, decimal monto, DateTime? pago)
+        internal static void Aporte(int socio, int anio, decimal monto, DateTime? pago)
         {
             Scalar("INSERT INTO \"APORTACION_DETALLE\" (\"ID\", \"APORTACION\", \"CUOTA\", \"MONTO\", \"FECHA_TRANSACCION\", \"ANIO\", \"TIPO_PAGO\", \"PAGADO\", \"FECHA_PAGO\") " +
                    "SELECT (SELECT COALESCE(MAX(\"ID\"), 0) + 1 FROM \"APORTACION_DETALLE\"), \"ID\", 1, {2}, make_date({1}, 1, 1), {1}, 1, {3}, {4} " +
@@ -182,7 +182,7 @@ namespace QuadeVan.Tests
         }
 
         /// <summary>A loan of the member with one instalment of the given interest, paid on pago (unpaid when null).</summary>
-        private static void Cuota(int socio, decimal interes, DateTime? pago, bool aplicaInteres)
+        internal static void Cuota(int socio, decimal interes, DateTime? pago, bool aplicaInteres)
         {
             int prestamo = Scalar("INSERT INTO \"PRESTAMO\" (\"SOCIO\", \"TIPO_PRESTAMO\", \"FECHA_INICIO\", \"FECHA_FIN\", \"FECHA_PAGO\", \"MONTO\", \"PLAZO\", \"MONEDA\", " +
                                   "\"REFERENCIA\", \"ESTADO\", \"INTERES_PRINCIPAL\", \"TASA_INTERES\", \"TOTAL\", \"TIPO_PAGO\") " +

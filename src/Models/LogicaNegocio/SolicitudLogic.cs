@@ -613,7 +613,7 @@ namespace QuadeVan.Models.LogicaNegocio
         }
         /// <summary>
         /// Outstanding principal (AMORTIZACION) across the unpaid instalments of the member's
-        /// ESTADO 6 loans. The empty-join case behaves as in MontoPrestamo.
+        /// ESTADO 6 loans; 0 when none is unpaid.
         /// </summary>
         public static decimal MontoSoloPrestamo(int? socio)
 
@@ -632,7 +632,7 @@ namespace QuadeVan.Models.LogicaNegocio
                     Total = (from A in db.PRESTAMO
                              join b in db.PRESTAMO_DETALLE.Where(x => x.PAGADA == "N") on A.ID equals b.PRESTAMO
                              where A.ESTADO == 6 && A.SOCIO == socio
-                             select b.AMORTIZACION).Sum();
+                             select (decimal?)b.AMORTIZACION).Sum() ?? 0;
                 }
                 else { Total = 0; }
 
@@ -644,8 +644,8 @@ namespace QuadeVan.Models.LogicaNegocio
             return Total;
         }
         /// <summary>
-        /// Outstanding interest across the unpaid instalments of the member's ESTADO 6 loans. The
-        /// empty-join case behaves as in MontoPrestamo.
+        /// Outstanding interest across the unpaid instalments of the member's ESTADO 6 loans; 0 when
+        /// none is unpaid.
         /// </summary>
         public static decimal MontoInteresea(int? socio)
 
@@ -664,7 +664,7 @@ namespace QuadeVan.Models.LogicaNegocio
                     Total = (from A in db.PRESTAMO
                              join b in db.PRESTAMO_DETALLE.Where(x => x.PAGADA == "N") on A.ID equals b.PRESTAMO
                              where A.ESTADO == 6 && A.SOCIO == socio
-                             select b.INTERES).Sum();
+                             select (decimal?)b.INTERES).Sum() ?? 0;
                 }
                 else { Total = 0; }
 
