@@ -1311,6 +1311,10 @@ namespace QuadeVan.Controllers
                                 // ones add one period each time from that date.
                                 fechaPrimerPago = fechaDesde.AddDays(Convert.ToDouble(dias));
                                 AgregarFila(tabla, fechaPrimerPago, saldo, cuota, numeroCuota, interesCuota, amortizacion);
+                                if (numero == Cuota)
+                                {
+                                    fechaFin = fechaPrimerPago;
+                                }
                             }
                             else
                             {
@@ -1323,9 +1327,8 @@ namespace QuadeVan.Controllers
                                     fechaCuota = fechaPrimerPago.AddDays(Convert.ToDouble(dias));
                                 }
                                 AgregarFila(tabla, fechaCuota, saldo, cuota, numeroCuota, interesCuota, amortizacion);
-                                // fechaFin is set only when the last installment is dated in this
-                                // branch. For Cuota = 1, or a skipped last row, it stays
-                                // default(DateTime).
+                                // fechaFin is the date of the last installment. For a skipped last
+                                // row it stays default(DateTime).
                                 if (numero == Cuota)
                                 {
                                     fechaFin = fechaCuota;
@@ -1393,9 +1396,9 @@ namespace QuadeVan.Controllers
                             }
                         }
 
-                        // The disbursement is saved in its own context and with no transaction. It
-                        // runs even when the loan insert failed, and then references loan 0;
-                        // result becomes true either way unless this save throws.
+                        // The disbursement is saved in its own context and with no transaction, only
+                        // when the loan was saved.
+                        if (prestamo > 0)
                         using (QuadeVanEntities contexto = new QuadeVanEntities())
                         {
                             DESEMBOLSO desembolso = new DESEMBOLSO
@@ -1491,13 +1494,13 @@ namespace QuadeVan.Controllers
             return View(reporte);
         }
 
-        public ActionResult Details(int? id)
+        public ActionResult Details(string id, string consecutivo)
         {
-            if (id == null)
+            if (id == null || consecutivo == null)
             {
                 return new HttpStatusCodeResult(HttpStatusCode.BadRequest);
             }
-            CAJA cAJA = db.CAJA.Find(id);
+            CAJA cAJA = db.CAJA.Find(id, consecutivo);
             if (cAJA == null)
             {
                 return HttpNotFound();
@@ -1516,7 +1519,7 @@ namespace QuadeVan.Controllers
 
         [HttpPost]
         [ValidateAntiForgeryToken]
-        public ActionResult Create([Bind(Include = "ID,TRANSACCION,FONDO,TIPO_CAMBIO,SOCIO,CORDOBA,DOLAR,NUMERO_DEPOSITO,FECHA_DEPOSITO,FECHA_RECEPCION,FECHA_TRANSACCION,CONCEPTO,ANULADA,USUARIO_ANULACION,FECHA_ANULACION,USUARIO_CREACION,FECHA_CREACION,USUARIO_MODIFICACION,FECHA_MODIFICACION,NOMBRE_FALLECIDO,PARENTESCO,FECHA_OCURRENCIA")] CAJA cAJA)
+        public ActionResult Create([Bind(Include = "ID,CONSECUTIVO,TIPO,TRANSACCION,FONDO,TIPO_CAMBIO,SOCIO,CORDOBA,DOLAR,NUMERO_DEPOSITO,FECHA_DEPOSITO,FECHA_RECEPCION,FECHA_TRANSACCION,CONCEPTO,ANULADA,USUARIO_ANULACION,FECHA_ANULACION,USUARIO_CREACION,FECHA_CREACION,USUARIO_MODIFICACION,FECHA_MODIFICACION,NOMBRE_FALLECIDO,PARENTESCO,FECHA_OCURRENCIA")] CAJA cAJA)
         {
             if (ModelState.IsValid)
             {
@@ -1525,19 +1528,20 @@ namespace QuadeVan.Controllers
                 return RedirectToAction("Index");
             }
 
+            ViewBag.PARENTESCO = new SelectList(db.PARENTESCO, "ID", "DESCRIPCION", cAJA.PARENTESCO);
             ViewBag.FONDO = new SelectList(db.TIPO_FONDO, "ID", "DESCRIPCION", cAJA.FONDO);
             ViewBag.TRANSACCION = new SelectList(db.TRANSACCION_CAJA, "ID_TRANSACCION_CAJA", "DESCRIPCION", cAJA.TRANSACCION);
             ViewBag.SOCIO = new SelectList(db.PERSONA, "ID", "NO_EMPLEADO", cAJA.SOCIO);
             return View(cAJA);
         }
 
-        public ActionResult Edit(int? id)
+        public ActionResult Edit(string id, string consecutivo)
         {
-            if (id == null)
+            if (id == null || consecutivo == null)
             {
                 return new HttpStatusCodeResult(HttpStatusCode.BadRequest);
             }
-            CAJA cAJA = db.CAJA.Find(id);
+            CAJA cAJA = db.CAJA.Find(id, consecutivo);
             if (cAJA == null)
             {
                 return HttpNotFound();
@@ -1550,7 +1554,7 @@ namespace QuadeVan.Controllers
 
         [HttpPost]
         [ValidateAntiForgeryToken]
-        public ActionResult Edit([Bind(Include = "ID,TRANSACCION,FONDO,TIPO_CAMBIO,SOCIO,CORDOBA,DOLAR,NUMERO_DEPOSITO,FECHA_DEPOSITO,FECHA_RECEPCION,FECHA_TRANSACCION,CONCEPTO,ANULADA,USUARIO_ANULACION,FECHA_ANULACION,USUARIO_CREACION,FECHA_CREACION,USUARIO_MODIFICACION,FECHA_MODIFICACION,NOMBRE_FALLECIDO,PARENTESCO,FECHA_OCURRENCIA")] CAJA cAJA)
+        public ActionResult Edit([Bind(Include = "ID,CONSECUTIVO,TIPO,TRANSACCION,FONDO,TIPO_CAMBIO,SOCIO,CORDOBA,DOLAR,NUMERO_DEPOSITO,FECHA_DEPOSITO,FECHA_RECEPCION,FECHA_TRANSACCION,CONCEPTO,ANULADA,USUARIO_ANULACION,FECHA_ANULACION,USUARIO_CREACION,FECHA_CREACION,USUARIO_MODIFICACION,FECHA_MODIFICACION,NOMBRE_FALLECIDO,PARENTESCO,FECHA_OCURRENCIA")] CAJA cAJA)
         {
             if (ModelState.IsValid)
             {
@@ -1566,13 +1570,13 @@ namespace QuadeVan.Controllers
             return View(cAJA);
         }
 
-        public ActionResult Delete(int? id)
+        public ActionResult Delete(string id, string consecutivo)
         {
-            if (id == null)
+            if (id == null || consecutivo == null)
             {
                 return new HttpStatusCodeResult(HttpStatusCode.BadRequest);
             }
-            CAJA cAJA = db.CAJA.Find(id);
+            CAJA cAJA = db.CAJA.Find(id, consecutivo);
             if (cAJA == null)
             {
                 return HttpNotFound();
@@ -1582,11 +1586,11 @@ namespace QuadeVan.Controllers
 
         [HttpPost, ActionName("Delete")]
         [ValidateAntiForgeryToken]
-        public ActionResult DeleteConfirmed(int id)
+        public ActionResult DeleteConfirmed(string id, string consecutivo)
         {
             // Find returns null for a missing id, and Remove then throws; there is no not-found
             // check here as in the GET action.
-            CAJA cAJA = db.CAJA.Find(id);
+            CAJA cAJA = db.CAJA.Find(id, consecutivo);
             db.CAJA.Remove(cAJA);
             db.SaveChanges();
             return RedirectToAction("Index");
@@ -1689,9 +1693,6 @@ namespace QuadeVan.Controllers
                 resumen.Amortizacion = Convert.ToDouble(fila["AMORTIZACION"]) + resumen.Amortizacion;
                 resumen.Interes = Convert.ToDouble(fila["INTERES"]) + resumen.Interes;
                 resumen.SumaCuotas += resumen.Cuota;
-                // The single-row branch increments Cuotas a second time, so a one-installment
-                // table reports Cuotas = 2 while the multi-row branch reports one per row.
-                resumen.Cuotas++;
                 resumen.FechaFin = Convert.ToDateTime(fila["FECHA"]);
                 resumen.FechaInicio = Convert.ToDateTime(fila["FECHA"]);
             }
