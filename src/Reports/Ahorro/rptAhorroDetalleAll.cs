@@ -1,14 +1,17 @@
+using System;
+using System.Collections;
+using System.Linq;
 using DevExpress.XtraReports.Parameters;
-using DevExpress.XtraReports.UI;
+using QuadeVan.Models;
 
 namespace QuadeVan.Reports.Ahorro
 {
-    public class rptAhorroDetalleAll : XtraReport
+    /// <summary>The same movements as rptAhorroDetalle, for the account the controller finds by member.</summary>
+    public class rptAhorroDetalleAll : rptAhorroDetalle
     {
         public rptAhorroDetalleAll()
         {
             DisplayName = "Detalle de ahorro completo";
-            Parameters.Add(new Parameter { Name = "pAhorro", Description = "Cuenta de ahorro", Type = typeof(int) });
         }
     }
 }

@@ -1,12 +1,22 @@
-using DevExpress.XtraReports.UI;
+using System;
+using System.Collections;
+using System.Linq;
+using DevExpress.XtraReports.Parameters;
+using QuadeVan.Models;
 
 namespace QuadeVan.Reports.Ahorro
 {
-    public class rptFormatAplicacionAhorro_Comite : XtraReport
+    /// <summary>The savings application form: its signers from spPersonal (the credit committee).</summary>
+    public class rptFormatAplicacionAhorro_Comite : Reporte
     {
         public rptFormatAplicacionAhorro_Comite()
         {
             DisplayName = "Aplicación de ahorro (Comité)";
+        }
+
+        protected override IEnumerable Filas(QuadeVanEntities db)
+        {
+            return Firmas(db, true);
         }
     }
 }

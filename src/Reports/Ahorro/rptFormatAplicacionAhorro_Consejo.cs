@@ -1,12 +1,22 @@
-using DevExpress.XtraReports.UI;
+using System;
+using System.Collections;
+using System.Linq;
+using DevExpress.XtraReports.Parameters;
+using QuadeVan.Models;
 
 namespace QuadeVan.Reports.Ahorro
 {
-    public class rptFormatAplicacionAhorro_Consejo : XtraReport
+    /// <summary>The savings application form: its signers from spPersonal (the board).</summary>
+    public class rptFormatAplicacionAhorro_Consejo : Reporte
     {
         public rptFormatAplicacionAhorro_Consejo()
         {
             DisplayName = "Aplicación de ahorro (Consejo)";
+        }
+
+        protected override IEnumerable Filas(QuadeVanEntities db)
+        {
+            return Firmas(db, false);
         }
     }
 }

@@ -1,12 +1,22 @@
-using DevExpress.XtraReports.UI;
+using System;
+using System.Collections;
+using System.Linq;
+using DevExpress.XtraReports.Parameters;
+using QuadeVan.Models;
 
 namespace QuadeVan.Reports.Ahorro
 {
-    public class rptFormatCambioCuotaConsejo : XtraReport
+    /// <summary>The savings-quota change form: its signers from spPersonal (the board).</summary>
+    public class rptFormatCambioCuotaConsejo : Reporte
     {
         public rptFormatCambioCuotaConsejo()
         {
             DisplayName = "Cambio de cuota de ahorro (Consejo)";
+        }
+
+        protected override IEnumerable Filas(QuadeVanEntities db)
+        {
+            return Firmas(db, false);
         }
     }
 }

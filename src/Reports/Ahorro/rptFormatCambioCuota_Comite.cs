@@ -1,12 +1,22 @@
-using DevExpress.XtraReports.UI;
+using System;
+using System.Collections;
+using System.Linq;
+using DevExpress.XtraReports.Parameters;
+using QuadeVan.Models;
 
 namespace QuadeVan.Reports.Ahorro
 {
-    public class rptFormatCambioCuota_Comite : XtraReport
+    /// <summary>The savings-quota change form: its signers from spPersonal (the credit committee).</summary>
+    public class rptFormatCambioCuota_Comite : Reporte
     {
         public rptFormatCambioCuota_Comite()
         {
             DisplayName = "Cambio de cuota de ahorro (Comité)";
+        }
+
+        protected override IEnumerable Filas(QuadeVanEntities db)
+        {
+            return Firmas(db, true);
         }
     }
 }

@@ -1,14 +1,17 @@
+using System;
+using System.Collections;
+using System.Linq;
 using DevExpress.XtraReports.Parameters;
-using DevExpress.XtraReports.UI;
+using QuadeVan.Models;
 
 namespace QuadeVan.Reports.Caja
 {
-    public class rptComprobanteCajaRapida2 : XtraReport
+    /// <summary>The second print format of rptComprobanteCajaRapida1: the same rows.</summary>
+    public class rptComprobanteCajaRapida2 : rptComprobanteCajaRapida1
     {
         public rptComprobanteCajaRapida2()
         {
             DisplayName = "Comprobante de caja rápida (formato 2)";
-            Parameters.Add(new Parameter { Name = "pComprobante", Description = "Comprobante", Type = typeof(int) });
         }
     }
 }

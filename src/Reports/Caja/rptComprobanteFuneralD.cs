@@ -1,9 +1,13 @@
+using System;
+using System.Collections;
+using System.Linq;
 using DevExpress.XtraReports.Parameters;
-using DevExpress.XtraReports.UI;
+using QuadeVan.Models;
 
 namespace QuadeVan.Reports.Caja
 {
-    public class rptComprobanteFuneralD : XtraReport
+    /// <summary>The cash receipt and its lines (see ReporteComprobante).</summary>
+    public class rptComprobanteFuneralD : ReporteComprobante
     {
         public rptComprobanteFuneralD()
         {

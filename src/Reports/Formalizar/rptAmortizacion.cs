@@ -1,14 +1,23 @@
+using System;
+using System.Collections;
+using System.Linq;
 using DevExpress.XtraReports.Parameters;
-using DevExpress.XtraReports.UI;
+using QuadeVan.Models;
 
 namespace QuadeVan.Reports.Formalizar
 {
-    public class rptAmortizacion : XtraReport
+    /// <summary>The instalments of loan parameter 0 (PRESTAMO.ID).</summary>
+    public class rptAmortizacion : Reporte
     {
         public rptAmortizacion()
         {
             DisplayName = "Tabla de amortización";
             Parameters.Add(new Parameter { Name = "pNoPrestamo", Description = "Número de préstamo", Type = typeof(int) });
+        }
+
+        protected override IEnumerable Filas(QuadeVanEntities db)
+        {
+            return Amortizacion(db, Numero(0));
         }
     }
 }

@@ -1,14 +1,23 @@
+using System;
+using System.Collections;
+using System.Linq;
 using DevExpress.XtraReports.Parameters;
-using DevExpress.XtraReports.UI;
+using QuadeVan.Models;
 
 namespace QuadeVan.Reports.Formalizar
 {
-    public class rptPagare : XtraReport
+    /// <summary>The promissory note of loan parameter 0: the loan, its member and guarantor.</summary>
+    public class rptPagare : Reporte
     {
         public rptPagare()
         {
             DisplayName = "Pagaré";
             Parameters.Add(new Parameter { Name = "pNoPrestamo", Description = "Número de préstamo", Type = typeof(int) });
+        }
+
+        protected override IEnumerable Filas(QuadeVanEntities db)
+        {
+            return DatosPrestamo(db, Numero(0));
         }
     }
 }

@@ -1,15 +1,26 @@
+using System;
+using System.Collections;
+using System.Linq;
 using DevExpress.XtraReports.Parameters;
-using DevExpress.XtraReports.UI;
+using QuadeVan.Models;
 
 namespace QuadeVan.Reports.Planilla
 {
-    public class rptDetalle_Deduccion_Aportacion : XtraReport
+    /// <summary>The contribution deductions of the payroll of period ID parameter 0 and pay type parameter 1, in dollars and córdobas.</summary>
+    public class rptDetalle_Deduccion_Aportacion : Reporte
     {
         public rptDetalle_Deduccion_Aportacion()
         {
             DisplayName = "Detalle de deducciones de aportación";
             Parameters.Add(new Parameter { Name = "pPeriodo", Description = "Período", Type = typeof(string) });
             Parameters.Add(new Parameter { Name = "pTipoPago", Description = "Tipo de pago", Type = typeof(int) });
+        }
+
+        protected override IEnumerable Filas(QuadeVanEntities db)
+        {
+            var socios = Socios(db);
+            return LineasPlanilla(db, Periodos(db, Texto(0), Texto(0), Numero(1)), Numero(1)).Where(d => d.APORTACION > 0)
+                .Select(d => new { d.PERIODO, d.SOCIO, NOMBRES = Nombre(socios, d.SOCIO), d.APORTACION, d.TIPO_CAMBIO, CORDOBAS = d.APORTACION * d.TIPO_CAMBIO }).ToList();
         }
     }
 }

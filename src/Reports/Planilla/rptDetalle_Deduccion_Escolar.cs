@@ -1,15 +1,26 @@
+using System;
+using System.Collections;
+using System.Linq;
 using DevExpress.XtraReports.Parameters;
-using DevExpress.XtraReports.UI;
+using QuadeVan.Models;
 
 namespace QuadeVan.Reports.Planilla
 {
-    public class rptDetalle_Deduccion_Escolar : XtraReport
+    /// <summary>The school-loan deductions of the payroll of period ID parameter 0 and pay type parameter 1, in dollars and córdobas.</summary>
+    public class rptDetalle_Deduccion_Escolar : Reporte
     {
         public rptDetalle_Deduccion_Escolar()
         {
             DisplayName = "Detalle de deducciones escolares";
             Parameters.Add(new Parameter { Name = "pPeriodo", Description = "Período", Type = typeof(string) });
             Parameters.Add(new Parameter { Name = "pTipoPago", Description = "Tipo de pago", Type = typeof(int) });
+        }
+
+        protected override IEnumerable Filas(QuadeVanEntities db)
+        {
+            var socios = Socios(db);
+            return LineasPlanilla(db, Periodos(db, Texto(0), Texto(0), Numero(1)), Numero(1)).Where(d => d.TOTAL_ESCOLAR > 0)
+                .Select(d => new { d.PERIODO, d.SOCIO, NOMBRES = Nombre(socios, d.SOCIO), d.PRINCIPAL_ESCOLAR, d.INTERES_ESCOLAR, d.TOTAL_ESCOLAR, d.TIPO_CAMBIO, CORDOBAS = d.TOTAL_ESCOLAR * d.TIPO_CAMBIO }).ToList();
         }
     }
 }

@@ -1,9 +1,13 @@
+using System;
+using System.Collections;
+using System.Linq;
 using DevExpress.XtraReports.Parameters;
-using DevExpress.XtraReports.UI;
+using QuadeVan.Reports;
 
 namespace QuadeVan.Models
 {
-    public class rptEstadoCuenta_C : XtraReport
+    /// <summary>The account statements of pay type 1 (see ReporteEstadoCuenta).</summary>
+    public class rptEstadoCuenta_C : ReporteEstadoCuenta
     {
         public rptEstadoCuenta_C()
         {
@@ -12,6 +16,7 @@ namespace QuadeVan.Models
             Parameters.Add(new Parameter { Name = "pPeriodoInicio", Description = "Período inicial", Type = typeof(string) });
             Parameters.Add(new Parameter { Name = "pPeriodoFin", Description = "Período final", Type = typeof(string) });
             Parameters.Add(new Parameter { Name = "pSocio", Description = "Socio", Type = typeof(int) });
+            TipoPago = 1;
         }
     }
 }

@@ -1,9 +1,13 @@
+using System;
+using System.Collections;
+using System.Linq;
 using DevExpress.XtraReports.Parameters;
-using DevExpress.XtraReports.UI;
+using QuadeVan.Reports;
 
 namespace QuadeVan.Models
 {
-    public class rptEstadoCuenta_Q : XtraReport
+    /// <summary>The account statements of pay type 2 (see ReporteEstadoCuenta).</summary>
+    public class rptEstadoCuenta_Q : ReporteEstadoCuenta
     {
         public rptEstadoCuenta_Q()
         {
@@ -12,6 +16,7 @@ namespace QuadeVan.Models
             Parameters.Add(new Parameter { Name = "pPeriodoInicio", Description = "Período inicial", Type = typeof(string) });
             Parameters.Add(new Parameter { Name = "pPeriodoFin", Description = "Período final", Type = typeof(string) });
             Parameters.Add(new Parameter { Name = "pSocio", Description = "Socio", Type = typeof(int) });
+            TipoPago = 2;
         }
     }
 }
