@@ -6,7 +6,8 @@ using QuadeVan.Models;
 
 namespace QuadeVan.Reports.Ahorro
 {
-    /// <summary>The movements of savings account parameter 0 (AHORRO.ID), oldest first, with the running balance (deposits "E" add, withdrawals "S" take).</summary>
+    /// <summary>The movements of savings account parameter 0 (AHORRO.ID), oldest first, from spReporteAhorroDetalle (its EF import keeps
+    /// only a count, so its rows are read with SqlQuery), with the running balance (deposits "E" add, withdrawals "S" take).</summary>
     public class rptAhorroDetalle : Reporte
     {
         public rptAhorroDetalle()
@@ -19,9 +20,10 @@ namespace QuadeVan.Reports.Ahorro
         {
             int? ahorro = Numero(0);
             var socio = db.AHORRO.Where(a => a.ID == ahorro).Select(a => (int?)a.SOCIO).FirstOrDefault();
+            if (socio == null) return new object[0];
             var nombre = Nombre(Socios(db), socio);
             decimal saldo = 0;
-            return db.AHORRO_DETALLE.Where(d => d.AHORRO == ahorro).ToList().OrderBy(d => d.FECHA_TRANSACCION).ThenBy(d => d.ID)
+            return db.Database.SqlQuery<AHORRO_DETALLE>("SELECT * FROM \"spReporteAhorroDetalle\"(@p0, NULL, NULL, NULL, NULL)", ahorro).ToList()
                 .Select(d => new { d.AHORRO, SOCIO = socio, NOMBRES = nombre, d.FECHA_TRANSACCION, d.TRANSACCION, d.CONCEPTO, d.MONTO,
                                    SALDO = saldo += d.TRANSACCION == "S" ? -d.MONTO : d.MONTO, d.PERIODO, d.ROC, d.CONSECUTIVO }).ToList();
         }
