@@ -1,9 +1,3 @@
-using System;
-using System.Collections;
-using System.Linq;
-using DevExpress.XtraReports.Parameters;
-using QuadeVan.Models;
-
 namespace QuadeVan.Reports.Ahorro
 {
     /// <summary>The same movements as rptAhorroDetalle, for the account the controller finds by member.</summary>

@@ -1,7 +1,5 @@
-using System;
 using System.Collections;
 using System.Linq;
-using DevExpress.XtraReports.Parameters;
 using QuadeVan.Models;
 
 namespace QuadeVan.Reports.Ahorro

@@ -1,9 +1,3 @@
-using System;
-using System.Collections;
-using System.Linq;
-using DevExpress.XtraReports.Parameters;
-using QuadeVan.Models;
-
 namespace QuadeVan.Reports.Caja
 {
     /// <summary>The second print format of rptComprobanteCajaRapida1: the same rows.</summary>

@@ -1,8 +1,4 @@
-using System;
-using System.Collections;
-using System.Linq;
 using DevExpress.XtraReports.Parameters;
-using QuadeVan.Models;
 
 namespace QuadeVan.Reports.Caja
 {
