@@ -1,14 +1,11 @@
-using DevExpress.XtraReports.Parameters;
-using DevExpress.XtraReports.UI;
-
 namespace QuadeVan.Reports.Ahorro
 {
-    public class rptAhorroDetalleAll : XtraReport
+    /// <summary>The same movements as rptAhorroDetalle, for the account the controller finds by member.</summary>
+    public class rptAhorroDetalleAll : rptAhorroDetalle
     {
         public rptAhorroDetalleAll()
         {
             DisplayName = "Detalle de ahorro completo";
-            Parameters.Add(new Parameter { Name = "pAhorro", Description = "Cuenta de ahorro", Type = typeof(int) });
         }
     }
 }

@@ -1,9 +1,9 @@
 using DevExpress.XtraReports.Parameters;
-using DevExpress.XtraReports.UI;
 
 namespace QuadeVan.Reports.Caja
 {
-    public class rptComprobanteFuneralD : XtraReport
+    /// <summary>The cash receipt and its lines (see ReporteComprobante).</summary>
+    public class rptComprobanteFuneralD : ReporteComprobante
     {
         public rptComprobanteFuneralD()
         {

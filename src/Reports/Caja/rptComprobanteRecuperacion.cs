@@ -1,9 +1,9 @@
 using DevExpress.XtraReports.Parameters;
-using DevExpress.XtraReports.UI;
 
 namespace QuadeVan.Reports.Caja
 {
-    public class rptComprobanteRecuperacion : XtraReport
+    /// <summary>The cash receipt and its lines (see ReporteComprobante).</summary>
+    public class rptComprobanteRecuperacion : ReporteComprobante
     {
         public rptComprobanteRecuperacion()
         {
