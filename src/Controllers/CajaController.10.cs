@@ -22,7 +22,7 @@ namespace QuadeVan.Controllers
 
 
             DataTable dt_dv_abono_adelantado = new DataTable();
-            dt_dv_abono_adelantado.Columns.Add("PERIODO", typeof(int));
+            dt_dv_abono_adelantado.Columns.Add("PERIODO", typeof(string));
             dt_dv_abono_adelantado.Columns.Add("SOCIO_OCURRENCIA", typeof(int));
             dt_dv_abono_adelantado.Columns.Add("SOCIO", typeof(int));
 
@@ -173,7 +173,7 @@ namespace QuadeVan.Controllers
                                     {
                                         var lstDetalle =
                                             (from d in db.CAJA_DETALLE
-                                             where d.ID_CAJA == id
+                                             where d.ID_CAJA == id && d.CONSECUTIVO == CONSECUTIVO
                                              select d).ToList();
 
                                         foreach (var d in lstDetalle)
@@ -186,7 +186,7 @@ namespace QuadeVan.Controllers
                                         foreach (DataRow row in dt_dv.Rows)
                                         {
 
-                                            var APORTACION = Convert.ToInt32(row["APORTACION"]);
+                                            var APORTACION = Convert.ToInt32(row[0]);
                                             var CUOTA = Convert.ToInt32(row["CUOTA"]);
 
                                             var aportDet =
@@ -362,7 +362,7 @@ namespace QuadeVan.Controllers
                                     }
                                     else if (caja.TRANSACCION == 14)
                                     {
-                                        int? prestamo = (from d in db.CAJA_DETALLE where d.ID_CAJA == caja.ID select d.PRESTAMO).FirstOrDefault();
+                                        int? prestamo = (from d in db.CAJA_DETALLE where d.ID_CAJA == caja.ID && d.CONSECUTIVO == caja.CONSECUTIVO select d.PRESTAMO).FirstOrDefault();
 
                                         PRESTAMO pre = db.PRESTAMO.Find(prestamo);
 
@@ -384,8 +384,8 @@ namespace QuadeVan.Controllers
                                         decimal? restar = 0;
                                         decimal? sumar = 0;
 
-                                        restar = fondoDiv1.SALDO_RESTANTE - caja.DOLAR;
-                                        sumar = fondoDiv1.SALDO_ACTUAL + caja.DOLAR;
+                                        restar = fondoDiv1.SALDO_RESTANTE + caja.DOLAR;
+                                        sumar = fondoDiv1.SALDO_ACTUAL - caja.DOLAR;
                                         fondoDiv1.SALDO_ACTUAL = sumar;
                                         fondoDiv1.SALDO_RESTANTE = restar;
 

@@ -136,12 +136,12 @@ namespace QuadeVan.Controllers
                                         Error = false;
                                         ErrorDescripcion = "El fondo para esta transacción ya agoto su 60%, favor proceda a realizar un reembolso para continuar";
                                     }
-                                    if (ListarSaldos == 100.0m)
+                                    if (ListarSaldos >= 100.0m)
                                     {
                                         Error = false;
                                         ErrorDescripcion = "El fondo para esta transacción ya se agoto, favor proceda a realizar un reembolso para continuar";
                                     }
-                                    else
+                                    else if (ListarSaldos < 60.0m)
                                     {
                                         //guarda el registro
                                         using (QuadeVanEntities cre = new QuadeVanEntities())
@@ -320,12 +320,12 @@ namespace QuadeVan.Controllers
                                         Error = false;
                                         ErrorDescripcion = "El fondo para esta transacción ya agoto su 60%, favor proceda a realizar un reembolso para continuar";
                                     }
-                                    if (ListarSaldos == 100.0m)
+                                    if (ListarSaldos >= 100.0m)
                                     {
                                         Error = false;
                                         ErrorDescripcion = "El fondo para esta transacción ya se agoto, favor proceda a realizar un reembolso para continuar";
                                     }
-                                    else
+                                    else if (ListarSaldos < 60.0m)
                                     {
                                         //Hacer validacion de porcentaje del fondo
                                         if (Reembso >= 60.0M)
@@ -603,8 +603,8 @@ namespace QuadeVan.Controllers
 
                                                         // busca el tipo de fondo
                                                         TIPO_FONDO tp = db.TIPO_FONDO.Find(tipo);
-                                                        tp.SALDO_ACTUAL = actual_calculado;
-                                                        tp.SALDO_RESTANTE = restante - Convert.ToDecimal(caja.monto_dolar);
+                                                        tp.SALDO_ACTUAL = actual - caja.monto_cordoba;
+                                                        tp.SALDO_RESTANTE = restante + caja.monto_cordoba;
                                                         db.Entry(tp).State = EntityState.Modified;
                                                         db.SaveChanges();
                                                         dato2 = caja.transaccion;
@@ -693,12 +693,12 @@ namespace QuadeVan.Controllers
                                                 Error = false;
                                                 ErrorDescripcion = "El fondo para esta transacción ya agoto su 60%, favor proceda a realizar un reembolso para continuar";
                                             }
-                                            if (ListarSaldos == 100.0m)
+                                            if (ListarSaldos >= 100.0m)
                                             {
                                                 Error = false;
                                                 ErrorDescripcion = "El fondo para esta transacción ya se agoto, favor proceda a realizar un reembolso para continuar";
                                             }
-                                            else
+                                            else if (ListarSaldos < 60.0m)
                                             {
 
 
@@ -810,7 +810,7 @@ namespace QuadeVan.Controllers
 
                                                                 //Buscando el tipo de fondo
                                                                 TIPO_FONDO tp = db.TIPO_FONDO.Find(tipo);
-                                                                tp.SALDO_ACTUAL = actual_calculado;
+                                                                tp.SALDO_ACTUAL = actual + caja.monto_cordoba;
                                                                 tp.SALDO_RESTANTE = restante - Convert.ToDecimal(caja.monto_cordoba);
                                                                 db.Entry(tp).State = EntityState.Modified;
                                                                 db.SaveChanges();
@@ -900,7 +900,7 @@ namespace QuadeVan.Controllers
                                 //DAME TODAS LAS CUOTAS QUE NO SE HAY PAGADO
                                 var cuotas = db.PRESTAMO_DETALLE.Where(c => c.PAGADA == "N" && c.PRESTAMO == prest)
                                    .Select(c => new { c.ID, c.CUOTA, c.CANT_CUOTA, c.AMORTIZACION, c.INTERES, SALDO = c.SALDO_PRINCIPAL })
-                                   .Take(CANTIDAD_CUOTAS).OrderBy(x => x.ID).ToList();
+                                   .OrderBy(x => x.ID).Take(CANTIDAD_CUOTAS).ToList();
 
                                 //DAME TODAS LAS CUOTAS QUE SE HAN PAGADO 
                                 var cuotas_pagadas = db.PRESTAMO_DETALLE.Where(c => c.PAGADA == "S" && c.PRESTAMO == prest)
@@ -1023,6 +1023,7 @@ namespace QuadeVan.Controllers
                                         var cajas = new CAJA
                                         {
                                             ID = consecutivo,
+                                            CONSECUTIVO = caja.consecutivo,
                                             TRANSACCION = caja.transaccion,
                                             FONDO = tipo,
                                             TIPO_CAMBIO = caja.tc,
@@ -1135,7 +1136,10 @@ namespace QuadeVan.Controllers
 
                                         // Inserta a la Caja
                                         cre.CAJA.Add(cajas);
+                                        cajas_de.ForEach(d => { d.ID_CAJA = cajas.ID; d.CONSECUTIVO = caja.consecutivo; });
+                                        cre.CAJA_DETALLE.AddRange(cajas_de);
                                         cre.SaveChanges();
+                                        LogicaNegocio.SolicitudLogic.ActualizarConsecutivo(cajas.ID, "CAJA", caja.transaccion, caja.consecutivo);
                                         ID_CAJA = cajas.ID;
                                         dato2 = caja.transaccion;
                                         LoteDiario = cajas.ID;
@@ -1154,6 +1158,8 @@ namespace QuadeVan.Controllers
                                                 EXTRAORDINARIO = false,//deposito no extraordinario
                                                 USUARIO_TRANSACCION = User.Identity.GetUserName(),//usuario que hizo la transaccion
                                                 ROC = cajas.ID,//referencia extreno
+                                                CONSECUTIVO = caja.consecutivo,
+                                                TRANSACCION_CAJA = caja.transaccion,
                                                 PERIODO = periodo,//periodo actual
                                                 TIPO_PAGO = Convert.ToInt32(socio.TIPO_PAGO), //Tipo de pago del Socio
                                                 CONCEPTO = "Aplicación de Ahorro para pago de Prestamo"
@@ -1165,6 +1171,7 @@ namespace QuadeVan.Controllers
                                             {
                                                 PERIODO = periodo,
                                                 SOCIO = Convert.ToInt32(caja.socio),
+                                                TIPO_PAGO = Convert.ToInt32(socio.TIPO_PAGO),
                                                 ROC = cajas.ID,
                                             };
                                             cre.APLICACION_AHORRO.Add(aplicacion_ahorro);
@@ -1397,7 +1404,7 @@ namespace QuadeVan.Controllers
                                     //se hace la validacion del numero de cuotas y la fecha de aportacion para crear el detalle de la caja
                                     var montoListcuotasap = db.APORTACION_DETALLE.Where(c => c.PAGADO == "N" && c.APORTACION == apor)
                                         .Select(c => new { c.ID, c.CUOTA, c.MONTO, c.PERIODO, c.APORTACION, c.ANIO })
-                                        .Take(cuotas_aportacion).OrderBy(x => x.ID).ToList();
+                                        .OrderBy(x => x.ID).Take(cuotas_aportacion).ToList();
 
                                     var montoListcuotasap2 = db.APORTACION_DETALLE.Where(c => c.PAGADO == "S" && c.APORTACION == apor)
                                         .Select(c => new { c.ID, c.CUOTA, c.MONTO, c.PERIODO, c.APORTACION, c.ANIO }).ToList();
@@ -1498,7 +1505,8 @@ namespace QuadeVan.Controllers
                                             }).ToList();
 
                                             cre.CAJA.Add(cajas);
-
+                                            cajas_dea.ForEach(d => { d.ID_CAJA = cajas.ID; d.CONSECUTIVO = caja.consecutivo; });
+                                            cre.CAJA_DETALLE.AddRange(cajas_dea);
 
                                             //a continuacion se hace el guardado
                                             try

@@ -85,12 +85,12 @@ namespace QuadeVan.Controllers
                                 bandera = false;
                                 mensaje = "El fondo para esta transacción ya agoto su 60%, favor proceda a realizar un reembolso para continuar";
                             }
-                            if (porcentaje == 100)
+                            if (porcentaje >= 100)
                             {
                                 bandera = false;
                                 mensaje = "El fondo para esta transacción ya se agoto, favor proceda a realizar un reembolso para continuar";
                             }
-                            else
+                            else if (porcentaje < 60)
                             {
                                 if (caja.helpfuneral.Count > 0)
                                 {
@@ -255,18 +255,20 @@ namespace QuadeVan.Controllers
                                 bandera = false;
                                 mensaje = "El fondo para esta transacción ya agoto su 60%, favor proceda a realizar un reembolso para continuar";
                             }
-                            if (porcentaje == 100)
+                            if (porcentaje >= 100)
                             {
                                 bandera = false;
                                 mensaje = "El fondo para esta transacción ya se agoto, favor proceda a realizar un reembolso para continuar";
                             }
-                            else
+                            else if (porcentaje < 60)
                                 {
                                     using (var context = new QuadeVanEntities())
                                     {
                                         //CAJA HEADER
                                         CAJA caj = new CAJA()
                                         {
+                                            ID = caja.ID,
+                                            CONSECUTIVO = caja.consecutivo,
                                             TRANSACCION = caja.transaccion,
                                             FONDO = fondo,
                                             TIPO_CAMBIO = caja.tc,
@@ -284,6 +286,8 @@ namespace QuadeVan.Controllers
                                         };
                                         CAJA_DETALLE det = new CAJA_DETALLE()
                                         {
+                                            ID_CAJA = caja.ID,
+                                            CONSECUTIVO = caja.consecutivo,
                                             TRANSACCION_CAJA = 0,
                                             CUOTA = Convert.ToInt32(caja.cant_cuotas),
                                             CANTIDAD = caja.monto_dolar,
@@ -292,7 +296,9 @@ namespace QuadeVan.Controllers
                                             PRESTAMO = caja.prestamo,
                                         };
                                         context.CAJA.Add(caj);
+                                        context.CAJA_DETALLE.Add(det);
                                         context.SaveChanges();
+                                        SolicitudLogic.ActualizarConsecutivo(caj.ID, "CAJA", caja.transaccion, caja.consecutivo);
                                         Transaccion = caj.ID;
                                         transaccion_string = caj.ID;
                                         var fondo2 = db.TIPO_FONDO.Find(fondo);
@@ -328,12 +334,12 @@ namespace QuadeVan.Controllers
                                 bandera = false;
                                 mensaje = "El fondo para esta transacción ya agoto su 60%, favor proceda a realizar un reembolso para continuar";
                             }
-                            if (porcentaje == 100)
+                            if (porcentaje >= 100)
                             {
                                 bandera = false;
                                 mensaje = "El fondo para esta transacción ya se agoto, favor proceda a realizar un reembolso para continuar";
                             }
-                            else
+                            else if (porcentaje < 60)
                                 {
                                     //Consultar total de aportado
                                     List<decimal> Lst_Detalle = db.APORTACION_DETALLE.Where(p =>
@@ -353,6 +359,8 @@ namespace QuadeVan.Controllers
                                             //CAJA HEADER
                                             CAJA caj = new CAJA()
                                             {
+                                                ID = caja.ID,
+                                                CONSECUTIVO = caja.consecutivo,
                                                 TRANSACCION = caja.transaccion,
                                                 FONDO = fondo,
                                                 TIPO_CAMBIO = caja.tc,
@@ -370,6 +378,8 @@ namespace QuadeVan.Controllers
                                             };
                                             CAJA_DETALLE det = new CAJA_DETALLE()
                                             {
+                                                ID_CAJA = caja.ID,
+                                                CONSECUTIVO = caja.consecutivo,
                                                 TRANSACCION_CAJA = 0,
                                                 CUOTA = 0,
                                                 CANTIDAD = caja.monto_cordoba,
@@ -378,7 +388,9 @@ namespace QuadeVan.Controllers
                                                 APORTACION = caja.aportacion,
                                             };
                                             context.CAJA.Add(caj);
+                                            context.CAJA_DETALLE.Add(det);
                                             context.SaveChanges();
+                                            SolicitudLogic.ActualizarConsecutivo(caj.ID, "CAJA", caja.transaccion, caja.consecutivo);
                                             Transaccion = caj.ID;
                                             transaccion_string = caj.ID;
 
@@ -435,6 +447,8 @@ namespace QuadeVan.Controllers
                                                     //CAJA HEADER
                                                     CAJA caj = new CAJA()
                                                     {
+                                                        ID = caja.ID,
+                                                        CONSECUTIVO = caja.consecutivo,
                                                         TRANSACCION = caja.transaccion,
                                                         FONDO = fondo,
                                                         TIPO_CAMBIO = caja.tc,
@@ -453,6 +467,7 @@ namespace QuadeVan.Controllers
 
                                                     context.CAJA.Add(caj);
                                                     context.SaveChanges();
+                                                    SolicitudLogic.ActualizarConsecutivo(caj.ID, "CAJA", caja.transaccion, caja.consecutivo);
                                                     transa = caja.transaccion;
                                                     Transaccion = caj.ID;
                                                     transaccion_string = caj.ID;
@@ -467,6 +482,8 @@ namespace QuadeVan.Controllers
                                                         EXTRAORDINARIO = false,
                                                         USUARIO_TRANSACCION = User.Identity.GetUserName(),
                                                         ROC = caj.ID,
+                                                        CONSECUTIVO = caja.consecutivo,
+                                                        TRANSACCION_CAJA = caja.transaccion,
                                                         PERIODO = period,
                                                         CONCEPTO = "Retiro de Ahorro del 25% de su totalidad"
                                                     };
@@ -493,6 +510,8 @@ namespace QuadeVan.Controllers
                                                 //CAJA HEADER
                                                 CAJA caj = new CAJA()
                                                 {
+                                                    ID = caja.ID,
+                                                    CONSECUTIVO = caja.consecutivo,
                                                     TRANSACCION = caja.transaccion,
                                                     FONDO = fondo,
                                                     TIPO_CAMBIO = caja.tc,
@@ -511,6 +530,7 @@ namespace QuadeVan.Controllers
 
                                                 context.CAJA.Add(caj);
                                                 context.SaveChanges();
+                                                SolicitudLogic.ActualizarConsecutivo(caj.ID, "CAJA", caja.transaccion, caja.consecutivo);
                                                 transa = caja.transaccion;
                                                 Transaccion = caj.ID;
                                                 transaccion_string = caj.ID;
@@ -525,6 +545,8 @@ namespace QuadeVan.Controllers
                                                     EXTRAORDINARIO = false,
                                                     USUARIO_TRANSACCION = User.Identity.GetUserName(),
                                                     ROC = caj.ID,
+                                                    CONSECUTIVO = caja.consecutivo,
+                                                    TRANSACCION_CAJA = caja.transaccion,
                                                     PERIODO = period,
                                                     CONCEPTO = "Retiro de Ahorro del 90% de su totalidad"
                                                 };

@@ -79,8 +79,8 @@ namespace QuadeVan.Controllers
                                              c.MONTO,
                                              c.PERIODO
                                          })
-                                      .Take(totalregis)
-                                      .OrderBy(o => o.ID).ToList();
+                                      .OrderBy(o => o.ID)
+                                      .Take(totalregis).ToList();
 
 
                     var cuotasPagadas = (from c in this.db.APORTACION_DETALLE
