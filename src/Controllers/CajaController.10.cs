@@ -238,6 +238,13 @@ namespace QuadeVan.Controllers
                                             db.SaveChanges();
                                         }
 
+                                        foreach (var ayuda in db.AYUDA_FUNERAL.Where(a => a.ROC == id && a.CONSECUTIVO == CONSECUTIVO).ToList())
+                                        {
+                                            db.Entry(ayuda).State = EntityState.Modified;
+                                            ayuda.APLICADO = "N";
+                                            db.SaveChanges();
+                                        }
+
 
                                     }
                                     else if (caja.TRANSACCION == 7 || caja.TRANSACCION == 8)

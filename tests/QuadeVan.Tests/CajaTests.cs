@@ -148,7 +148,7 @@ namespace QuadeVan.Tests
         }
 
         [Fact]
-        public void Funeral_aid_is_collected_and_paid_out_moving_the_fund_and_the_collection_annulment_unpays_the_charge()
+        public void Funeral_aid_is_collected_and_paid_out_moving_the_fund_and_the_annulments_unpay_the_charge_and_the_aid()
         {
             int fallecido = Socio(128, "05");
             int socio = Socio(128, null);
@@ -171,6 +171,8 @@ namespace QuadeVan.Tests
             Assert.True((bool)r["Error"], (string)r["Mensaje"]);
             Assert.Equal((string)r["ROC"], Texto("SELECT \"ROC\" FROM \"AYUDA_FUNERAL\" WHERE \"SOCIO\" = {0} AND \"APLICADO\" = 'S'", fallecido));
             Assert.Equal(new[] { 49925m, 75m }, FondoSaldos(4));
+            Anular(Tuple.Create((string)r["ROC"], (string)r["consecu"]));
+            Assert.Equal("N", Texto("SELECT \"APLICADO\" FROM \"AYUDA_FUNERAL\" WHERE \"SOCIO\" = {0}", fallecido));
         }
 
         [Fact]
