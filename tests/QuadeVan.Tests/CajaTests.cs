@@ -16,8 +16,11 @@ namespace QuadeVan.Tests
     /// The cash desk (CajaController): each receipt kind of Create and Retiro, its annulment, the fund check and the
     /// lists. Each test uses a pay type of its own (121 to 139) with a period holding today, so its members' periods
     /// are seen by no other test. The funds (TIPO_FONDO) are shared rows: the tests that read them set them first,
-    /// and they all sit in this one class, whose tests xunit runs one after another.
+    /// and they all sit in this one class, whose tests xunit runs one after another. Receipt numbers come from the
+    /// CONSECUTIVOS rows that payroll receipts also take (read, then advanced, without a lock): classes that make
+    /// receipts belong to the collection below so that xunit does not run them side by side.
     /// </summary>
+    [Collection("Consecutivos de caja")]
     public class CajaTests
     {
         [Fact]
