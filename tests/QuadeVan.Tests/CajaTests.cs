@@ -20,7 +20,6 @@ namespace QuadeVan.Tests
     /// CONSECUTIVOS rows that payroll receipts also take (read, then advanced, without a lock): classes that make
     /// receipts belong to the collection below so that xunit does not run them side by side.
     /// </summary>
-    [Collection("Consecutivos de caja")]
     public class CajaTests
     {
         [Fact]

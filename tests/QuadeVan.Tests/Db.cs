@@ -1,6 +1,9 @@
 using System.Linq;
 using QuadeVan.Models;
 
+// The tests share one database, and the receipts they make draw on its shared numbering: one test at a time.
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
 namespace QuadeVan.Tests
 {
     /// <summary>
