@@ -21,3 +21,18 @@ $$;
 CREATE TRIGGER "tr_persona_abrir_cuentas"
 AFTER INSERT ON "PERSONA"
 FOR EACH ROW EXECUTE FUNCTION "fn_persona_abrir_cuentas"();
+
+-- A new member contributes to funeral aid: nothing in the application sets PERSONA.AYUDA_FUNERAL when
+-- Beneficiarios/SaveBeneficiarios registers a member, yet AFUNERALController lists members by "S" (contributing)
+-- and "N" (excepted) only, charges the "S" ones (Create) and moves members between the two (RemovePersona*).
+CREATE OR REPLACE FUNCTION "fn_persona_ayuda_funeral"() RETURNS trigger
+LANGUAGE plpgsql AS $$
+BEGIN
+  NEW."AYUDA_FUNERAL" := COALESCE(NEW."AYUDA_FUNERAL", 'S');
+  RETURN NEW;
+END
+$$;
+
+CREATE TRIGGER "tr_persona_ayuda_funeral"
+BEFORE INSERT ON "PERSONA"
+FOR EACH ROW EXECUTE FUNCTION "fn_persona_ayuda_funeral"();

@@ -348,7 +348,7 @@ namespace QuadeVan.Controllers
                 }
                 else if (beneficiarios.TIPO_BENEFICIARIO == 2)
                 {
-                    if ((bene2 + 1) > 5)
+                    if (bene2 > 5)
                     {
                         ModelState.AddModelError("Valid_cantBene", "El Socio ya tiene 5 hijos registrados");
                         guardar = false;
@@ -358,19 +358,10 @@ namespace QuadeVan.Controllers
                     {
                         using (QuadeVanEntities aqui = new QuadeVanEntities())
                         {
-                            BENEFICIARIOS beneficiario = new BENEFICIARIOS
-                            {
-                                SOCIO = beneficiarios.SOCIO,
-                                NOMBRE = beneficiarios.NOMBRE,
-                                CEDULA = beneficiarios.CEDULA,
-                                FECHA_NACIMIENTO = beneficiarios.FECHA_NACIMIENTO,
-                                DIRECCION = beneficiarios.DIRECCION,
-                                PORCENTAJE = beneficiarios.PORCENTAJE,
-                                TIPO_BENEFICIARIO = beneficiarios.TIPO_BENEFICIARIO
-                            };
-                            aqui.Entry(beneficiario).State = EntityState.Modified;
+                            beneficiarios.FECHA_MODIFICACION = DateTime.Now;
+                            aqui.Entry(beneficiarios).State = EntityState.Modified;
                             aqui.SaveChanges();
-                            socio = beneficiario.SOCIO;
+                            socio = beneficiarios.SOCIO;
                             guardar = true;
                         }
                     }
@@ -387,19 +378,10 @@ namespace QuadeVan.Controllers
                     {
                         using (QuadeVanEntities aqui = new QuadeVanEntities())
                         {
-                            BENEFICIARIOS beneficiario = new BENEFICIARIOS
-                            {
-                                SOCIO = beneficiarios.SOCIO,
-                                NOMBRE = beneficiarios.NOMBRE,
-                                CEDULA = beneficiarios.CEDULA,
-                                FECHA_NACIMIENTO = beneficiarios.FECHA_NACIMIENTO,
-                                DIRECCION = beneficiarios.DIRECCION,
-                                PORCENTAJE = beneficiarios.PORCENTAJE,
-                                TIPO_BENEFICIARIO = beneficiarios.TIPO_BENEFICIARIO
-                            };
-                            aqui.Entry(beneficiario).State = EntityState.Modified;
+                            beneficiarios.FECHA_MODIFICACION = DateTime.Now;
+                            aqui.Entry(beneficiarios).State = EntityState.Modified;
                             aqui.SaveChanges();
-                            socio = beneficiario.SOCIO;
+                            socio = beneficiarios.SOCIO;
                             guardar = true;
                         }
                     }
@@ -471,6 +453,7 @@ namespace QuadeVan.Controllers
             string Mensaje = "";
             if (ModelState.IsValid)
             {
+                Bene.Beneficiario = (Bene.Beneficiario ?? new List<BENEFICIARIOS>()).Concat(Bene.BeneficiarioFuneral ?? new List<BENEFICIARIOS>()).ToList();
                 if (!string.IsNullOrEmpty(Bene.CEDULA) && !string.IsNullOrEmpty(Bene.NO_EMPLEADO))
                 {
                     string clpersona = db.PERSONA.Where(x => x.CEDULA == Bene.CEDULA).Select(p => p.CEDULA).FirstOrDefault();
