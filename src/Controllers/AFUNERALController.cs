@@ -140,7 +140,7 @@ namespace QuadeVan.Controllers
             else
             {
                 var aplicado = (from p in db.PERIODO
-                                where p.ID == per
+                                where p.ID == per && p.TIPO_PAGO == tipo_pago
                                 select p.ESTADO).FirstOrDefault();
                 if(aplicado=="A")
                 { tipo = true; }
@@ -183,7 +183,7 @@ namespace QuadeVan.Controllers
                 else
                 {
                     var aplicado = (from p in db.PERIODO
-                                    where p.ID == per
+                                    where p.ID == per && p.TIPO_PAGO == model.TIPO_PAGO
                                     select p.ESTADO).FirstOrDefault();
                     if (aplicado == "A")
                     {
@@ -209,15 +209,15 @@ namespace QuadeVan.Controllers
                                        where p.PERIODO == per && p.TIPO_PAGO == model.TIPO_PAGO && p.SOCIO == model.SOCIO && p.APLICADO == "S"
                                        select p.PERIODO).FirstOrDefault();
 
+                        if(valida2!=null)
+                        {
+                       
+                            ViewBag.Mensaje = "$( window ).load(function() { PeriodoPago();}); ";
+                            return View(model);
+                        }
+
                         if (valida != null)
                         {
-                            if(valida2!=null)
-                            {
-                           
-                                ViewBag.Mensaje = "$( window ).load(function() { PeriodoPago();}); ";
-                                return View(model);
-                            }
-
                             var del = db.AYUDA_FUNERAL_DET.Where(p => p.PERIODO == per && p.TIPO_PAGO == model.TIPO_PAGO && p.SOCIO_OCURRENCIA == model.SOCIO)
                                    .Select(p => new { PERIODO = p.PERIODO, LINEA = p.LINEA, OCURRENCIA = p.SOCIO_OCURRENCIA, SOCIO = p.SOCIO }).ToList();
 
@@ -375,17 +375,18 @@ namespace QuadeVan.Controllers
 
             }
 
+            ViewBag.Error = Mensaje;
             return View(model);
         }
 
         // GET: AFUNERAL/Edit/5
-        public ActionResult Edit(int? id)
+        public ActionResult Edit(int? id, string periodo, int? tipo_pago)
         {
             if (id == null)
             {
                 return new HttpStatusCodeResult(HttpStatusCode.BadRequest);
             }
-            AYUDA_FUNERAL aYUDA_FUNERAL = db.AYUDA_FUNERAL.Find(id);
+            AYUDA_FUNERAL aYUDA_FUNERAL = db.AYUDA_FUNERAL.Find(periodo, id, tipo_pago);
             if (aYUDA_FUNERAL == null)
             {
                 return HttpNotFound();
@@ -399,7 +400,7 @@ namespace QuadeVan.Controllers
         // más detalles, vea https://go.microsoft.com/fwlink/?LinkId=317598.
         [HttpPost]
         [ValidateAntiForgeryToken]
-        public ActionResult Edit([Bind(Include = "PERIODO,SOCIO,PARENTESCO,FECHA_OCURRENCIA,NOMBRE_FALLECIDO,TIPO_CAMBIO,FECHA_CREACION,USUARIO_CREACION,APLICADO,FECHA_APLICACION,USUARIO_APLICO")] AYUDA_FUNERAL aYUDA_FUNERAL)
+        public ActionResult Edit([Bind(Include = "PERIODO,SOCIO,TIPO_PAGO,TIPO_PAGO_SOCIO,PARENTESCO,FECHA_OCURRENCIA,NOMBRE_FALLECIDO,TIPO_CAMBIO,FECHA_CREACION,USUARIO_CREACION,APLICADO,FECHA_APLICACION,USUARIO_APLICO")] AYUDA_FUNERAL aYUDA_FUNERAL)
         {
             if (ModelState.IsValid)
             {
@@ -412,13 +413,13 @@ namespace QuadeVan.Controllers
         }
 
         // GET: AFUNERAL/Delete/5
-        public ActionResult Delete(int? id)
+        public ActionResult Delete(int? id, string periodo, int? tipo_pago)
         {
             if (id == null)
             {
                 return new HttpStatusCodeResult(HttpStatusCode.BadRequest);
             }
-            AYUDA_FUNERAL aYUDA_FUNERAL = db.AYUDA_FUNERAL.Find(id);
+            AYUDA_FUNERAL aYUDA_FUNERAL = db.AYUDA_FUNERAL.Find(periodo, id, tipo_pago);
             if (aYUDA_FUNERAL == null)
             {
                 return HttpNotFound();
@@ -429,9 +430,9 @@ namespace QuadeVan.Controllers
         // POST: AFUNERAL/Delete/5
         [HttpPost, ActionName("Delete")]
         [ValidateAntiForgeryToken]
-        public ActionResult DeleteConfirmed(int id)
+        public ActionResult DeleteConfirmed(int id, string periodo, int tipo_pago)
         {
-            AYUDA_FUNERAL aYUDA_FUNERAL = db.AYUDA_FUNERAL.Find(id);
+            AYUDA_FUNERAL aYUDA_FUNERAL = db.AYUDA_FUNERAL.Find(periodo, id, tipo_pago);
             db.AYUDA_FUNERAL.Remove(aYUDA_FUNERAL);
             db.SaveChanges();
             return RedirectToAction("Index");        
@@ -496,7 +497,7 @@ namespace QuadeVan.Controllers
                
             }
 
-            return View(model);
+            return View(db.AYUDA_FUNERAL.ToList());
         }
 
         public JsonResult RemovePersonaInactiva(int ID)
