@@ -122,8 +122,8 @@ namespace QuadeVan.Tests
         {
             Periodo(186, "01", "A");
             int socio = Socio(186);
-            Sql("INSERT INTO \"AYUDA_FUNERAL\" (\"PERIODO\", \"SOCIO\", \"TIPO_PAGO\", \"TIPO_PAGO_SOCIO\", \"PARENTESCO\", \"FECHA_OCURRENCIA\", \"NOMBRE_FALLECIDO\", \"USUARIO_CREACION\", \"APLICADO\") " +
-                "VALUES ('012088', {0}, 186, 186, 4, '2088-01-05', 'Madre', 'admin', 'N')", socio);
+            Sql("INSERT INTO \"AYUDA_FUNERAL\" (\"PERIODO\", \"SOCIO\", \"TIPO_PAGO\", \"TIPO_PAGO_SOCIO\", \"PARENTESCO\", \"FECHA_OCURRENCIA\", \"NOMBRE_FALLECIDO\", \"USUARIO_CREACION\", \"APLICADO\", \"ROC\", \"CONSECUTIVO\") " +
+                "VALUES ('012088', {0}, 186, 186, 4, '2088-01-05', 'Madre', 'admin', 'S', 'R-186', 'FUNERAL')", socio);
             var clave = new { id = socio, periodo = "012088", tipo_pago = 186 };
 
             Assert.Contains((List<AYUDA_FUNERAL>)((ViewResult)Get<AFUNERALController>("Index")).Model, a => a.SOCIO == socio && a.TIPO_PAGO == 186);
@@ -132,7 +132,7 @@ namespace QuadeVan.Tests
             var editado = (RedirectToRouteResult)Post<AFUNERALController>("Edit", new
             {
                 PERIODO = "012088", SOCIO = socio, TIPO_PAGO = 186, TIPO_PAGO_SOCIO = 186, PARENTESCO = 4,
-                FECHA_OCURRENCIA = new DateTime(2088, 1, 6), NOMBRE_FALLECIDO = "Madre del socio", USUARIO_CREACION = "admin", APLICADO = "N"
+                FECHA_OCURRENCIA = new DateTime(2088, 1, 6), NOMBRE_FALLECIDO = "Madre del socio", USUARIO_CREACION = "admin", APLICADO = "S", ROC = "R-186", CONSECUTIVO = "FUNERAL"
             });
             Assert.Equal("Index", editado.RouteValues["action"]);
             using (var db = new QuadeVanEntities())
@@ -140,6 +140,7 @@ namespace QuadeVan.Tests
                 var evento = db.AYUDA_FUNERAL.Find("012088", socio, 186);
                 Assert.Equal("Madre del socio", evento.NOMBRE_FALLECIDO);
                 Assert.Equal(186, evento.TIPO_PAGO_SOCIO);
+                Assert.Equal("R-186", evento.ROC);
             }
 
             Assert.Equal("Madre del socio", ((AYUDA_FUNERAL)((ViewResult)Get<AFUNERALController>("Delete", clave)).Model).NOMBRE_FALLECIDO);
