@@ -509,11 +509,11 @@ namespace QuadeVan.Controllers
                 existe = existe,
                 mensaje = mensaje,
 
-                monto_inicial = 0d,
+                monto_inicial = monto_inicial,
                 monto_permitido = Math.Round(monto_permitido, 2),
                 monto = Math.Round(monto, 2),
                 max = max_pagado,
-                tasa = monto_inicial,
+                tasa = tasa,
                 x = ptmos,
                 y = monto_ahorrado
             };
@@ -603,7 +603,7 @@ namespace QuadeVan.Controllers
                 var forma_pres = db.PRESTAMO.Where(p => p.ID.ToString() == ptmo).Select(p => p.TIPO_PAGO).FirstOrDefault();
 
                 List<PRESTAMO_DETALLE> cuotas = db.PRESTAMO_DETALLE
-                .Where(c => c.PAGADA == "N" && c.PRESTAMO.ToString() == ptmo).Take(cant_cuotas).OrderBy(x => x.ID).ToList();
+                .Where(c => c.PAGADA == "N" && c.PRESTAMO.ToString() == ptmo).OrderBy(x => x.ID).Take(cant_cuotas).ToList();
 
                 var planilla_apl = (from c in db.PLANILLA
                                     join d in db.PLANILLA_DETALLE
@@ -749,7 +749,7 @@ namespace QuadeVan.Controllers
 
             var result = new
             {
-                status = true,
+                status = status,
                 msj = msj,
                 monto = totalPeriodos
             };
@@ -770,7 +770,7 @@ namespace QuadeVan.Controllers
 
             if (ModelState.IsValid)
             {
-                if (aplication.Count > 0)
+                if (aplication != null && aplication.Count > 0)
                 {
                     var dato_socio = db.PERSONA.Where(s => s.ID == socio).FirstOrDefault();
 
@@ -857,7 +857,7 @@ namespace QuadeVan.Controllers
 
                                     List<PRESTAMO_DETALLE> cuotas = db.PRESTAMO_DETALLE
                                     .Where(c => c.PAGADA == "N" && c.PRESTAMO.ToString() == listaptmo.PRESTAMO)
-                                    .Take(listaptmo.CANT_CUOTAS).OrderBy(x => x.ID).ToList();
+                                    .OrderBy(x => x.ID).Take(listaptmo.CANT_CUOTAS).ToList();
 
                                     var fechaPagos = (from c
                                                       in db.PRESTAMO_DETALLE
@@ -915,7 +915,7 @@ namespace QuadeVan.Controllers
 
                                     cuotas = db.PRESTAMO_DETALLE
                                   .Where(c => c.PAGADA == "N" && c.PRESTAMO.ToString() == listaptmo.PRESTAMO  && c.ID != id_cuota_planilla)
-                                  .Take(listaptmo.CANT_CUOTAS).OrderBy(x => x.ID).ToList();
+                                  .OrderBy(x => x.ID).Take(listaptmo.CANT_CUOTAS).ToList();
 
                                     if (cuotas.Count <= 0)
                                     {
@@ -933,6 +933,11 @@ namespace QuadeVan.Controllers
                                         {
                                             f = db.CONSECUTIVOS.Where(x => x.TIPO == "CAJA" && x.TRANSACCION == null)
                                            .Select(p => p.ULTIMO_VALOR).FirstOrDefault();
+                                        }
+
+                                        if (cons != "")
+                                        {
+                                            f = cons;
                                         }
 
                                         if (string.IsNullOrEmpty(f))
@@ -982,43 +987,47 @@ namespace QuadeVan.Controllers
                                                     try
                                                     {
 
-                                                        entity.CAJA.Add(ROW);
-                                                        entity.SaveChanges();
-
-                                                        cons = f;
-
-                                                        entity.APLICACION_AHORRO.Add(T8);
-                                                        entity.SaveChanges();
-
-                                                        var pr = SolicitudLogic.ProximoCodigo(f, f.Length);
-
-                                                        var J7 = entity.CONSECUTIVOS.Where(p => p.CONSECUTIVO == "RECUPERACION").FirstOrDefault();
-
-                                                        entity.Entry(J7).State = EntityState.Modified;
-
-                                                        J7.ULTIMO_VALOR = pr;
-
-                                                        entity.SaveChanges();
-
-                                                        var S = new AHORRO_DETALLE
+                                                        /*Un solo recibo, aplicación y débito de ahorro para todos los préstamos*/
+                                                        if (cons == "")
                                                         {
-                                                            AHORRO = ahorro_id,
-                                                            TRANSACCION = "S",
-                                                            MONTO = tot_aplicar,
-                                                            MONEDA = 1,
-                                                            CONSECUTIVO = "RECUPERACION",
-                                                            TRANSACCION_CAJA = 6,
-                                                            FECHA_TRANSACCION = DateTime.Now,
-                                                            EXTRAORDINARIO = false,
-                                                            USUARIO_TRANSACCION = User.Identity.GetUserName(),
-                                                            ROC = f,
-                                                            PERIODO = periodo,
-                                                            TIPO_PAGO = datos_prestamo.TIPO_PAGO,
-                                                            CONCEPTO = "Aplicación de Ahorro " + motivo
-                                                        };
+                                                            entity.CAJA.Add(ROW);
+                                                            entity.SaveChanges();
 
-                                                        entity.AHORRO_DETALLE.Add(S);
-                                                        entity.SaveChanges();
+                                                            cons = f;
+
+                                                            entity.APLICACION_AHORRO.Add(T8);
+                                                            entity.SaveChanges();
+
+                                                            var pr = SolicitudLogic.ProximoCodigo(f, f.Length);
+
+                                                            var J7 = entity.CONSECUTIVOS.Where(p => p.CONSECUTIVO == "RECUPERACION").FirstOrDefault();
+
+                                                            entity.Entry(J7).State = EntityState.Modified;
+
+                                                            J7.ULTIMO_VALOR = pr;
+
+                                                            entity.SaveChanges();
+
+                                                            var S = new AHORRO_DETALLE
+                                                            {
+                                                                AHORRO = ahorro_id,
+                                                                TRANSACCION = "S",
+                                                                MONTO = tot_aplicar,
+                                                                MONEDA = 1,
+                                                                CONSECUTIVO = "RECUPERACION",
+                                                                TRANSACCION_CAJA = 6,
+                                                                FECHA_TRANSACCION = DateTime.Now,
+                                                                EXTRAORDINARIO = false,
+                                                                USUARIO_TRANSACCION = User.Identity.GetUserName(),
+                                                                ROC = f,
+                                                                PERIODO = periodo,
+                                                                TIPO_PAGO = datos_prestamo.TIPO_PAGO,
+                                                                CONCEPTO = "Aplicación de Ahorro " + motivo
+                                                            };
+
+                                                            entity.AHORRO_DETALLE.Add(S);
+                                                            entity.SaveChanges();
+                                                        }
 
                                                         tipFila = 365 / Convert.ToInt32(tipo_pago);
 
@@ -1281,6 +1290,7 @@ namespace QuadeVan.Controllers
             bool status = false;
             string msj = "";
             string cons = "";
+            string proposito = "RECUPERACION";
 
             if (ModelState.IsValid)
             {
@@ -1404,6 +1414,7 @@ namespace QuadeVan.Controllers
                                                 entity.SaveChanges();
 
                                                 cons = consec_particular.ULTIMO_VALOR;
+                                                proposito = consec_particular.CONSECUTIVO;
 
                                                 entity.APLICACION_AHORRO.Add(T8);
                                                 entity.SaveChanges();
@@ -1498,7 +1509,7 @@ namespace QuadeVan.Controllers
                 {
                     status = status,
                     message = msj,
-                    proposito = "RECUPERACION",
+                    proposito = proposito,
                     cons = cons
                 }
             };
