@@ -896,7 +896,7 @@ namespace QuadeVan.Controllers
                                                                 join d in db.PLANILLA_DETALLE
                                                                 on new { c.PERIODO, c.TIPO_PAGO } equals new { d.PERIODO, d.TIPO_PAGO }
                                                                 where c.PERIODO == periodo
-                                                                && c.TIPO_PAGO == tipo_pago
+                                                                && c.TIPO_PAGO == dato_socio.TIPO_PAGO
                                                                 && c.APLICADO == "N"
                                                                 && d.SOCIO == socio
                                                                 && d.TIPO_PAGO == datos_prestamo.TIPO_PAGO
@@ -906,6 +906,7 @@ namespace QuadeVan.Controllers
                                         if (info_cuota_plani != null)
                                         {
                                             id_cuota_planilla = q.ID;
+                                            break;
                                         }
                                         else
                                         {

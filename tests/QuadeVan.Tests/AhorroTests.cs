@@ -113,6 +113,24 @@ namespace QuadeVan.Tests
         }
 
         [Fact]
+        public void Application_leaves_to_the_payroll_the_instalment_it_already_deducts_this_period()
+        {
+            int socio = Socio(DateTime.Today.AddYears(-4), saldo: 5000m);
+            int prestamo = Prestamo(socio, "N");
+            for (int n = 1; n <= 3; n++) Cuota(prestamo, n, DateTime.Today.AddDays(14 * (n - 1)), "N");   // the first falls in 01/2141
+            Sql("INSERT INTO \"PLANILLA\" (\"PERIODO\", \"TIPO_PAGO\", \"APLICADO\") VALUES ({0}, {1}, 'N') ON CONFLICT DO NOTHING", Periodo, Pago);
+            Sql("INSERT INTO \"PLANILLA_DETALLE\" SELECT {0}, {1}, {2}, {2}, 0, 20, 0, 100, 10, 110, 0, 0, 0, 0, 0, 0, 0, 0, 1, 1", Periodo, Pago, socio);
+
+            var r = Json(Mvc.Run<AhorroController>("POST", "AplicacionAhorroPtmo", new NameValueCollection(), new NameValueCollection {
+                { "socio", socio.ToString() }, { "periodo", Periodo }, { "tot_aplicar", "220" }, { "motivo", "abono" },
+                { "aplication[0].PRESTAMO", prestamo.ToString() }, { "aplication[0].CANT_CUOTAS", "2" } }, Admin));
+
+            Assert.True((bool)r["status"], (string)r["message"]);
+            using (var db = new QuadeVanEntities())
+                Assert.Equal(new[] { "N", "S", "S" }, db.PRESTAMO_DETALLE.Where(d => d.PRESTAMO == prestamo).OrderBy(d => d.CANT_CUOTA).Select(d => d.PAGADA).ToArray());
+        }
+
+        [Fact]
         public void Application_refuses_no_loans_and_more_than_a_quarter_and_its_preview_reports_a_failure()
         {
             int socio = Socio(DateTime.Today.AddYears(-4), saldo: 1000m);
