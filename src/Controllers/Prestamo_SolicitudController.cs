@@ -1064,10 +1064,12 @@ namespace QuadeVan.Controllers
             }
 
             SolicitudViewModel modelo = new SolicitudViewModel();
-            // Find returns null for an unknown id, and the next line reads
-            // SolicitudPrestamo.TIPO_PRESTAMO from it. The null check further down runs on modelo,
-            // which was created with new just above.
             var SolicitudPrestamo = db.PRESTAMO_SOLICITUD.Find(id);
+
+            if (SolicitudPrestamo == null)
+            {
+                return HttpNotFound();
+            }
             var TipoPrestamo = db.TIPO_PRESTAMO.Find(SolicitudPrestamo.TIPO_PRESTAMO);
 
             modelo.ID_PRESTAMO = SolicitudPrestamo.ID;
@@ -1088,11 +1090,6 @@ namespace QuadeVan.Controllers
             modelo.PLAZO = SolicitudPrestamo.PLAZO;
             modelo.MONTO = SolicitudPrestamo.MONTO;
             modelo.ESTADO = SolicitudPrestamo.ESTADO;
-
-            if (modelo == null)
-            {
-                return HttpNotFound();
-            }
 
             return View(modelo);
         }
@@ -1686,10 +1683,9 @@ namespace QuadeVan.Controllers
                     if (tempData.Rows.Count > 0)
                     {
 
-                        // The rate shown on the temp loan is taken by loan type only, from the
-                        // first config row found. TablaAmortizacion also filters by payment type,
-                        // so the two can come from different rows.
-                        var by_tipo_prestamo = db.PRESTAMO_CONFIG.Where(i => i.TIPO_PRESTAMO == model.TipoPrestamo).Select(i => i.INTERES).FirstOrDefault();
+                        // The rate shown on the temp loan comes from the same config row as the
+                        // schedule's: loan type and the member's payment type.
+                        var by_tipo_prestamo = db.PRESTAMO_CONFIG.Where(i => i.TIPO_PRESTAMO == model.TipoPrestamo && i.TIPO_PAGO == dato_socio.TIPO_PAGO).Select(i => i.INTERES).FirstOrDefault();
 
                         // These columns are read by position and follow the order set in
                         // TablaAmortizacion. Index 0, PRESTAMO, is skipped because the detail rows
