@@ -17,10 +17,10 @@ namespace QuadeVan.Controllers
         [HttpPost]
         public JsonResult BuscarSolicitud(string nombre)
         {
-            // Lists open requests (status not 4) that no PRESTAMO row points to yet. The Contains
+            // Lists approved requests (status 4) that no PRESTAMO row points to yet. The Contains
             // filter runs on the composed label, so one search box matches request id, member id,
             // employee number, ID card or names; a null nombre is not guarded.
-            List<getDetailsSolped> cajas = (from t in db.PRESTAMO_SOLICITUD join c in db.PERSONA on t.SOCIO equals c.ID where t.ESTADO != 4 && !(from p in db.PRESTAMO select p.SOLICITUD).Contains(t.ID) select new getDetailsSolped { Id = t.ID, Name = "Solicitud: " + t.ID + "No Socio" + c.ID + "No Empleado: " + c.NO_EMPLEADO + " Cedula: " + c.CEDULA + " Nombres: " + c.NOMBRES + "" }).Where(z => z.Name.Contains(nombre)).ToList();
+            List<getDetailsSolped> cajas = (from t in db.PRESTAMO_SOLICITUD join c in db.PERSONA on t.SOCIO equals c.ID where t.ESTADO == 4 && !(from p in db.PRESTAMO select p.SOLICITUD).Contains(t.ID) select new getDetailsSolped { Id = t.ID, Name = "Solicitud: " + t.ID + "No Socio" + c.ID + "No Empleado: " + c.NO_EMPLEADO + " Cedula: " + c.CEDULA + " Nombres: " + c.NOMBRES + "" }).Where(z => z.Name.Contains(nombre)).ToList();
             return Json(cajas, JsonRequestBehavior.AllowGet);
         }
 

@@ -148,7 +148,7 @@ namespace QuadeVan.Controllers
                                     prestamo1.FIADOR = change.FIADOR_NEW;
                                     prestamo1.TASA_INTERES = PRESTAMO.TASA_INTERES;
                                     prestamo1.INTERES_PRINCIPAL = INTERES_Principal;
-                                    prestamo1.TOTAL = SaldoPrincipal;                                    
+                                    prestamo1.TOTAL = totalInteres;                                    
                                     prestamo1.DESEMBOLSO = PRESTAMO.DESEMBOLSO;
                                     prestamo1.TIPO_PAGO = PRESTAMO.TIPO_PAGO;
                                     prestamo1.PERIODO = PRESTAMO.PERIODO;
