@@ -2,7 +2,7 @@
 # Local PostgreSQL for QuadeVan: a trust-auth cluster in $QUADEVAN_PGDATA (/var/lib/quadevan/pg) on 127.0.0.1:5433.
 #   db/pg.sh up                  start the cluster (created when missing)
 #   db/pg.sh create NAME [KIND]  (re)create database NAME from db/ (KIND quadevan, the default) or stubs/softland/ (KIND softland)
-#   db/pg.sh ensure NAME [KIND]  create it when missing; for an existing quadevan database, (re)load db/functions/
+#   db/pg.sh ensure NAME [KIND]  create it when missing; for an existing quadevan database, (re)load db/rules.sql and db/functions/
 #   db/pg.sh down                stop the cluster
 set -euo pipefail
 root="$(cd "$(dirname "$0")/.." && pwd)"
@@ -32,7 +32,7 @@ case "$1" in
   ensure)
     if [ -z "$(psql_ -d postgres -tAc "SELECT 1 FROM pg_database WHERE datname='$2'")" ]; then "$0" create "$2" "${3:-quadevan}"
     elif [ "${3:-quadevan}" = quadevan ]; then
-      for f in "$root"/db/functions/*.sql; do psql_ -d "$2" -f "$f"; done   # CREATE OR REPLACE: brings an existing database up to date
+      for f in "$root"/db/rules.sql "$root"/db/functions/*.sql; do psql_ -d "$2" -f "$f"; done   # CREATE OR REPLACE: brings an existing database up to date
     fi ;;
   down)
     as_pg "$bin/pg_ctl -D '$data' -m fast stop" || true ;;

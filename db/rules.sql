@@ -18,7 +18,7 @@ BEGIN
 END
 $$;
 
-CREATE TRIGGER "tr_persona_abrir_cuentas"
+CREATE OR REPLACE TRIGGER "tr_persona_abrir_cuentas"
 AFTER INSERT ON "PERSONA"
 FOR EACH ROW EXECUTE FUNCTION "fn_persona_abrir_cuentas"();
 
@@ -33,6 +33,6 @@ BEGIN
 END
 $$;
 
-CREATE TRIGGER "tr_persona_ayuda_funeral"
+CREATE OR REPLACE TRIGGER "tr_persona_ayuda_funeral"
 BEFORE INSERT ON "PERSONA"
 FOR EACH ROW EXECUTE FUNCTION "fn_persona_ayuda_funeral"();

@@ -97,6 +97,21 @@ namespace QuadeVan.Reports
             };
         }
 
+        /// <summary>The payroll deductions of period ID parameter 0 and pay type parameter 1 totalled per agency of the
+        /// members, in dollars as they are stored or in córdobas (each line at its TIPO_CAMBIO).</summary>
+        protected IEnumerable DeduccionesPorAgencia(QuadeVanEntities db, bool cordobas)
+        {
+            var socios = Socios(db);
+            var agencias = db.AGENCIA.ToDictionary(a => a.ID, a => a.NOMBRE);
+            Func<PLANILLA_DETALLE, decimal> factor = d => cordobas ? d.TIPO_CAMBIO : 1;
+            return LineasPlanilla(db, Periodos(db, Texto(0), Texto(0), Numero(1)), Numero(1))
+                .GroupBy(d => socios.ContainsKey(d.SOCIO) ? socios[d.SOCIO].AGENCIA : null).OrderBy(g => g.Key)
+                .Select(g => new { AGENCIA = g.Key != null && agencias.ContainsKey(g.Key.Value) ? agencias[g.Key.Value] : null, SOCIOS = g.Count(),
+                                   CUOTA_AHORRO = Math.Round(g.Sum(d => d.CUOTA_AHORRO * factor(d)), 2), APORTACION = Math.Round(g.Sum(d => d.APORTACION * factor(d)), 2),
+                                   TOTAL_REGULAR = Math.Round(g.Sum(d => d.TOTAL_REGULAR * factor(d)), 2), TOTAL_ESCOLAR = Math.Round(g.Sum(d => d.TOTAL_ESCOLAR * factor(d)), 2), TOTAL_CAJA = Math.Round(g.Sum(d => d.TOTAL_CAJA * factor(d)), 2),
+                                   AYUDA_FUNERAL = Math.Round(g.Sum(d => d.AYUDA_FUNERAL * factor(d)), 2), AYUDA_VOLUNTARIA = Math.Round(g.Sum(d => d.AYUDA_VOLUNTARIA * factor(d)), 2) }).ToList();
+        }
+
         /// <summary>One row per instalment of the loan, with its member, amount and state.</summary>
         protected static IEnumerable Amortizacion(QuadeVanEntities db, int? prestamo)
         {

@@ -1,6 +1,4 @@
-using System;
 using System.Collections;
-using System.Linq;
 using DevExpress.XtraReports.Parameters;
 using QuadeVan.Models;
 
@@ -18,14 +16,7 @@ namespace QuadeVan.Reports.Planilla
 
         protected override IEnumerable Filas(QuadeVanEntities db)
         {
-            var socios = Socios(db);
-            var agencias = db.AGENCIA.ToDictionary(a => a.ID, a => a.NOMBRE);
-            return LineasPlanilla(db, Periodos(db, Texto(0), Texto(0), Numero(1)), Numero(1))
-                .GroupBy(d => socios.ContainsKey(d.SOCIO) ? socios[d.SOCIO].AGENCIA : null).OrderBy(g => g.Key)
-                .Select(g => new { AGENCIA = g.Key != null && agencias.ContainsKey(g.Key.Value) ? agencias[g.Key.Value] : null, SOCIOS = g.Count(),
-                                   CUOTA_AHORRO = Math.Round(g.Sum(d => d.CUOTA_AHORRO * 1), 2), APORTACION = Math.Round(g.Sum(d => d.APORTACION * 1), 2),
-                                   TOTAL_REGULAR = Math.Round(g.Sum(d => d.TOTAL_REGULAR * 1), 2), TOTAL_ESCOLAR = Math.Round(g.Sum(d => d.TOTAL_ESCOLAR * 1), 2), TOTAL_CAJA = Math.Round(g.Sum(d => d.TOTAL_CAJA * 1), 2),
-                                   AYUDA_FUNERAL = Math.Round(g.Sum(d => d.AYUDA_FUNERAL * 1), 2), AYUDA_VOLUNTARIA = Math.Round(g.Sum(d => d.AYUDA_VOLUNTARIA * 1), 2) }).ToList();
+            return DeduccionesPorAgencia(db, false);
         }
     }
 }
