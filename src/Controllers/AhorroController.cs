@@ -1027,6 +1027,7 @@ namespace QuadeVan.Controllers
                                                             };
 
                                                             entity.AHORRO_DETALLE.Add(S);
+                                                            entity.AHORRO.Find(ahorro_id).SALDO_ACTUAL -= tot_aplicar;
                                                             entity.SaveChanges();
                                                         }
 
@@ -1449,6 +1450,7 @@ namespace QuadeVan.Controllers
                                                 };
 
                                                 entity.AHORRO_DETALLE.Add(S);
+                                                entity.AHORRO.Find(ahorro_id).SALDO_ACTUAL -= tot_aplicar;
                                                 entity.SaveChanges();
 
                                                 status = true;

@@ -118,7 +118,8 @@ namespace QuadeVan.Controllers
                                             pre_det.CONSECUTIVO = null;
                                             pre_det.TRANSACCION_CAJA = null;
                                             pre_det.APLICA_INTERES = true;
-                                            
+                                            if (db.PRESTAMO.Find(PRESTAMO).ESTADO == 7)
+                                                db.PRESTAMO.Find(PRESTAMO).ESTADO = 6;
                                             db.SaveChanges();
                                         }
 
@@ -156,6 +157,7 @@ namespace QuadeVan.Controllers
                                                 CONCEPTO = "Anulacion de Roc#" + id
                                             };
                                             db.AHORRO_DETALLE.Add(ah_detalle);
+                                            db.AHORRO.Find(idAhorro).SALDO_ACTUAL += caja.DOLAR;
                                             db.SaveChanges();
 
                                             var apa = db.APLICACION_AHORRO.Find(ahorro_detalle.PERIODO, ahorro_detalle.AHORRO1.SOCIO, ahorro_detalle.TIPO_PAGO);
@@ -281,7 +283,7 @@ namespace QuadeVan.Controllers
                                                 CONCEPTO = "Anulación de Roc#" + id
                                             };
                                             db.AHORRO_DETALLE.Add(ah_detalle);
-
+                                            db.AHORRO.Find(idAhorro).SALDO_ACTUAL -= caja.DOLAR;
                                             db.SaveChanges();
                                         }
                                     }
@@ -322,6 +324,7 @@ namespace QuadeVan.Controllers
                                                 CONCEPTO = "Anulacion de Roc#" + id
                                             };
                                             db.AHORRO_DETALLE.Add(ah_detalle);
+                                            db.AHORRO.Find(idAhorro).SALDO_ACTUAL += caja.DOLAR;
                                             db.SaveChanges();
                                         }
 
@@ -415,6 +418,16 @@ namespace QuadeVan.Controllers
                                         aportacion.RETIROS = retiros;
 
                                         db.Entry(aportacion).State = EntityState.Modified;
+                                        db.SaveChanges();
+                                    }
+
+                                    //DEVUELVE AL FONDO LO QUE MOVIERON DIVISAS (1, 2) Y AYUDA FUNERAL EN EFECTIVO (4)
+                                    if (caja.TRANSACCION == 1 || caja.TRANSACCION == 2 || (caja.TRANSACCION == 4 && string.IsNullOrEmpty(caja.NUMERO_DEPOSITO)))
+                                    {
+                                        var fondoDiv2 = db.TIPO_FONDO.Find(caja.FONDO);
+                                        var monto = fondoDiv2.MONEDA == 1 ? caja.DOLAR : caja.CORDOBA;
+                                        fondoDiv2.SALDO_ACTUAL = fondoDiv2.SALDO_ACTUAL - monto;
+                                        fondoDiv2.SALDO_RESTANTE = fondoDiv2.SALDO_RESTANTE + monto;
                                         db.SaveChanges();
                                     }
 

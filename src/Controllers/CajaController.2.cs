@@ -1165,6 +1165,7 @@ namespace QuadeVan.Controllers
                                                 CONCEPTO = "Aplicación de Ahorro para pago de Prestamo"
                                             };
                                             cre.AHORRO_DETALLE.Add(aplica_ahorro);
+                                            cre.AHORRO.Find(obtener_id_ahorro).SALDO_ACTUAL -= caja.monto_dolar;
                                             cre.SaveChanges();
 
                                             var aplicacion_ahorro = new APLICACION_AHORRO()

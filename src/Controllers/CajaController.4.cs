@@ -347,7 +347,7 @@ namespace QuadeVan.Controllers
                                     if (Lst_Detalle.Count > 0) { totalAportado = Lst_Detalle.Sum(); }
 
                                     /*******Verificar que el monto retirado sea menor al que se tiene de aportacion*********/
-                                    if (caja.monto_cordoba > totalAportado)
+                                    if (caja.monto_cordoba > totalAportado - db.APORTACION.Find(caja.aportacion).RETIROS)
                                     {
                                         bandera = false;
                                         mensaje = "El monto es mayor que el total de aportacion del socio:" + totalAportado;
@@ -488,6 +488,7 @@ namespace QuadeVan.Controllers
                                                         CONCEPTO = "Retiro de Ahorro del 25% de su totalidad"
                                                     };
                                                     context.AHORRO_DETALLE.Add(detalle);
+                                                    context.AHORRO.Find(ahorro).SALDO_ACTUAL -= caja.monto_dolar;
                                                     context.SaveChanges();
                                                     bandera = true;
                                                 }
@@ -551,6 +552,7 @@ namespace QuadeVan.Controllers
                                                     CONCEPTO = "Retiro de Ahorro del 90% de su totalidad"
                                                 };
                                                 context.AHORRO_DETALLE.Add(detalle);
+                                                context.AHORRO.Find(ahorro).SALDO_ACTUAL -= caja.monto_dolar;
                                                 context.SaveChanges();
                                                 bandera = true;
                                             }

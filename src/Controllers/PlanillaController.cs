@@ -379,6 +379,7 @@ namespace QuadeVan.Controllers
                                 };
 
                                 entity.AHORRO_DETALLE.Add(detalle);
+                                entity.AHORRO.Find(ID_AHORRO).SALDO_ACTUAL += Convert.ToDecimal(det.CUOTA);
                                 entity.SaveChanges();
 
                             }

@@ -101,6 +101,7 @@ namespace QuadeVan.Tests
                 Assert.Equal(440m, db.CAJA.Single(c => c.SOCIO == socio).DOLAR);
                 Assert.Equal(roc, db.APLICACION_AHORRO.Single(a => a.SOCIO == socio).ROC);
                 Assert.Equal(440m, db.AHORRO_DETALLE.Single(d => d.AHORRO1.SOCIO == socio && d.TRANSACCION == "S").MONTO);
+                Assert.Equal(4560m, db.AHORRO.Single(a => a.SOCIO == socio).SALDO_ACTUAL);
                 var pagadas = db.PRESTAMO_DETALLE.Where(d => d.PAGADA == "S" && d.ROC == roc && (d.PRESTAMO == regular || d.PRESTAMO == retiro))
                     .OrderBy(d => d.PRESTAMO).ThenBy(d => d.ID).ToList();
                 Assert.Equal(new[] { 1, 2, 1, 2 }, pagadas.Select(d => d.CANT_CUOTA));
@@ -173,6 +174,7 @@ namespace QuadeVan.Tests
                 Assert.Equal(new object[] { libre, 9, 900m, "CH-3" }, new object[] { caja.SOCIO, caja.TRANSACCION, caja.DOLAR, caja.NUMERO_DEPOSITO });
                 var debito = db.AHORRO_DETALLE.Single(d => d.AHORRO1.SOCIO == libre);
                 Assert.Equal(new object[] { "S", 900m, roc, serie, "CH-3" }, new object[] { debito.TRANSACCION, debito.MONTO, debito.ROC, debito.CONSECUTIVO, debito.CHEQUE });
+                Assert.Equal(100m, db.AHORRO.Single(a => a.SOCIO == libre).SALDO_ACTUAL);
             }
         }
 

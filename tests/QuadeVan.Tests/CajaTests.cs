@@ -41,7 +41,7 @@ namespace QuadeVan.Tests
         }
 
         [Fact]
-        public void Buying_currency_is_refused_by_deposit_and_once_the_fund_is_60_or_100_percent_used()
+        public void Buying_currency_moves_the_fund_its_annulment_gives_it_back_and_it_is_refused_by_deposit_and_once_the_fund_is_60_or_100_percent_used()
         {
             int socio = Socio(122, "05");
             Fondo(1, restante: 150000m, actual: 50000m);                      // 25 % of 200000 used
@@ -51,6 +51,8 @@ namespace QuadeVan.Tests
             Assert.Equal("Esta forma de pago no aplica para esta transacción", (string)deposito["ErrorDescripcion"]);
             Assert.True((bool)r["Error"], (string)r["ErrorDescripcion"]);
             Assert.Equal(new[] { 150000m + 0m - 3650m, 50000m + 3650m }, FondoSaldos(1));   // cantR leaves the fund
+            Anular(Tuple.Create((string)r["SolicitudTraccionCaja"], (string)r["consecutivo"]));
+            Assert.Equal(new[] { 150000m, 50000m }, FondoSaldos(1));
 
             Fondo(1, restante: 70000m, actual: 130000m);                      // 65 %
             var a60 = Json(Mvc.Post<CajaController>("Create", Compra(socio, "E")));
@@ -82,7 +84,7 @@ namespace QuadeVan.Tests
         }
 
         [Fact]
-        public void Loan_payment_pays_the_earliest_unpaid_instalments_numbers_its_receipt_and_its_annulment_unpays_them()
+        public void Loan_payment_pays_the_earliest_unpaid_instalments_numbers_its_receipt_and_its_annulment_unpays_them_and_reopens_the_paid_off_loan()
         {
             int socio = Socio(124, "05");
             int prestamo = Prestamo(socio, 124, tipo: 1, desembolso: "S");
@@ -98,6 +100,7 @@ namespace QuadeVan.Tests
             Assert.Equal(7, Scalar("SELECT \"ESTADO\" FROM \"PRESTAMO\" WHERE \"ID\" = {0}", prestamo));
 
             Anular(segundo);
+            Assert.Equal(6, Scalar("SELECT \"ESTADO\" FROM \"PRESTAMO\" WHERE \"ID\" = {0}", prestamo));
             Assert.Equal("S,N,N", Texto("SELECT string_agg(\"PAGADA\", ',' ORDER BY \"CANT_CUOTA\") FROM \"PRESTAMO_DETALLE\" WHERE \"PRESTAMO\" = {0}", prestamo));
         }
 
@@ -112,7 +115,9 @@ namespace QuadeVan.Tests
             var otraVez = Json(Mvc.Post<CajaController>("Create", new { transaccion = 6, FormaPago = "AA", socio, prestamo, Pago = "AB", cant_cuotas = 1, monto_dolar = 110m, tc = 36.5m, ID = "0" }));
 
             Assert.Equal("El socio ya hizo uso de su derecho de aplicar ahorros a su deudas en este periodo!", (string)otraVez["ErrorDescripcion"]);
+            Assert.Equal(890, Scalar("SELECT \"SALDO_ACTUAL\"::int FROM \"AHORRO\" WHERE \"SOCIO\" = {0}", socio));
             Anular(aplicado);
+            Assert.Equal(1000, Scalar("SELECT \"SALDO_ACTUAL\"::int FROM \"AHORRO\" WHERE \"SOCIO\" = {0}", socio));
             Assert.Equal("S:110.0000,E:110.0000", Texto("SELECT string_agg(d.\"TRANSACCION\" || ':' || d.\"MONTO\", ',' ORDER BY d.\"ID\") FROM \"AHORRO_DETALLE\" d JOIN \"AHORRO\" a ON a.\"ID\" = d.\"AHORRO\" WHERE a.\"SOCIO\" = {0}", socio));
             Assert.Equal(0, Scalar("SELECT count(*)::int FROM \"APLICACION_AHORRO\" WHERE \"SOCIO\" = {0}", socio));
         }
@@ -128,6 +133,7 @@ namespace QuadeVan.Tests
             Assert.Equal("Esta forma de pago no aplica para esta transacción", (string)efectivo["ErrorDescripcion"]);
             Assert.Equal(140, Scalar("SELECT \"SALDO_ACTUAL\"::int FROM \"AHORRO\" WHERE \"SOCIO\" = {0}", socio));
             Anular(recibo);
+            Assert.Equal(100, Scalar("SELECT \"SALDO_ACTUAL\"::int FROM \"AHORRO\" WHERE \"SOCIO\" = {0}", socio));
             Assert.Equal("E:40.0000,S:40.0000", Texto("SELECT string_agg(d.\"TRANSACCION\" || ':' || d.\"MONTO\", ',' ORDER BY d.\"ID\") FROM \"AHORRO_DETALLE\" d JOIN \"AHORRO\" a ON a.\"ID\" = d.\"AHORRO\" WHERE a.\"SOCIO\" = {0}", socio));
         }
 
@@ -150,7 +156,7 @@ namespace QuadeVan.Tests
         }
 
         [Fact]
-        public void Funeral_aid_is_collected_and_paid_out_moving_the_fund_and_the_annulments_unpay_the_charge_and_the_aid()
+        public void Funeral_aid_is_collected_and_paid_out_moving_the_fund_and_the_annulments_unpay_the_charge_and_the_aid_and_give_the_fund_back()
         {
             int fallecido = Socio(128, "05");
             int socio = Socio(128, null);
@@ -165,6 +171,7 @@ namespace QuadeVan.Tests
             Assert.Equal(25m, (decimal)cobro["TOTALPAGOAF"]);
             Assert.Equal(new[] { 49975m, 25m }, FondoSaldos(4));
             Anular(recibo);                                                   // period "052091": its leading zero must survive
+            Assert.Equal(new[] { 50000m, 0m }, FondoSaldos(4));
             Assert.Equal("N", Texto("SELECT \"PAGADO\" FROM \"AYUDA_FUNERAL_DET\" WHERE \"SOCIO\" = {0}", socio));
 
             var entrega = Formulario(4, fallecido, "E", ("monto_cordoba", "50"), ("socio_ocurrencia", fallecido.ToString()), ("helpfuneral[0].PERIODO", "052091"), ("helpfuneral[0].TIPO_PAGO", "128"));
@@ -172,8 +179,9 @@ namespace QuadeVan.Tests
 
             Assert.True((bool)r["Error"], (string)r["Mensaje"]);
             Assert.Equal((string)r["ROC"], Texto("SELECT \"ROC\" FROM \"AYUDA_FUNERAL\" WHERE \"SOCIO\" = {0} AND \"APLICADO\" = 'S'", fallecido));
-            Assert.Equal(new[] { 49925m, 75m }, FondoSaldos(4));
+            Assert.Equal(new[] { 49950m, 50m }, FondoSaldos(4));
             Anular(Tuple.Create((string)r["ROC"], (string)r["consecu"]));
+            Assert.Equal(new[] { 50000m, 0m }, FondoSaldos(4));
             Assert.Equal("N", Texto("SELECT \"APLICADO\" FROM \"AYUDA_FUNERAL\" WHERE \"SOCIO\" = {0}", fallecido));
         }
 
@@ -197,7 +205,7 @@ namespace QuadeVan.Tests
         }
 
         [Fact]
-        public void Contribution_withdrawal_up_to_what_was_paid_and_its_annulment_restores_the_withdrawals()
+        public void Contribution_withdrawal_up_to_what_was_paid_less_what_was_withdrawn_and_its_annulment_restores_the_withdrawals()
         {
             int socio = Socio(130, "05");
             int aportacion = Scalar("SELECT \"ID\" FROM \"APORTACION\" WHERE \"SOCIO\" = {0}", socio);
@@ -210,23 +218,27 @@ namespace QuadeVan.Tests
             Assert.StartsWith("El monto es mayor que el total de aportacion del socio:300", (string)demasiado["Mensaje"]);
             Assert.True((bool)r["Error"], (string)r["Mensaje"]);
             Assert.Equal(120, Scalar("SELECT \"RETIROS\"::int FROM \"APORTACION\" WHERE \"ID\" = {0}", aportacion));
+            var resto = Json(Mvc.Run<CajaController>("POST", "Retiro", new NameValueCollection(), Formulario(17, socio, "E", ("aportacion", aportacion.ToString()), ("monto_cordoba", "181")), Admin));
+            Assert.StartsWith("El monto es mayor que el total de aportacion del socio:", (string)resto["Mensaje"]);
             Anular(Tuple.Create((string)r["ROC"], (string)r["consecu"]));
             Assert.Equal(0, Scalar("SELECT \"RETIROS\"::int FROM \"APORTACION\" WHERE \"ID\" = {0}", aportacion));
         }
 
         [Fact]
-        public void Savings_withdrawal_only_by_applying_savings_up_to_90_percent_and_its_annulment_deposits_it_back()
+        public void Savings_withdrawal_only_by_applying_savings_up_to_90_percent_of_the_balance_it_lowers_and_its_annulment_deposits_it_back()
         {
             int socio = Socio(131, "05", ahorro: 1000m);
 
             var efectivo = Json(Mvc.Run<CajaController>("POST", "Retiro", new NameValueCollection(), Formulario(9, socio, "E", ("monto_dolar", "100")), Admin));
-            var demasiado = Json(Mvc.Run<CajaController>("POST", "Retiro", new NameValueCollection(), Formulario(9, socio, "AA", ("monto_dolar", "901")), Admin));
             var r = Json(Mvc.Run<CajaController>("POST", "Retiro", new NameValueCollection(), Formulario(9, socio, "AA", ("monto_dolar", "100")), Admin));
+            var demasiado = Json(Mvc.Run<CajaController>("POST", "Retiro", new NameValueCollection(), Formulario(9, socio, "AA", ("monto_dolar", "811")), Admin));
 
             Assert.Equal("Solo la forma de pago Aplicación de ahorro, aplic a aesta transacción", (string)efectivo["Mensaje"]);
             Assert.StartsWith("El monto maximo a retirar solo cubre el 90% de sus ahorros", (string)demasiado["Mensaje"]);
             Assert.True((bool)r["Error"], (string)r["Mensaje"]);
+            Assert.Equal(900, Scalar("SELECT \"SALDO_ACTUAL\"::int FROM \"AHORRO\" WHERE \"SOCIO\" = {0}", socio));
             Anular(Tuple.Create((string)r["ROC"], (string)r["consecu"]));
+            Assert.Equal(1000, Scalar("SELECT \"SALDO_ACTUAL\"::int FROM \"AHORRO\" WHERE \"SOCIO\" = {0}", socio));
             Assert.Equal("S:100.0000,E:100.0000", Texto("SELECT string_agg(d.\"TRANSACCION\" || ':' || d.\"MONTO\", ',' ORDER BY d.\"ID\") FROM \"AHORRO_DETALLE\" d JOIN \"AHORRO\" a ON a.\"ID\" = d.\"AHORRO\" WHERE a.\"SOCIO\" = {0}", socio));
         }
 

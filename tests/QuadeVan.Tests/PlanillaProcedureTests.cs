@@ -152,6 +152,7 @@ namespace QuadeVan.Tests
                 Assert.Equal(6, db.CAJA.Where(c => c.SOCIO == a).Select(c => c.ID + c.CONSECUTIVO).Distinct().Count());
                 int ahorro = db.AHORRO.Single(h => h.SOCIO == a).ID;
                 Assert.Equal(25m, db.AHORRO_DETALLE.Single(d => d.AHORRO == ahorro).MONTO);
+                Assert.Equal(25m, db.AHORRO.Find(ahorro).SALDO_ACTUAL);
                 Assert.Equal("S", db.APORTACION_DETALLE.Find(-630401).PAGADO);
                 Assert.Equal(new[] { "S", "S", "S", "N" },
                     new[] { enPeriodo, cuotaEscolar, cuotaRapida, siguiente }.Select(id => db.PRESTAMO_DETALLE.Find(id).PAGADA));
