@@ -104,7 +104,7 @@ namespace QuadeVan.Controllers
                     else
                     {
                         //busca el estado del periodo
-                        var estado = db.PERIODO.Where(x => x.ID == periodo_caja).Select(p => p.ESTADO).FirstOrDefault();
+                        var estado = db.PERIODO.Where(x => x.ID == periodo_caja && x.TIPO_PAGO == socio.TIPO_PAGO).Select(p => p.ESTADO).FirstOrDefault();
                         if (estado == "A")
                         {
                             if (caja.transaccion == 1)
@@ -678,7 +678,7 @@ namespace QuadeVan.Controllers
                                     else
                                     {
                                         //busca el estado del periodo
-                                        var estado_funeral = db.PERIODO.Where(x => x.ID == periodo).Select(p => p.ESTADO).FirstOrDefault();
+                                        var estado_funeral = db.PERIODO.Where(x => x.ID == periodo && x.TIPO_PAGO == socio.TIPO_PAGO).Select(p => p.ESTADO).FirstOrDefault();
                                         //en caso de que el periodo este abierto
                                         if (estado_funeral == "A")
                                         {

@@ -209,7 +209,7 @@ namespace QuadeVan.Controllers
 
                 // The first payment falls one period after the selected period's FECHA_HASTA. An
                 // unknown period gives default(DateTime), and the schedule then starts in year 1.
-                DateTime fechaPago = db.PERIODO.Where(p => p.ID == model.periodo).Select(p => p.FECHA_HASTA).FirstOrDefault();
+                DateTime fechaPago = db.PERIODO.Where(p => p.ID == model.periodo && p.TIPO_PAGO == model.TIpoPago).Select(p => p.FECHA_HASTA).FirstOrDefault();
                 int? dias = db.TIPO_PAGO.Where(t => t.ID == model.TIpoPago).Select(t => t.DIAS).FirstOrDefault();
                 DateTime fechaPrimerPago = fechaPago.AddDays(Convert.ToDouble(dias));
                 aportaciones = saldoAportaciones;
@@ -467,7 +467,7 @@ namespace QuadeVan.Controllers
                 double disponible = 0d;
                 double capacidadPago = 0d;
 
-                DateTime fechaPago = db.PERIODO.Where(p => p.ID == model.periodo).Select(p => p.FECHA_HASTA).FirstOrDefault();
+                DateTime fechaPago = db.PERIODO.Where(p => p.ID == model.periodo && p.TIPO_PAGO == model.TIpoPago).Select(p => p.FECHA_HASTA).FirstOrDefault();
                 int? dias = db.TIPO_PAGO.Where(t => t.ID == model.TIpoPago).Select(t => t.DIAS).FirstOrDefault();
                 DateTime fechaPrimerPago = fechaPago.AddDays(Convert.ToDouble(dias));
 
@@ -713,7 +713,7 @@ namespace QuadeVan.Controllers
                 double disponible = 0d;
                 double capacidadPago = 0d;
 
-                DateTime fechaPago = db.PERIODO.Where(p => p.ID == model.periodo).Select(p => p.FECHA_HASTA).FirstOrDefault();
+                DateTime fechaPago = db.PERIODO.Where(p => p.ID == model.periodo && p.TIPO_PAGO == model.TIpoPago).Select(p => p.FECHA_HASTA).FirstOrDefault();
                 int? dias = db.TIPO_PAGO.Where(t => t.ID == model.TIpoPago).Select(t => t.DIAS).FirstOrDefault();
                 DateTime fechaPrimerPago = fechaPago.AddDays(Convert.ToDouble(dias));
 
@@ -914,7 +914,7 @@ namespace QuadeVan.Controllers
 
                 // This uses FECHA_DESDE where the other actions use FECHA_HASTA, so the first date
                 // lands one period earlier relative to the period.
-                DateTime fechaPago = db.PERIODO.Where(p => p.ID == model.periodo).Select(p => p.FECHA_DESDE).FirstOrDefault();
+                DateTime fechaPago = db.PERIODO.Where(p => p.ID == model.periodo && p.TIPO_PAGO == model.TIpoPago).Select(p => p.FECHA_DESDE).FirstOrDefault();
                 int? dias = db.TIPO_PAGO.Where(t => t.ID == model.TIpoPago).Select(t => t.DIAS).FirstOrDefault();
                 DateTime fechaPrimerPago = fechaPago.AddDays(Convert.ToDouble(dias));
 
@@ -1057,7 +1057,7 @@ namespace QuadeVan.Controllers
                 double disponible = 0d;
                 double capacidadPago = 0d;
 
-                DateTime fechaPago = db.PERIODO.Where(p => p.ID == model.periodo).Select(p => p.FECHA_HASTA).FirstOrDefault();
+                DateTime fechaPago = db.PERIODO.Where(p => p.ID == model.periodo && p.TIPO_PAGO == model.TIpoPago).Select(p => p.FECHA_HASTA).FirstOrDefault();
                 int? dias = db.TIPO_PAGO.Where(t => t.ID == model.TIpoPago).Select(t => t.DIAS).FirstOrDefault();
                 DateTime fechaPrimerPago = fechaPago.AddDays(Convert.ToDouble(dias));
 
@@ -1285,7 +1285,7 @@ namespace QuadeVan.Controllers
                 if (!string.IsNullOrEmpty(PeriodoInicio))
                 {
                     decimal interes = db.PRESTAMO_CONFIG.Where(c => c.TIPO_PRESTAMO == 3 && c.TIPO_PAGO == dato_socio.TIPO_PAGO).Select(c => c.INTERES).FirstOrDefault();
-                    DateTime fechaDesde = db.PERIODO.Where(a => a.ID == PeriodoInicio).Select(a => a.FECHA_DESDE).FirstOrDefault();
+                    DateTime fechaDesde = db.PERIODO.Where(a => a.ID == PeriodoInicio && a.TIPO_PAGO == dato_socio.TIPO_PAGO).Select(a => a.FECHA_DESDE).FirstOrDefault();
 
                     double tasa = Convert.ToDouble(interes) / 100d;
                     double saldo = Convert.ToDouble(Monto);

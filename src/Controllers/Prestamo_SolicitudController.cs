@@ -235,7 +235,7 @@ namespace QuadeVan.Controllers
                         // The first installment date is the end of the chosen period plus the day
                         // count of the payment type. For example, a FECHA_HASTA of the 15th plus
                         // DIAS 15 gives the 30th.
-                        var fecha_pago = db.PERIODO.Where(p => p.ID == solicitud.PERIODO).Select(p => p.FECHA_HASTA).FirstOrDefault();
+                        var fecha_pago = db.PERIODO.Where(p => p.ID == solicitud.PERIODO && p.TIPO_PAGO == solicitud.TIPO_PAGO).Select(p => p.FECHA_HASTA).FirstOrDefault();
                         var Cant_dias = db.TIPO_PAGO.Where(t => t.ID == solicitud.TIPO_PAGO).Select(t => t.DIAS).FirstOrDefault();
 
                         // If the period or payment type is not found, FirstOrDefault gives
@@ -1269,7 +1269,7 @@ namespace QuadeVan.Controllers
                     int Antiguedad_Soc = int.Parse(antiguedad.Antiguedad.ToString());
 
                     //Calculamos el tipo de cambio por el periodo 
-                    var fecha_periodo = db.PERIODO.Where(f => f.ID == PeriodoInicio).Select(f => f.FECHA_HASTA).FirstOrDefault();
+                    var fecha_periodo = db.PERIODO.Where(f => f.ID == PeriodoInicio && f.TIPO_PAGO == dato_socio.TIPO_PAGO).Select(f => f.FECHA_HASTA).FirstOrDefault();
                     // tCambio is read but not used in the calculation below.
                     decimal tCambio = SolicitudLogic.GetTipoCambio(fecha_periodo);
 

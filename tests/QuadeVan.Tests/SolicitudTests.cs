@@ -112,6 +112,37 @@ namespace QuadeVan.Tests
             }
         }
 
+        [Fact]
+        public void First_payment_dates_come_from_the_period_of_the_members_own_pay_type()
+        {
+            TipoPago(1005, 14);
+            TipoPago(1006, 15);
+            Config(2, 1006, 0.9m, 12, 24);
+            Config(3, 1006, 2m, 10, 24);
+            Periodo("23", "2083", 1005, new DateTime(2083, 11, 20), new DateTime(2083, 12, 3));   // the other pay type's row, first
+            Periodo("23", "2083", 1006, new DateTime(2083, 12, 1), new DateTime(2083, 12, 15));
+            int socio = Socio(1006, DateTime.Today.AddMonths(-20), salario: 12000m);
+
+            var simulacion = Json(Post<Prestamo_SolicitudController>("Disponibilidad_Credito", new
+            {
+                Socio = socio, Derecho = "1.5x1", DescPeriodo = "23/2083", Salario = "12,000.00", Cuota_Ahorro = "300.00",
+                Saldo_Ahorro = "0.00", Saldo_Deuda = "0.00", Saldo_Aportacion = "0.00", TipoPrestamo = 2, Monto_Solicitado = 600m, Plazo = 6
+            }));
+            var rapida = Json(Post<CajaRapidaController>("Disponibilidad_Credito", new
+            {
+                Socio = socio, Salario = 12000m, Cuota_Ahorro = 25m, TIpoPago = 1006, TipoPrestamo = 3, derecho = "1.5x1", periodo = "232083", Monto_solicitado = 600m, plazo = 2, TIPO_DEDUCCION = 1
+            }));
+
+            Assert.True((bool)simulacion["r"], (string)simulacion["m"]);
+            Assert.True((bool)rapida["result"], (string)rapida["mensaje"]);
+            using (var db = new QuadeVanEntities())
+            {
+                int temp = (int)simulacion["tempKey"], prestamo = (int)rapida["prestamo"];
+                Assert.Equal(new DateTime(2083, 12, 30), db.PRESTAMO_DETALLE_TEMP.Where(d => d.PRESTAMO == temp).Min(d => d.FECHA));
+                Assert.Equal(new DateTime(2083, 12, 30), db.PRESTAMO_TEMP.Single(p => p.ID == prestamo).FECHA_INICIO);
+            }
+        }
+
         [Theory]
         [InlineData("ColocacionPrestamos")]
         [InlineData("SaldosPorAgencia")]
