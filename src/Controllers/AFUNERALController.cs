@@ -433,6 +433,7 @@ namespace QuadeVan.Controllers
         public ActionResult DeleteConfirmed(int id, string periodo, int tipo_pago)
         {
             AYUDA_FUNERAL aYUDA_FUNERAL = db.AYUDA_FUNERAL.Find(periodo, id, tipo_pago);
+            db.AYUDA_FUNERAL_DET.RemoveRange(db.AYUDA_FUNERAL_DET.Where(p => p.PERIODO == periodo && p.TIPO_PAGO == tipo_pago && p.SOCIO_OCURRENCIA == id));
             db.AYUDA_FUNERAL.Remove(aYUDA_FUNERAL);
             db.SaveChanges();
             return RedirectToAction("Index");        

@@ -124,6 +124,8 @@ namespace QuadeVan.Tests
             int socio = Socio(186);
             Sql("INSERT INTO \"AYUDA_FUNERAL\" (\"PERIODO\", \"SOCIO\", \"TIPO_PAGO\", \"TIPO_PAGO_SOCIO\", \"PARENTESCO\", \"FECHA_OCURRENCIA\", \"NOMBRE_FALLECIDO\", \"USUARIO_CREACION\", \"APLICADO\", \"ROC\", \"CONSECUTIVO\") " +
                 "VALUES ('012088', {0}, 186, 186, 4, '2088-01-05', 'Madre', 'admin', 'S', 'R-186', 'FUNERAL')", socio);
+            Sql("INSERT INTO \"AYUDA_FUNERAL_DET\" (\"PERIODO\", \"LINEA\", \"SOCIO_OCURRENCIA\", \"SOCIO\", \"TIPO_PAGO\", \"TIPO_PAGO_SOCIO\", \"MONTO\", \"PAGADO\") " +
+                "VALUES ('012088', 1, {0}, {1}, 186, 186, 10, 'N')", socio, Socio(186));
             var clave = new { id = socio, periodo = "012088", tipo_pago = 186 };
 
             Assert.Contains((List<AYUDA_FUNERAL>)((ViewResult)Get<AFUNERALController>("Index")).Model, a => a.SOCIO == socio && a.TIPO_PAGO == 186);
@@ -146,6 +148,7 @@ namespace QuadeVan.Tests
             Assert.Equal("Madre del socio", ((AYUDA_FUNERAL)((ViewResult)Get<AFUNERALController>("Delete", clave)).Model).NOMBRE_FALLECIDO);
             Post<AFUNERALController>("Delete", null, clave);
             Assert.Equal(0, Scalar("SELECT COUNT(*)::int FROM \"AYUDA_FUNERAL\" WHERE \"TIPO_PAGO\" = 186"));
+            Assert.Equal(0, Scalar("SELECT COUNT(*)::int FROM \"AYUDA_FUNERAL_DET\" WHERE \"TIPO_PAGO\" = 186"));
         }
 
         [Fact]
