@@ -34,11 +34,12 @@ function texto(v) {
 }
 
 // Fills the table element (or its id) with one row per object, columns taken from the first object.
+// With no objects its one "Sin datos" row goes in the head, so the table has no body to add links to.
 function tabla(el, filas) {
     el = typeof el === 'string' ? document.getElementById(el) : el;
     filas = [].concat(filas || []);
     el.innerHTML = '';
-    if (!filas.length) { el.insertRow().insertCell().textContent = 'Sin datos'; return; }
+    if (!filas.length) { el.createTHead().insertRow().insertCell().textContent = 'Sin datos'; return; }
     var campos = Object.keys(filas[0]);
     var th = el.createTHead().insertRow();
     campos.forEach(function (c) { th.appendChild(document.createElement('th')).textContent = c; });
