@@ -55,7 +55,7 @@ namespace QuadeVan.Controllers
                     {
                     string PERIODO_C(int id__)
                         {
-                            return db.PERIODO.Where(p => p.ID == periodo && p.ESTADO == "C").Select(p => p.ID).FirstOrDefault();
+                            return db.PERIODO.Where(p => p.ID == periodo && p.TIPO_PAGO == id__ && p.ESTADO == "C").Select(p => p.ID).FirstOrDefault();
                         }
 
                         var periodo_p = PERIODO_C(Convert.ToInt32(tipoPago));

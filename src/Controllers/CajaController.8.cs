@@ -188,7 +188,7 @@ namespace QuadeVan.Controllers
                 else
                 {
                     var estadoPeriodo = (from x in this.db.PERIODO
-                                         where x.ID == per
+                                         where x.ID == per && x.TIPO_PAGO == gettipopago
                                          select x.ESTADO).FirstOrDefault();
                     // Only periods whose ESTADO is "A" allow a payout. Any other state, or a
                     // missing period, gives the closed-period message.

@@ -259,6 +259,19 @@ namespace QuadeVan.Tests
             Assert.Equal("N", Texto("SELECT \"ANULADA\" FROM \"CAJA\" WHERE \"ID\" = {0} AND \"CONSECUTIVO\" = {1}", cerrado.Item1, cerrado.Item2));
         }
 
+        [Fact]
+        public void A_closed_period_of_another_pay_type_with_the_same_ID_refuses_neither_the_annulment_nor_the_funeral_aid_amount()
+        {
+            Socio(136, "08");
+            Sql("UPDATE \"PERIODO\" SET \"ESTADO\" = 'C' WHERE \"ID\" = '082091' AND \"TIPO_PAGO\" = 136");
+            int socio = Socio(137, "08");
+            var recibo = Create(new { transaccion = 7, FormaPago = "D", minuta = "M-137", socio, monto_dolar = 10m, tc = 36.5m });
+
+            Anular(recibo);
+            var funeral = Json(Mvc.Post<CajaController>("GetMontoAyudaFuneral", new { socio, periodo = "08/2091", socio_ocur = socio }));
+            Assert.Equal("No hay ayuda funeral que recibir.", (string)funeral["M"]);
+        }
+
         // ---- data helpers (plain SQL, values as parameters) ----
 
         /// <summary>A member of a pay type of its own, with period NN/2091 of that pay type holding today (none if numero is null).</summary>
