@@ -252,7 +252,7 @@ namespace QuadeVan.Controllers
                                     else if (caja.TRANSACCION == 7 || caja.TRANSACCION == 8)
                                     {
 
-                                        int idAhorroDet = (from d in db.AHORRO_DETALLE where d.ROC == id select d.ID).FirstOrDefault();
+                                        int idAhorroDet = (from d in db.AHORRO_DETALLE where d.ROC == id && d.CONSECUTIVO == CONSECUTIVO select d.ID).FirstOrDefault();
 
                                         var tipo_pago = (from p in db.PERSONA where p.ID == caja.SOCIO select p.TIPO_PAGO).FirstOrDefault();
                                         var periodo1 =
@@ -421,8 +421,8 @@ namespace QuadeVan.Controllers
                                         db.SaveChanges();
                                     }
 
-                                    //DEVUELVE AL FONDO LO QUE MOVIERON DIVISAS (1, 2) Y AYUDA FUNERAL EN EFECTIVO (4)
-                                    if (caja.TRANSACCION == 1 || caja.TRANSACCION == 2 || (caja.TRANSACCION == 4 && string.IsNullOrEmpty(caja.NUMERO_DEPOSITO)))
+                                    //DEVUELVE AL FONDO LO QUE MOVIERON DIVISAS (1, 2), RETIRO DE APORTACIONES (17) Y AYUDA FUNERAL EN EFECTIVO (4)
+                                    if (caja.TRANSACCION == 1 || caja.TRANSACCION == 2 || caja.TRANSACCION == 17 || (caja.TRANSACCION == 4 && string.IsNullOrEmpty(caja.NUMERO_DEPOSITO)))
                                     {
                                         var fondoDiv2 = db.TIPO_FONDO.Find(caja.FONDO);
                                         var monto = fondoDiv2.MONEDA == 1 ? caja.DOLAR : caja.CORDOBA;
@@ -447,6 +447,7 @@ namespace QuadeVan.Controllers
                                             ViewBag.Message += mensaje;
                                         }
                                     }
+                                    return View(caja);
                                 }
                             }
 

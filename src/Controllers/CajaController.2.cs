@@ -80,7 +80,7 @@ namespace QuadeVan.Controllers
                 }
 
                 //si no existe en la base de datos 
-                if (consecutivo.Count() == 0)
+                if (string.IsNullOrEmpty(consecutivo))
                 {
                     Error = false;
                     ErrorDescripcion = "Debe configurar un consecutivo para la Caja";
@@ -809,11 +809,11 @@ namespace QuadeVan.Controllers
                                                                 }
 
                                                                 //Buscando el tipo de fondo
-                                                                TIPO_FONDO tp = db.TIPO_FONDO.Find(tipo);
+                                                                TIPO_FONDO tp = cre.TIPO_FONDO.Find(tipo);
                                                                 tp.SALDO_ACTUAL = actual + caja.monto_cordoba;
                                                                 tp.SALDO_RESTANTE = restante - Convert.ToDecimal(caja.monto_cordoba);
-                                                                db.Entry(tp).State = EntityState.Modified;
-                                                                db.SaveChanges();
+                                                                cre.Entry(tp).State = EntityState.Modified;
+                                                                cre.SaveChanges();
                                                                 dato2 = caja.transaccion;
 
                                                                 dato2 = caja.transaccion;
@@ -831,6 +831,8 @@ namespace QuadeVan.Controllers
 
                                                             var cad = new CAJA_DETALLE()
                                                             {
+                                                                ID_CAJA = cajas.ID,
+                                                                CONSECUTIVO = caja.consecutivo,
                                                                 TRANSACCION_CAJA = 0,
                                                                 CUOTA = 1,
                                                                 CANTIDAD = MontoG,
@@ -838,7 +840,19 @@ namespace QuadeVan.Controllers
                                                                 SALDO_ACTUAL = 0.00M,
                                                                 PERIODO = periodo
                                                             };
+                                                            cre.CAJA_DETALLE.Add(cad);
+                                                            cre.SaveChanges();
                                                             var df = db.AYUDA_FUNERAL_DET.Where(a => a.PERIODO == periodo && a.SOCIO_OCURRENCIA == caja.socio_ocurrencia && a.SOCIO == caja.socio).FirstOrDefault();
+                                                            if (df == null)
+                                                            {
+                                                                dbtran.Rollback();
+                                                                Error = false;
+                                                                ErrorDescripcion = "No hay ayuda funeral que recibir.";
+                                                                return new JsonResult
+                                                                {
+                                                                    Data = new { Error, ErrorDescripcion, LoteDiario, SolicitudTraccionCaja, dato, dato2, caja.consecutivo }
+                                                                };
+                                                            }
 
                                                             df.PAGADO = "S";
                                                             df.FECHA_PAGO = DateTime.Now;
@@ -1321,6 +1335,8 @@ namespace QuadeVan.Controllers
                                                     EXTRAORDINARIO = false,//deposito no extraordinario
                                                     USUARIO_TRANSACCION = User.Identity.GetUserName(),//usuario que hizo la transaccion
                                                     ROC = cajas.ID,//referencia extreno
+                                                    CONSECUTIVO = caja.consecutivo,
+                                                    TRANSACCION_CAJA = caja.transaccion,
                                                     PERIODO = periodo_caja,//periodo actual
                                                     TIPO_PAGO = Convert.ToInt32(socio.TIPO_PAGO), //Tipo de pago del Socio
                                                     CONCEPTO = "Deposito de Ahorro"

@@ -184,25 +184,25 @@ namespace QuadeVan.Controllers
                                                             }
                                                         }
                                                     }
-                                                    var fondo2 = db.TIPO_FONDO.Find(fondo);
+                                                    var fondo2 = context.TIPO_FONDO.Find(fondo);
                                                     fondo2.SALDO_ACTUAL = Saldo_ac_dolar;
                                                     fondo2.SALDO_RESTANTE = Saldo_re_dolar - caja.monto_cordoba;
-                                                    db.Entry(fondo2).State = EntityState.Modified;
-                                                    db.SaveChanges();
+                                                    context.Entry(fondo2).State = EntityState.Modified;
+                                                    context.SaveChanges();
                                                     transa = caja.transaccion;
                                                 }
                                                 foreach (var help in caja.helpfuneral)
                                                 {
-                                                    AYUDA_FUNERAL help2 = db.AYUDA_FUNERAL.Find(help.PERIODO, caja.socio_ocurrencia, help.TIPO_PAGO);
+                                                    AYUDA_FUNERAL help2 = context.AYUDA_FUNERAL.Find(help.PERIODO, caja.socio_ocurrencia, help.TIPO_PAGO);
                                                     if(help2 != null)
                                                     {
-                                                        db.Entry(help2).State = EntityState.Modified;
+                                                        context.Entry(help2).State = EntityState.Modified;
                                                         help2.APLICADO = "S";
                                                         help2.FECHA_APLICACION = DateTime.Now;
                                                         help2.USUARIO_APLICO = User.Identity.GetUserName();
                                                         help2.ROC = Transaccion;
                                                         help2.CONSECUTIVO = caja.consecutivo;
-                                                        db.SaveChanges();
+                                                        context.SaveChanges();
                                                     }
   
                                                 }
@@ -397,6 +397,11 @@ namespace QuadeVan.Controllers
                                             var aportacion = db.APORTACION.Find(caja.aportacion);
                                             aportacion.RETIROS = aportacion.RETIROS + caja.monto_cordoba;
                                             db.Entry(aportacion).State = EntityState.Modified;
+                                            db.SaveChanges();
+                                            var fondo2 = db.TIPO_FONDO.Find(fondo);
+                                            fondo2.SALDO_ACTUAL = Saldo_ac_dolar;
+                                            fondo2.SALDO_RESTANTE = Saldo_re_dolar - caja.monto_cordoba;
+                                            db.Entry(fondo2).State = EntityState.Modified;
                                             db.SaveChanges();
                                             bandera = true;
                                         }

@@ -250,7 +250,7 @@ namespace QuadeVan.Controllers
                         c.AMORTIZACION,
                         c.INTERES
 
-                    }).Take(cuotasMes).OrderBy(x => x.ID).ToList();
+                    }).OrderBy(x => x.ID).Take(cuotasMes).ToList();
 
                     // 19.03.2022, se obtienen las cuotas que se han pagado para determinar el comienzo del calculo
                     var query = db.PRESTAMO_DETALLE.Where(c => c.PAGADA == "S" && c.PRESTAMO == prestamo);

@@ -372,6 +372,8 @@ namespace QuadeVan.Controllers
                                     EXTRAORDINARIO = false,
                                     USUARIO_TRANSACCION = User.Identity.GetUserName(),
                                     ROC = caja.ID,
+                                    CONSECUTIVO = caja.CONSECUTIVO,
+                                    TRANSACCION_CAJA = caja.TRANSACCION,
                                     PERIODO = PeriodoInicio.ToString(),
                                     CONCEPTO = "Depósito de Ahorro, a través de aplicación de planilla ",
                                     PLANILLA = "0",

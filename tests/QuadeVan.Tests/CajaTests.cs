@@ -105,6 +105,19 @@ namespace QuadeVan.Tests
         }
 
         [Fact]
+        public void Partial_early_repayment_sums_the_next_due_instalments()
+        {
+            int socio = Socio(138, null);
+            int prestamo = Prestamo(socio, 138, tipo: 1, desembolso: "S");
+            for (int n = 8; n >= 1; n--) Cuota(prestamo, n);                  // stored last first
+            Sql("UPDATE \"PRESTAMO_DETALLE\" SET \"CUOTA\" = 100 + \"CANT_CUOTA\" WHERE \"PRESTAMO\" = {0}", prestamo);
+
+            var dato = Json(Mvc.Post<CajaController>("GetDatoPrestamo", new { prestamo, paga = "CT" }));
+
+            Assert.Equal(new[] { 2m, 101m + 102m }, new[] { (decimal)dato["cantMeses"], (decimal)dato["total"] });
+        }
+
+        [Fact]
         public void Savings_applied_to_a_loan_once_per_period_and_given_back_by_the_annulment()
         {
             int socio = Socio(125, "05", ahorro: 1000m);
@@ -156,7 +169,7 @@ namespace QuadeVan.Tests
         }
 
         [Fact]
-        public void Funeral_aid_is_collected_and_paid_out_moving_the_fund_and_the_annulments_unpay_the_charge_and_the_aid_and_give_the_fund_back()
+        public void Funeral_aid_is_collected_with_its_detail_line_and_paid_out_moving_the_fund_a_collection_without_a_charge_is_refused_and_the_annulments_unpay_the_charge_and_the_aid_and_give_the_fund_back()
         {
             int fallecido = Socio(128, "05");
             int socio = Socio(128, null);
@@ -168,7 +181,12 @@ namespace QuadeVan.Tests
 
             var cobro = Json(Mvc.Post<CajaController>("GetMontoAyudaFuneral", new { socio, periodo = "05/2091", socio_ocur = fallecido }));
             var recibo = Create(new { transaccion = 4, FormaPago = "E", socio, socio_ocurrencia = fallecido, periodesc_funeral = "05/2091", monto_cordoba = 25m, tc = 36.5m });
+            var c = Consecutivo(4);
+            var sinCargo = Json(Mvc.Post<CajaController>("Create", new { transaccion = 4, ID = (string)c["UltimoValor"], consecutivo = (string)c["Consecutivo"], FormaPago = "E",
+                                                                         socio, socio_ocurrencia = socio, periodesc_funeral = "05/2091", monto_cordoba = 25m, tc = 36.5m }));
             Assert.Equal(25m, (decimal)cobro["TOTALPAGOAF"]);
+            Assert.Equal(25, Scalar("SELECT \"CANTIDAD\"::int FROM \"CAJA_DETALLE\" WHERE \"ID_CAJA\" = {0} AND \"CONSECUTIVO\" = {1}", recibo.Item1, recibo.Item2));
+            Assert.Equal("No hay ayuda funeral que recibir.", (string)sinCargo["ErrorDescripcion"]);
             Assert.Equal(new[] { 49975m, 25m }, FondoSaldos(4));
             Anular(recibo);                                                   // period "052091": its leading zero must survive
             Assert.Equal(new[] { 50000m, 0m }, FondoSaldos(4));
@@ -205,12 +223,13 @@ namespace QuadeVan.Tests
         }
 
         [Fact]
-        public void Contribution_withdrawal_up_to_what_was_paid_less_what_was_withdrawn_and_its_annulment_restores_the_withdrawals()
+        public void Contribution_withdrawal_up_to_what_was_paid_less_what_was_withdrawn_moves_the_fund_and_its_annulment_restores_the_withdrawals_and_the_fund()
         {
             int socio = Socio(130, "05");
             int aportacion = Scalar("SELECT \"ID\" FROM \"APORTACION\" WHERE \"SOCIO\" = {0}", socio);
             Sql("INSERT INTO \"APORTACION_DETALLE\" (\"ID\", \"APORTACION\", \"CUOTA\", \"MONTO\", \"FECHA_TRANSACCION\", \"ANIO\", \"PERIODO\", \"TIPO_PAGO\", \"PAGADO\") " +
                 "VALUES (5000000 + {0} * 10 + 1, {0}, 1, 300, now(), 2091, '052091', 130, 'S')", aportacion);
+            Fondo(3, restante: 100000m, actual: 0m);
 
             var demasiado = Json(Mvc.Run<CajaController>("POST", "Retiro", new NameValueCollection(), Formulario(17, socio, "E", ("aportacion", aportacion.ToString()), ("monto_cordoba", "301")), Admin));
             var r = Json(Mvc.Run<CajaController>("POST", "Retiro", new NameValueCollection(), Formulario(17, socio, "E", ("aportacion", aportacion.ToString()), ("monto_cordoba", "120")), Admin));
@@ -218,10 +237,12 @@ namespace QuadeVan.Tests
             Assert.StartsWith("El monto es mayor que el total de aportacion del socio:300", (string)demasiado["Mensaje"]);
             Assert.True((bool)r["Error"], (string)r["Mensaje"]);
             Assert.Equal(120, Scalar("SELECT \"RETIROS\"::int FROM \"APORTACION\" WHERE \"ID\" = {0}", aportacion));
+            Assert.Equal(new[] { 99880m, 120m }, FondoSaldos(3));
             var resto = Json(Mvc.Run<CajaController>("POST", "Retiro", new NameValueCollection(), Formulario(17, socio, "E", ("aportacion", aportacion.ToString()), ("monto_cordoba", "181")), Admin));
             Assert.StartsWith("El monto es mayor que el total de aportacion del socio:", (string)resto["Mensaje"]);
             Anular(Tuple.Create((string)r["ROC"], (string)r["consecu"]));
             Assert.Equal(0, Scalar("SELECT \"RETIROS\"::int FROM \"APORTACION\" WHERE \"ID\" = {0}", aportacion));
+            Assert.Equal(new[] { 100000m, 0m }, FondoSaldos(3));
         }
 
         [Fact]
