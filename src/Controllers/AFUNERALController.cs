@@ -161,6 +161,7 @@ namespace QuadeVan.Controllers
         // Para protegerse de ataques de creación excesiva, habilite las propiedades específicas a las que desea enlazar. Para obtener 
         // más detalles, vea https://go.microsoft.com/fwlink/?LinkId=317598.
         [HttpPost]
+        [ValidateAntiForgeryToken]
 
         /// Guadar datos de ayuda Funeral
         public ActionResult Create(FuneralViewModel model)
@@ -433,6 +434,10 @@ namespace QuadeVan.Controllers
         public ActionResult DeleteConfirmed(int id, string periodo, int tipo_pago)
         {
             AYUDA_FUNERAL aYUDA_FUNERAL = db.AYUDA_FUNERAL.Find(periodo, id, tipo_pago);
+            if (aYUDA_FUNERAL == null)
+            {
+                return HttpNotFound();
+            }
             db.AYUDA_FUNERAL_DET.RemoveRange(db.AYUDA_FUNERAL_DET.Where(p => p.PERIODO == periodo && p.TIPO_PAGO == tipo_pago && p.SOCIO_OCURRENCIA == id));
             db.AYUDA_FUNERAL.Remove(aYUDA_FUNERAL);
             db.SaveChanges();
@@ -476,6 +481,7 @@ namespace QuadeVan.Controllers
 
 
         [HttpPost]
+        [ValidateAntiForgeryToken]
         public ActionResult Index(FuneralViewModel model)
         {
             
@@ -501,6 +507,8 @@ namespace QuadeVan.Controllers
             return View(db.AYUDA_FUNERAL.ToList());
         }
 
+        [HttpPost]
+        [ValidateAntiForgeryToken]
         public JsonResult RemovePersonaInactiva(int ID)
         {
             if (ModelState.IsValid)
@@ -524,6 +532,8 @@ namespace QuadeVan.Controllers
         }
 
 
+        [HttpPost]
+        [ValidateAntiForgeryToken]
         public JsonResult RemovePersonAactiva(int ID)
         {
             if (ModelState.IsValid)

@@ -145,6 +145,7 @@ namespace QuadeVan.Controllers
                                 ahorro_ext = Convert.ToDecimal(tp);
                             }
 
+                            pp_id = per.ID;
                             var fec_ahorro = (from a in db.AHORRO
                                           join b in db.AHORRO_DETALLE
                                           on a.ID equals b.AHORRO

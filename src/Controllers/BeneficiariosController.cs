@@ -314,12 +314,12 @@ namespace QuadeVan.Controllers
                 }
                 else
                 {
-                    suma = 0;
+                    suma = db.BENEFICIARIOS.Where(b => b.TIPO_BENEFICIARIO == 1 && b.SOCIO == beneficiarios.SOCIO).Select(b => b.PORCENTAJE).Sum() ?? 0;
                 }
 
                 if (beneficiarios.TIPO_BENEFICIARIO == 1)
                 {
-                    if (bene1 > 3)
+                    if ((bene1 - pb1 + 1) > 3)
                     {
                         guardar = false;
                         mostar = "El Socio ya tiene 3 beneficiarios de ahorro";

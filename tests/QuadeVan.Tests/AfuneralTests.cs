@@ -31,12 +31,13 @@ namespace QuadeVan.Tests
         }
 
         [Fact]
-        public void A_member_moves_to_the_exceptions_and_back()
+        public void A_member_moves_to_the_exceptions_and_back_only_by_a_post_with_the_anti_forgery_token()
         {
             int socio = Socio(181);
             bool Activo() => Json(Post<AFUNERALController>("GetPersonaFuneralActivos"))["personas"].Any(p => (int)p["ID"] == socio);
             bool Exceptuado() => Json(Post<AFUNERALController>("GetPersonaFuneralExcepciones"))["personas"].Any(p => (int)p["ID"] == socio);
 
+            Assert.Throws<System.Web.HttpException>(() => Get<AFUNERALController>("RemovePersonAactiva", new { ID = socio }));
             Assert.True(Activo());
             Assert.Equal(socio, ((JsonResult)Post<AFUNERALController>("RemovePersonAactiva", new { ID = socio })).Data);
             Assert.False(Activo());
@@ -44,6 +45,7 @@ namespace QuadeVan.Tests
             Post<AFUNERALController>("RemovePersonaInactiva", new { ID = socio });
             Assert.True(Activo());
             Assert.False(Exceptuado());
+            Assert.All(new[] { "RemovePersonAactiva", "RemovePersonaInactiva", "Create", "Index" }, a => Assert.True(PostConToken<AFUNERALController>(a), a));
         }
 
         [Fact]
@@ -147,6 +149,7 @@ namespace QuadeVan.Tests
 
             Assert.Equal("Madre del socio", ((AYUDA_FUNERAL)((ViewResult)Get<AFUNERALController>("Delete", clave)).Model).NOMBRE_FALLECIDO);
             Post<AFUNERALController>("Delete", null, clave);
+            Assert.IsType<HttpNotFoundResult>(Post<AFUNERALController>("Delete", null, clave));
             Assert.Equal(0, Scalar("SELECT COUNT(*)::int FROM \"AYUDA_FUNERAL\" WHERE \"TIPO_PAGO\" = 186"));
             Assert.Equal(0, Scalar("SELECT COUNT(*)::int FROM \"AYUDA_FUNERAL_DET\" WHERE \"TIPO_PAGO\" = 186"));
         }

@@ -45,20 +45,22 @@ namespace QuadeVan.Tests
         }
 
         [Fact]
-        public void Member_position_shows_the_period_of_today_the_loans_and_the_share_that_may_be_applied()
+        public void Member_position_shows_the_period_of_today_the_loans_the_projection_with_the_periods_deposit_and_the_share_that_may_be_applied()
         {
             int socio = Socio(DateTime.Today.AddMonths(-30), saldo: 4000m);
             int prestamo = Prestamo(socio, "N");
             Cuota(prestamo, 1, DateTime.Today, "N");
             Sql("INSERT INTO \"AHORRO_DETALLE\" (\"AHORRO\", \"TRANSACCION\", \"MONTO\", \"MONEDA\", \"FECHA_TRANSACCION\", \"EXTRAORDINARIO\", \"PERIODO\", \"TIPO_PAGO\") " +
                 "SELECT \"ID\", 'E', 300, 1, now(), true, {1}, {2} FROM \"AHORRO\" WHERE \"SOCIO\" = {0}", socio, Periodo, Pago);
+            Sql("INSERT INTO \"AHORRO_DETALLE\" (\"AHORRO\", \"TRANSACCION\", \"MONTO\", \"MONEDA\", \"FECHA_TRANSACCION\", \"EXTRAORDINARIO\", \"PERIODO\", \"TIPO_PAGO\") " +
+                "SELECT \"ID\", 'E', 20, 1, now(), false, {1}, {2} FROM \"AHORRO\" WHERE \"SOCIO\" = {0}", socio, Periodo, Pago);
 
             var dato = Json(Mvc.Post<AhorroController>("GetDatoSocio", new { Socio = socio }));
             var consulta = Json(Mvc.Post<AhorroController>("Consulta_Ahorro", new { socio }));
             var nadie = Json(Mvc.Post<AhorroController>("GetDatoSocio", new { Socio = 0 }));
 
             Assert.True((bool)dato["existe"], (string)dato["mensaje"]);
-            Assert.Equal(new[] { Periodo, "110.00", "4,000.00" }, new[] { (string)dato["periodo"], (string)dato["monto_ptmo"], (string)dato["ahorro_total"] });
+            Assert.Equal(new[] { Periodo, "110.00", "4,000.00", "3,890.00" }, new[] { (string)dato["periodo"], (string)dato["monto_ptmo"], (string)dato["ahorro_total"], (string)dato["prox_pagare"] });
             Assert.Equal(new object[] { 4000d, 0.25d, 1000d, 1500d, 300d }, new object[] { (double)consulta["monto_inicial"], (double)consulta["tasa"],
                 (double)consulta["monto_permitido"], (double)consulta["max"], (double)consulta["y"] });
             Assert.Equal("El numero de socio No existe", (string)nadie["mensaje"]);

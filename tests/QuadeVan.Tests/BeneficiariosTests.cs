@@ -95,7 +95,7 @@ namespace QuadeVan.Tests
         }
 
         [Fact]
-        public void Edit_saves_a_beneficiary_of_each_type_and_a_member_with_five_children_can_edit_one()
+        public void Edit_saves_a_beneficiary_of_each_type_a_member_with_five_children_can_edit_one_and_a_change_into_savings_keeps_the_savings_limits()
         {
             int socio = Registrar("B8-30", "808-000030-0001A");
             for (int i = 1; i <= 5; i++)
@@ -126,6 +126,15 @@ namespace QuadeVan.Tests
                 Assert.Equal("Fallecimiento dos", db.BENEFICIARIOS.Find(b["830-000003-0001A"].ID).NOMBRE);
                 Assert.Equal(100m, db.BENEFICIARIOS.Find(b["830-000001-0001A"].ID).PORCENTAJE);
             }
+
+            string Cambiar(BENEFICIARIOS x, decimal porcentaje) => (string)Json(Post<BeneficiariosController>("Edit", new
+            {
+                x.ID, x.SOCIO, x.NOMBRE, x.CEDULA, TIPO_BENEFICIARIO = 1, PORCENTAJE = porcentaje, x.PARENTESCO, x.USUARIO_CREACION, x.FECHA_CREACION
+            }))["mensaje"];
+            Assert.Equal("La sumatoria de los porcentaje de los beneficiarios sobre pasa el 100%", Cambiar(b["830-000003-0001A"], 1m));
+            Sql("INSERT INTO \"BENEFICIARIOS\" (\"SOCIO\", \"NOMBRE\", \"TIPO_BENEFICIARIO\", \"PORCENTAJE\", \"PARENTESCO\") VALUES ({0}, 'Ahorro dos', 1, 0, 1), ({0}, 'Ahorro tres', 1, 0, 1)", socio);
+            Assert.Equal("El Socio ya tiene 3 beneficiarios de ahorro", Cambiar(b["830-000003-0001A"], 0m));
+            Assert.Equal("", Editar(b["830-000001-0001A"], "Ahorro", 100m));
         }
 
         [Fact]

@@ -42,6 +42,13 @@ namespace QuadeVan.Tests
             return Run<T>("POST", action, Values(query), Values(form), user ?? Admin);
         }
 
+        /// <summary>Whether the POST action of that name also demands the anti-forgery token, which Run leaves out.</summary>
+        public static bool PostConToken<T>(string action) where T : Controller
+        {
+            return typeof(T).GetMethods().Any(m => m.Name == action && m.IsDefined(typeof(HttpPostAttribute), false)
+                && m.IsDefined(typeof(ValidateAntiForgeryTokenAttribute), false));
+        }
+
         /// <summary>The data of a JSON action result.</summary>
         public static JObject Json(ActionResult result)
         {
