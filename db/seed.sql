@@ -58,7 +58,7 @@ INSERT INTO "TRANSACCION_CAJA" ("ID_TRANSACCION_CAJA", "DESCRIPCION", "FONDO", "
 -- transaction, or else the one with TRANSACCION null (CajaController.2.cs:72-79, 4.cs:51-52, 9.cs:23-36;
 -- AhorroController.cs:928-935 for 6, :1347-1354 for 9). ULTIMO_VALOR is the number the next receipt takes:
 -- it must convert with Convert.ToInt32 (2.cs:93, 4.cs:60) and is then advanced by
--- SolicitudLogic.ProximoCodigo(v, v.Length), which keeps the width, so it starts zero-padded.
+-- SolicitudLogic.ProximoCodigo(v, v.Length + 1), which keeps the width until every position is 9, so it starts zero-padded.
 -- The row of transaction 6 must be called 'RECUPERACION': AhorroController.cs:952/995 writes CAJA.CONSECUTIVO
 -- and advances the counter by that name.
 INSERT INTO "CONSECUTIVOS" ("CONSECUTIVO", "TIPO", "TRANSACCION", "ULTIMO_VALOR") VALUES

@@ -1000,7 +1000,7 @@ namespace QuadeVan.Controllers
                                                             entity.APLICACION_AHORRO.Add(T8);
                                                             entity.SaveChanges();
 
-                                                            var pr = SolicitudLogic.ProximoCodigo(f, f.Length);
+                                                            var pr = SolicitudLogic.ProximoCodigo(f, f.Length + 1);
 
                                                             var J7 = entity.CONSECUTIVOS.Where(p => p.CONSECUTIVO == "RECUPERACION").FirstOrDefault();
 
@@ -1422,7 +1422,7 @@ namespace QuadeVan.Controllers
                                                 entity.APLICACION_AHORRO.Add(T8);
                                                 entity.SaveChanges();
 
-                                                var pr = SolicitudLogic.ProximoCodigo(consec_particular.ULTIMO_VALOR, consec_particular.ULTIMO_VALOR.Length);
+                                                var pr = SolicitudLogic.ProximoCodigo(consec_particular.ULTIMO_VALOR, consec_particular.ULTIMO_VALOR.Length + 1);
 
                                                 var J7 = entity.CONSECUTIVOS.Where(p => p.CONSECUTIVO == consec_particular.CONSECUTIVO).FirstOrDefault();
 

@@ -175,7 +175,7 @@ namespace QuadeVan.Controllers
                                                     cre.SaveChanges();
                                                     LoteDiario = cajas.ID;
                                                     SolicitudTraccionCaja = cajas.ID;
-                                                    var proxc = LogicaNegocio.SolicitudLogic.ProximoCodigo(caja.ID, caja.ID.Length);
+                                                    var proxc = LogicaNegocio.SolicitudLogic.ProximoCodigo(caja.ID, caja.ID.Length + 1);
                                                     var codigo = cre.CONSECUTIVOS.Where(p => p.CONSECUTIVO == caja.consecutivo).FirstOrDefault();
 
                                                     //SE HACE UN UPDATE A LA TABLA CONSECUTIVOS PARA ACTUALIZAR EL ULTIMO VALOR
@@ -373,7 +373,7 @@ namespace QuadeVan.Controllers
                                                         LoteDiario = cajas.ID;
                                                         SolicitudTraccionCaja = cajas.ID;
 
-                                                        var proxc = LogicaNegocio.SolicitudLogic.ProximoCodigo(caja.ID, caja.ID.Length);
+                                                        var proxc = LogicaNegocio.SolicitudLogic.ProximoCodigo(caja.ID, caja.ID.Length + 1);
                                                         var codigo = cre.CONSECUTIVOS.Where(p => p.CONSECUTIVO == caja.consecutivo).FirstOrDefault();
 
                                                         //SE HACE UN UPDATE A LA TABLA CONSECUTIVOS PARA ACTUALIZAR EL ULTIMO VALOR
@@ -735,7 +735,7 @@ namespace QuadeVan.Controllers
                                                             LoteDiario = cajas.ID;
                                                             SolicitudTraccionCaja = cajas.ID;
 
-                                                            var proxc = LogicaNegocio.SolicitudLogic.ProximoCodigo(caja.ID, caja.ID.Length);
+                                                            var proxc = LogicaNegocio.SolicitudLogic.ProximoCodigo(caja.ID, caja.ID.Length + 1);
                                                             var codigo = cre.CONSECUTIVOS.Where(p => p.CONSECUTIVO == caja.consecutivo).FirstOrDefault();
 
                                                             //SE HACE UN UPDATE A LA TABLA CONSECUTIVOS PARA ACTUALIZAR EL ULTIMO VALOR
@@ -1315,7 +1315,7 @@ namespace QuadeVan.Controllers
                                                 LoteDiario = cajas.ID;
                                                 SolicitudTraccionCaja = cajas.ID;
 
-                                                var proxc = LogicaNegocio.SolicitudLogic.ProximoCodigo(caja.ID, caja.ID.Length);
+                                                var proxc = LogicaNegocio.SolicitudLogic.ProximoCodigo(caja.ID, caja.ID.Length + 1);
                                                 var codigo = cre.CONSECUTIVOS.Where(p => p.CONSECUTIVO == caja.consecutivo).FirstOrDefault();
 
                                                 //SE HACE UN UPDATE A LA TABLA CONSECUTIVOS PARA ACTUALIZAR EL ULTIMO VALOR
@@ -1468,7 +1468,7 @@ namespace QuadeVan.Controllers
                                                 TIPO = "D",
                                             };
                                             //Proximo Codigo
-                                            var proxc = LogicaNegocio.SolicitudLogic.ProximoCodigo(caja.ID, caja.ID.Length);
+                                            var proxc = LogicaNegocio.SolicitudLogic.ProximoCodigo(caja.ID, caja.ID.Length + 1);
 
                                             //Buscando el CODIGO en la tabla CONSECUTIVOS
                                             var codigo = cre.CONSECUTIVOS.Where(p => p.CONSECUTIVO == caja.consecutivo).FirstOrDefault();

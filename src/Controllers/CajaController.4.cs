@@ -125,7 +125,7 @@ namespace QuadeVan.Controllers
                                                 context.SaveChanges();
                                                 Transaccion = caj.ID;
                                                 transaccion_string = caj.ID;
-                                                string sig = SolicitudLogic.ProximoCodigo(caja.ID, caja.ID.Length);
+                                                string sig = SolicitudLogic.ProximoCodigo(caja.ID, caja.ID.Length + 1);
                                                 var proximo = context.CONSECUTIVOS.Where(p => p.CONSECUTIVO == caja.consecutivo).FirstOrDefault();
                                                 context.Entry(proximo).State = EntityState.Modified;
                                                 proximo.ULTIMO_VALOR = sig;

@@ -318,10 +318,8 @@ namespace QuadeVan.Controllers
 
                     if (tabla.Rows.Count > 0)
                     {
-                        // Unlike TablaAmortizacion, this rate lookup ignores TIPO_PAGO, so
-                        // TASA_INTERES may come from a different configuration row than the one
-                        // used for the schedule.
-                        decimal tasa = db.PRESTAMO_CONFIG.Where(c => c.TIPO_PRESTAMO == model.TipoPrestamo).Select(c => c.INTERES).FirstOrDefault();
+                        // The rate of the same configuration row as the schedule's (TablaAmortizacion).
+                        decimal tasa = db.PRESTAMO_CONFIG.Where(c => c.TIPO_PRESTAMO == model.TipoPrestamo && c.TIPO_PAGO == model.TIpoPago).Select(c => c.INTERES).FirstOrDefault();
 
                         List<PRESTAMO_DETALLE_TEMP> detalle = tabla.Rows.Cast<DataRow>().Select(row => new PRESTAMO_DETALLE_TEMP
                         {
@@ -559,7 +557,7 @@ namespace QuadeVan.Controllers
                     // receives the figures, with prestamo = 0.
                     if (tabla.Rows.Count > 0 && diferencia == 0d)
                     {
-                        decimal tasa = db.PRESTAMO_CONFIG.Where(c => c.TIPO_PRESTAMO == model.TipoPrestamo).Select(c => c.INTERES).FirstOrDefault();
+                        decimal tasa = db.PRESTAMO_CONFIG.Where(c => c.TIPO_PRESTAMO == model.TipoPrestamo && c.TIPO_PAGO == model.TIpoPago).Select(c => c.INTERES).FirstOrDefault();
                         List<PRESTAMO_DETALLE> detalle = tabla.Rows.Cast<DataRow>().Select(row => CrearDetalle(row)).ToList();
 
                         using (QuadeVanEntities contexto = new QuadeVanEntities())
@@ -781,7 +779,7 @@ namespace QuadeVan.Controllers
 
                     if (tabla.Rows.Count > 0)
                     {
-                        decimal tasa = db.PRESTAMO_CONFIG.Where(c => c.TIPO_PRESTAMO == model.TipoPrestamo).Select(c => c.INTERES).FirstOrDefault();
+                        decimal tasa = db.PRESTAMO_CONFIG.Where(c => c.TIPO_PRESTAMO == model.TipoPrestamo && c.TIPO_PAGO == model.TIpoPago).Select(c => c.INTERES).FirstOrDefault();
                         List<PRESTAMO_DETALLE> detalle = tabla.Rows.Cast<DataRow>().Select(row =>
                         {
                             PRESTAMO_DETALLE item = CrearDetalle(row);
@@ -1153,7 +1151,7 @@ namespace QuadeVan.Controllers
 
                     if (tabla.Rows.Count > 0)
                     {
-                        decimal tasa = db.PRESTAMO_CONFIG.Where(c => c.TIPO_PRESTAMO == model.TipoPrestamo).Select(c => c.INTERES).FirstOrDefault();
+                        decimal tasa = db.PRESTAMO_CONFIG.Where(c => c.TIPO_PRESTAMO == model.TipoPrestamo && c.TIPO_PAGO == model.TIpoPago).Select(c => c.INTERES).FirstOrDefault();
                         List<PRESTAMO_DETALLE> detalle = tabla.Rows.Cast<DataRow>().Select(row => CrearDetalle(row)).ToList();
 
                         using (QuadeVanEntities contexto = new QuadeVanEntities())

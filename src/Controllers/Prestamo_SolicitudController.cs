@@ -758,11 +758,9 @@ namespace QuadeVan.Controllers
                                                     // line.
                                                     diferencia_25_menor += Convert.ToDouble(amortizacion);
                                                     
-                                                    // In this branch, with type 3 and no existing debt,
-                                                    // the installment is compared with the full 40% of
-                                                    // salary rather than with the capacity left after
-                                                    // deductions. The other branches use capacidad_pago.
-                                                    if (diferencia_25_mayor < cuotaFija)
+                                                    // As in the other branches, the installment is
+                                                    // compared with the capacity left after deductions.
+                                                    if (capacidad_pago < cuotaFija)
                                                     {
                                                         succes = false;
                                                         msg += "El socio excede el 40% de su salario, no tiene capacidad de pago suficiente.";

@@ -29,6 +29,10 @@ namespace QuadeVan.Controllers
             decimal PrestamoSolicitado2 = SolicitudLogic.MontoPrestamo(Socio);
 
             var socioS = db.PERSONA.Where(p => p.ID == Socio && p.FECHA_BAJA == null).FirstOrDefault();
+            if (socioS == null)
+            {
+                return HttpNotFound();
+            }
 
             var CuotaAhorro = socioS.CUOTA_AHORRO;
             var ca = CuotaAhorro.ToString("N2");
@@ -73,8 +77,9 @@ namespace QuadeVan.Controllers
             return View(report);
         }
 
-        public ActionResult DocumentViewerPartial()
+        public ActionResult DocumentViewerPartial(int Socio)
         {
+            RptAnalisisCredito(Socio);
 
             return PartialView("_DocumentViewerPartial", report);
         }

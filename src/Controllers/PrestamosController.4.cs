@@ -75,10 +75,10 @@ namespace QuadeVan.Controllers
             ViewBag.TIPO_PAGO = new SelectList(db.TIPO_PAGO.Where(x => x.ID == dato_socio.TIPO_PAGO), "ID", "DESCRIPCION");
             ViewBag.AGENCIA = dato_socio.NOMBRE;
 
-            ViewBag.ID_FIADOR = dato_fiador.ID;
-            ViewBag.NOMBRE_FIADOR = dato_fiador.NOMBRES;
-            ViewBag.EMPLEADO_FIADOR = dato_fiador.NO_EMPLEADO;
-            ViewBag.CEDULA_FIADOR = dato_fiador.CEDULA;
+            ViewBag.ID_FIADOR = dato_fiador?.ID;
+            ViewBag.NOMBRE_FIADOR = dato_fiador?.NOMBRES;
+            ViewBag.EMPLEADO_FIADOR = dato_fiador?.NO_EMPLEADO;
+            ViewBag.CEDULA_FIADOR = dato_fiador?.CEDULA;
 
             ViewBag.TIPO_DEDUCCION = new SelectList(db.TIPO_DEDUCCION.Where(c => c.ID == 1 || c.ID == 2), "ID", "DESCRIPCION");
 

@@ -100,7 +100,7 @@ namespace QuadeVan.Controllers
                         var interesCalculo = Convert.ToDouble(saldoPrestamo) * Convert.ToDouble(TasaTotal);
                         var cuotaCalculo = Convert.ToDouble(formalizacion.MONTO) * Convert.ToDouble(TasaTotal);
                         
-                        cuotaCalculo = Math.Round(cuotaCalculo / tasa, 4);
+                        cuotaCalculo = tasa == 0 ? Math.Round(Convert.ToDouble(formalizacion.MONTO) / NumeroPagosPositivos, 4) : Math.Round(cuotaCalculo / tasa, 4);
 
                         //Calcular amortización
                         interesGenerado = cuotaCalculo - interesCalculo;

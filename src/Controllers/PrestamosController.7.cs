@@ -95,8 +95,8 @@ namespace QuadeVan.Controllers
                                         //TOMAMOS LA FECHA DE LA PRIMERA CUOTA PENDIENTE
                                         FechaConvert = detalle.FECHA;
                                     }
-                                    //TOMAMOS EL SALDO DEL PRIMER PAGO
-                                    SaldoPrincipal = totalInteres - detalle.CUOTA ;
+                                    //SALDO QUE QUEDA DESPUES DE PAGAR HASTA ESTA CUOTA
+                                    SaldoPrincipal = totalInteres - detalles.Take(p1).Sum(d => d.CUOTA);
 
                                     //add row
                                     DataRow row = dt.NewRow();
@@ -170,15 +170,15 @@ namespace QuadeVan.Controllers
                                             context.PRESTAMO.Add(prestamo1);
                                             context.SaveChanges();
                                             prestamo_new = prestamo1.ID;
-                                            IsSuccess = true;
-                                            transaction.Commit();
-                                            Models.PRESTAMO prestamoold = db.PRESTAMO.Find(change.PRESTAMO);
+                                            Models.PRESTAMO prestamoold = context.PRESTAMO.Find(change.PRESTAMO);
                                             prestamoold.USUARIO_MODIFICACION = User.Identity.GetUserName();
                                             prestamoold.FECHA_MODIFICACION = DateTime.Now;
                                             prestamoold.CAMBIO_FIADOR = "S";
                                             prestamoold.ESTADO = 7;
-                                            db.Entry(prestamoold).State = System.Data.Entity.EntityState.Modified;
-                                            db.SaveChanges();
+                                            context.Entry(prestamoold).State = System.Data.Entity.EntityState.Modified;
+                                            context.SaveChanges();
+                                            IsSuccess = true;
+                                            transaction.Commit();
                                         }
                                         catch (Exception ex)
                                         {

@@ -50,6 +50,7 @@ namespace QuadeVan.Controllers
                         if (res.MONTO == 0)
                         {
                             using (var entities = new QuadeVanEntities())
+                            using (var transaccion = entities.Database.BeginTransaction())
                             {
 
                                 var prestamo_solicitud = new PRESTAMO_SOLICITUD
@@ -74,30 +75,32 @@ namespace QuadeVan.Controllers
                                 NewSolicitud = prestamo_solicitud.ID;
                                 foreach (ReestructuracionDetalleViewModel item in res.ReestructuracionDetalle)
                                 {
-                                    PRESTAMO pres = db.PRESTAMO.Find(item.prestamo);
+                                    PRESTAMO pres = entities.PRESTAMO.Find(item.prestamo);
                                     pres.REESTRUCTURACION = "S";
                                     pres.ESTADO = 7; //Estado reestructurado
                                     pres.PRESTAMO_OLD = NewSolicitud;
-                                    db.Entry(pres).State = EntityState.Modified;
+                                    entities.Entry(pres).State = EntityState.Modified;
 
-                                    db.SaveChanges();
-                                    List<PRESTAMO_DETALLE> pd = db.PRESTAMO_DETALLE.Where(d => d.PRESTAMO == pres.ID && d.PAGADA == "N").ToList<PRESTAMO_DETALLE>();
+                                    entities.SaveChanges();
+                                    List<PRESTAMO_DETALLE> pd = entities.PRESTAMO_DETALLE.Where(d => d.PRESTAMO == pres.ID && d.PAGADA == "N").ToList<PRESTAMO_DETALLE>();
                                     foreach (var item2 in pd)
                                     {
-                                        PRESTAMO_DETALLE pdet = db.PRESTAMO_DETALLE.Find(item2.ID);
+                                        PRESTAMO_DETALLE pdet = entities.PRESTAMO_DETALLE.Find(item2.ID);
                                         pdet.PAGADA = "S";
                                         pdet.FECHA_PAGO = DateTime.Now;
                                         pdet.USUARIO_PAGO = User.Identity.GetUserName();
-                                        db.Entry(pdet).State = EntityState.Modified;
-                                        db.SaveChanges();
+                                        entities.Entry(pdet).State = EntityState.Modified;
+                                        entities.SaveChanges();
                                     }
                                 }
+                                transaccion.Commit();
                                 msg = true;
                             }
                         }
                         else if (Math.Round(res.MONTO, 2) >= Math.Round(total, 2))
                         {
                             using (var entities = new QuadeVanEntities())
+                            using (var transaccion = entities.Database.BeginTransaction())
                             {
 
                                 var prestamo_solicitud = new PRESTAMO_SOLICITUD
@@ -122,24 +125,25 @@ namespace QuadeVan.Controllers
                                 NewSolicitud = prestamo_solicitud.ID;
                                 foreach (ReestructuracionDetalleViewModel item in res.ReestructuracionDetalle)
                                 {
-                                    PRESTAMO pres = db.PRESTAMO.Find(item.prestamo);
+                                    PRESTAMO pres = entities.PRESTAMO.Find(item.prestamo);
                                     pres.REESTRUCTURACION = "S";
                                     pres.ESTADO = 7; //Estado reestructurado
                                     pres.PRESTAMO_OLD = NewSolicitud;
-                                    db.Entry(pres).State = EntityState.Modified;
+                                    entities.Entry(pres).State = EntityState.Modified;
 
-                                    db.SaveChanges();
-                                    List<PRESTAMO_DETALLE> pd = db.PRESTAMO_DETALLE.Where(d => d.PRESTAMO == pres.ID && d.PAGADA == "N").ToList<PRESTAMO_DETALLE>();
+                                    entities.SaveChanges();
+                                    List<PRESTAMO_DETALLE> pd = entities.PRESTAMO_DETALLE.Where(d => d.PRESTAMO == pres.ID && d.PAGADA == "N").ToList<PRESTAMO_DETALLE>();
                                     foreach (var item2 in pd)
                                     {
-                                        PRESTAMO_DETALLE pdet = db.PRESTAMO_DETALLE.Find(item2.ID);
+                                        PRESTAMO_DETALLE pdet = entities.PRESTAMO_DETALLE.Find(item2.ID);
                                         pdet.PAGADA = "S";
                                         pdet.FECHA_PAGO = DateTime.Now;
                                         pdet.USUARIO_PAGO = User.Identity.GetUserName();
-                                        db.Entry(pdet).State = EntityState.Modified;
-                                        db.SaveChanges();
+                                        entities.Entry(pdet).State = EntityState.Modified;
+                                        entities.SaveChanges();
                                     }
                                 }
+                                transaccion.Commit();
                                 msg = true;
                             }
                         }

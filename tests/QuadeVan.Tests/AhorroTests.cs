@@ -45,7 +45,7 @@ namespace QuadeVan.Tests
         }
 
         [Fact]
-        public void Member_position_shows_the_period_of_today_the_loans_the_projection_with_the_periods_deposit_and_the_share_that_may_be_applied()
+        public void Member_position_shows_the_period_of_today_the_loans_even_all_paid_the_projection_with_the_periods_deposit_and_the_share_that_may_be_applied()
         {
             int socio = Socio(DateTime.Today.AddMonths(-30), saldo: 4000m);
             int prestamo = Prestamo(socio, "N");
@@ -58,6 +58,9 @@ namespace QuadeVan.Tests
             var dato = Json(Mvc.Post<AhorroController>("GetDatoSocio", new { Socio = socio }));
             var consulta = Json(Mvc.Post<AhorroController>("Consulta_Ahorro", new { socio }));
             var nadie = Json(Mvc.Post<AhorroController>("GetDatoSocio", new { Socio = 0 }));
+            int pagado = Socio(DateTime.Today.AddMonths(-30), saldo: 100m);
+            Cuota(Prestamo(pagado, "N"), 1, DateTime.Today, "S");
+            Assert.Equal("0.00", (string)Json(Mvc.Post<AhorroController>("GetDatoSocio", new { Socio = pagado }))["monto_ptmo"]);
 
             Assert.True((bool)dato["existe"], (string)dato["mensaje"]);
             Assert.Equal(new[] { Periodo, "110.00", "4,000.00", "3,890.00" }, new[] { (string)dato["periodo"], (string)dato["monto_ptmo"], (string)dato["ahorro_total"], (string)dato["prox_pagare"] });

@@ -13,21 +13,22 @@ namespace QuadeVan.Tests
 
     /// <summary>
     /// The quick-cash jobs of CajaRapidaController. Each test uses a pay type of its own (131 to 135, 14 days, 2 %
-    /// per instalment for loan type 3) with its own periods, and members of its own.
+    /// per instalment for loan type 3, 3 % for 131) with its own periods, and members of its own.
     /// </summary>
     public class CajaRapidaTests
     {
         [Fact]
-        public void Availability_simulation_reports_the_members_figures_and_saves_the_schedule()
+        public void Availability_simulation_reports_the_members_figures_and_saves_the_schedule_with_its_rate()
         {
             TipoPago(131);
+            Sql("UPDATE \"PRESTAMO_CONFIG\" SET \"INTERES\" = 3 WHERE \"ID\" = 131");   // other than the 2 % of pay type 1's row
             Periodo("01", 131, new DateTime(2131, 1, 1), new DateTime(2131, 1, 14));
             int socio = Socio(131, 6, ahorro: 800m);
 
             var r = Json(Post<CajaRapidaController>("Disponibilidad_Credito", Credito(socio, 131, "012131", 1000m, 5)));
 
             Assert.True((bool)r["result"], (string)r["mensaje"]);
-            Assert.Equal(new object[] { 800d, 800d, 1200 * 0.4 - 25, 5, 212.1584 },
+            Assert.Equal(new object[] { 800d, 800d, 1200 * 0.4 - 25, 5, 218.3546 },
                 new object[] { (double)r["ahorros"], (double)r["derecho"], (double)r["capacidad"], (int)r["cuotas"], (double)r["cuota"] });
             using (var db = new QuadeVanEntities())
             {
@@ -36,6 +37,7 @@ namespace QuadeVan.Tests
                 var fechas = temp.PRESTAMO_DETALLE_TEMP.OrderBy(d => d.CANT_CUOTA).Select(d => d.FECHA).ToArray();
                 Assert.Equal(Enumerable.Range(0, 5).Select(n => new DateTime(2131, 1, 28).AddDays(14 * n)), fechas);
                 Assert.Equal(new[] { fechas[0], fechas[4] }, new[] { temp.FECHA_INICIO, temp.FECHA_FIN });
+                Assert.Equal(3m, temp.TASA_INTERES);
             }
         }
 

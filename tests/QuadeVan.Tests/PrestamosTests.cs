@@ -23,7 +23,7 @@ namespace QuadeVan.Tests
     public class PrestamosTests
     {
         [Fact]
-        public void Formalizing_an_approved_application_saves_an_active_loan_with_its_schedule()
+        public void Formalizing_an_approved_application_saves_an_active_loan_with_its_schedule_and_its_page_opens_without_a_guarantor()
         {
             int socio, fiador;
             int solicitud = Aprobada(1011, out socio, out fiador);
@@ -46,6 +46,26 @@ namespace QuadeVan.Tests
                 Assert.Equal(12000m * 0.008m, cuotas[0].INTERES);
             }
             Assert.Empty(JArray.FromObject(((JsonResult)Post<PrestamosController>("BuscarSolicitud", new { nombre = "Socio de prueba " + socio })).Data));
+            int sinFiador = Guardada(socio, fiador, 4);
+            Sql("UPDATE \"PRESTAMO_SOLICITUD\" SET \"FIADOR\" = NULL WHERE \"ID\" = {0}", sinFiador);
+            Assert.Null(((ViewResult)Get<PrestamosController>("Formalizacion", new { solicitud = sinFiador })).ViewData["ID_FIADOR"]);
+        }
+
+        [Fact]
+        public void A_loan_type_without_interest_is_formalized_with_equal_instalments_of_the_principal()
+        {
+            TipoPago(1016, 14);
+            Config(1, 1016, 0m, 36, 26);
+            int socio, fiador;
+            int prestamo = Formalizar(Aprobada(1016, out socio, out fiador), socio, fiador, 1016, 2600m, 6);
+
+            using (var db = new QuadeVanEntities())
+            {
+                var p = db.PRESTAMO.Single(x => x.ID == prestamo);
+                var cuotas = db.PRESTAMO_DETALLE.Where(d => d.PRESTAMO == prestamo).ToList();
+                Assert.Equal(new object[] { 13, 2600m, 2600m }, new object[] { cuotas.Count, p.TOTAL, cuotas.Sum(d => d.CUOTA) });
+                Assert.All(cuotas, d => Assert.Equal(0m, d.INTERES));
+            }
         }
 
         [Fact]
@@ -93,7 +113,7 @@ namespace QuadeVan.Tests
         }
 
         [Fact]
-        public void Changing_the_guarantor_moves_the_unpaid_instalments_to_a_new_loan_and_closes_the_old_one()
+        public void Changing_the_guarantor_moves_the_unpaid_instalments_with_their_running_balance_to_a_new_loan_and_closes_the_old_one()
         {
             int socio, fiador;
             int viejo = Formalizar(Aprobada(1014, out socio, out fiador), socio, fiador, 1014, 6000m, 6);
@@ -120,6 +140,7 @@ namespace QuadeVan.Tests
                 Assert.Equal(new object[] { nuevoFiador, viejo, 6, pendientes.Count, pendientes.Sum(d => d.AMORTIZACION), pendientes.Sum(d => d.INTERES) },
                     new object[] { n.FIADOR, n.PRESTAMO_OLD, n.ESTADO, n.PLAZO, n.MONTO, n.INTERES_PRINCIPAL });
                 Assert.Equal(pendientes.Sum(d => d.CUOTA), n.TOTAL);
+                Assert.Equal(pendientes.Select((d, i) => n.TOTAL - pendientes.Take(i + 1).Sum(x => x.CUOTA)), cuotas.Select(d => d.SALDO_PRINCIPAL));
                 Assert.Equal(Enumerable.Range(1, pendientes.Count), cuotas.Select(d => d.CANT_CUOTA));
                 Assert.Equal(pendientes.Select(d => d.FECHA), cuotas.Select(d => d.FECHA));
                 Assert.Equal(new object[] { 7, "S" }, new object[] { o.ESTADO, o.CAMBIO_FIADOR });
@@ -127,7 +148,7 @@ namespace QuadeVan.Tests
         }
 
         [Fact]
-        public void Restructuring_files_an_application_for_the_balance_and_closes_the_old_loans()
+        public void Restructuring_files_an_application_for_the_balance_and_closes_the_old_loans_all_or_nothing()
         {
             int socio, fiador;
             int prestamo = Formalizar(Aprobada(1015, out socio, out fiador), socio, fiador, 1015, 6000m, 6);
@@ -142,6 +163,12 @@ namespace QuadeVan.Tests
                 { "REFERENCIA", "6" }, { "MONEDA", "2" }, { "MONTO", monto.ToString(CultureInfo.InvariantCulture) }, { "PLAZO", "12" }, { "PERIODO", "05/2083" }
             };
 
+            var perdido = formulario(0m);                                     // a loan that is gone, listed first
+            foreach (var k in new[] { "prestamo", "principal", "interes", "cuotas" })
+                perdido["ReestructuracionDetalle[1]." + k] = perdido["ReestructuracionDetalle[0]." + k];
+            perdido["ReestructuracionDetalle[0].prestamo"] = "-1";
+            Assert.ThrowsAny<Exception>(() => Run<PrestamosController>("POST", "Reestructuracion", new NameValueCollection(), perdido, Admin));
+            Assert.Equal(0, Scalar("SELECT count(*)::int FROM \"PRESTAMO_SOLICITUD\" WHERE \"SOCIO\" = {0} AND \"ESTADO\" = 1", socio));
             var corto = Json(Run<PrestamosController>("POST", "Reestructuracion", new NameValueCollection(), formulario(100m), Admin));
             var r = Json(Run<PrestamosController>("POST", "Reestructuracion", new NameValueCollection(), formulario(0m), Admin));
 

@@ -23,6 +23,7 @@ namespace QuadeVan.Tests
         {
             TipoPago(1001, 14);
             Config(1, 1001, 0.7m, 36, 26);
+            Config(3, 1001, 2m, 10, 26);
             Periodo("25", "2081", 1001, new DateTime(2081, 12, 1), new DateTime(2081, 12, 14));
             int socio = Socio(1001, DateTime.Today.AddMonths(-20), salario: 20000m, ahorro: 5000m);
             int fiador = Socio(1001, DateTime.Today.AddYears(-5));
@@ -32,12 +33,16 @@ namespace QuadeVan.Tests
             var guardada = Json(Post<Prestamo_SolicitudController>("Create", Solicitud(socio, fiador, 1001, (string)periodos.Single()["Value"], 10000m)));
             var fiadorNuevo = Json(Post<Prestamo_SolicitudController>("Create", Solicitud(socio, nuevo, 1001, "252081", 10000m)));
             var excede = Json(Post<Prestamo_SolicitudController>("Create", Solicitud(socio, fiador, 1001, "252081", 500000m)));
+            int ahorrador = Socio(1001, DateTime.Today.AddMonths(-20));        // no debt, but 350 of the 400 of capacity go to savings
+            Sql("UPDATE \"PERSONA\" SET \"CUOTA_AHORRO\" = 350 WHERE \"ID\" = {0}", ahorrador);
+            var rapida = Json(Post<Prestamo_SolicitudController>("Create", Solicitud(ahorrador, fiador, 1001, "252081", 300m, tipoPrestamo: 3, plazo: 2m)));
 
             Assert.True((bool)guardada["r"], (string)guardada["m"]);
             Assert.Equal(1, Scalar("SELECT \"ESTADO\" FROM \"PRESTAMO_SOLICITUD\" WHERE \"ID\" = {0} AND \"SOCIO\" = {1} AND \"PERIODO\" = '252081'", (int)guardada["prestamoKey"], socio));
             Assert.Equal(new object[] { false, 0 }, new object[] { (bool)fiadorNuevo["r"], (int)fiadorNuevo["prestamoKey"] });
             Assert.EndsWith("El fiador no tiene la antiguedad suficiente.", (string)fiadorNuevo["m"]);   // after the exchange-rate warning, if any
             Assert.EndsWith("El socio excede el 40% de su salario, no tiene capacidad de pago suficiente.", (string)excede["m"]);
+            Assert.EndsWith("El socio excede el 40% de su salario, no tiene capacidad de pago suficiente.", (string)rapida["m"]);
             Assert.Equal(1, Scalar("SELECT count(*)::int FROM \"PRESTAMO_SOLICITUD\" WHERE \"SOCIO\" = {0}", socio));
         }
 

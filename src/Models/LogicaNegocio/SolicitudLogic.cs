@@ -234,10 +234,9 @@ namespace QuadeVan.Models.LogicaNegocio
                 {
                     string next_consecutivo = "";
                     CONSECUTIVOS Consecutivo;
-                    // The current length of valor is passed as the maximum length, so a carry out
-                    // of the first character never lengthens the code. Example: "999" comes back
-                    // as "999".
-                    next_consecutivo = SolicitudLogic.ProximoCodigo(valor, valor.Length);
+                    // One position more than valor is allowed, so a carry out of the first
+                    // character lengthens the code. Example: "999" is followed by "1000".
+                    next_consecutivo = SolicitudLogic.ProximoCodigo(valor, valor.Length + 1);
 
                     // FirstOrDefault returns null when no row has this CONSECUTIVO, and the Entry
                     // call on the next line then throws.
@@ -539,8 +538,8 @@ namespace QuadeVan.Models.LogicaNegocio
             return Total;
         }
         /// <summary>
-        /// Sum of CUOTA over every unpaid instalment of the member's ESTADO 6 loans. The count
-        /// check is needed because Sum over decimal throws when there are no rows to add.
+        /// Sum of CUOTA over every unpaid instalment of the member's ESTADO 6 loans; 0 when none
+        /// is unpaid.
         /// </summary>
         public static decimal MontoPrestamo(int? socio)
 
@@ -555,13 +554,13 @@ namespace QuadeVan.Models.LogicaNegocio
                     int cont = (from A in db.PRESTAMO where A.ESTADO == 6 && A.SOCIO == socio select A.ID).Count();
 
                     // A loan that exists but has no unpaid instalments still produces an empty
-                    // join, and Sum then throws.
+                    // join, whose sum is 0.
                     if (cont > 0)
                     {
                         Total = (from A in db.PRESTAMO
                                  join b in db.PRESTAMO_DETALLE.Where(x => x.PAGADA == "N") on A.ID equals b.PRESTAMO
                                  where A.ESTADO == 6 && A.SOCIO == socio
-                                 select b.CUOTA).Sum();
+                                 select (decimal?)b.CUOTA).Sum() ?? 0;
                     }
                     else { Total = 0; }
 
