@@ -121,14 +121,14 @@ namespace QuadeVan.Controllers
                                     // leaving 18.00.
                                     sobrante = bonoSocio - bonoXSocio;
                                     // The pooled remainder is rounded on every step, so rounding
-                                    // builds up over members. `sobrante` is not reset when a
-                                    // member is complete, so a full-year row can store the
-                                    // previous member's remainder in SOBRANTE.
+                                    // builds up over members.
                                     sobranteProporcional = Math.Round((sobranteProporcional + sobrante), 2);
                                     completo = "N";
                                 }
                                 else
                                 {
+                                    // A complete member leaves no remainder.
+                                    sobrante = 0;
                                     completo = "S";
                                 }
                                 consecutivo++;
@@ -160,10 +160,10 @@ namespace QuadeVan.Controllers
                                 int socActivosAntigAnio = db.DIAS_ACTIVOS(bono.fiscal).Where(s => s.DIAS_ACTIVO >= 365).Count();
 
                                 // The pooled remainder is split evenly among members whose
-                                // DIAS_ACTIVO is 365 or more. If there are none, this divides by
-                                // zero. Example: 30.00 pooled among 3 full-year members gives
-                                // 10.00 added to each.
-                                decimal reinvSoc = Math.Round((sobranteProporcional / socActivosAntigAnio), 2);
+                                // DIAS_ACTIVO is 365 or more; with none, nobody receives it.
+                                // Example: 30.00 pooled among 3 full-year members gives 10.00
+                                // added to each.
+                                decimal reinvSoc = socActivosAntigAnio == 0 ? 0 : Math.Round((sobranteProporcional / socActivosAntigAnio), 2);
                                 // Recorrido en data para actualizar sobrante
                                 for (int i = 0; i < data.Rows.Count; i++)
                                 {
@@ -403,16 +403,16 @@ namespace QuadeVan.Controllers
                             dataRow["PORCENT_BONO"] = 0;
                             dataRow["AHORROS"] = ahorro;
                             // Each member receives their proportional part of each category's
-                            // share. If any category total is zero, this throws. Values are stored
-                            // unrounded, unlike the bonus rows.
-                            dataRow["PORCENT_AHORRO"] = (ahorro / totalAhorro) * 100;
-                            dataRow["RECIBIR_AHORROS"] = recibirAhorroTotal * (ahorro / totalAhorro);
+                            // share; a category whose total is zero gives nobody anything. Values
+                            // are stored unrounded, unlike the bonus rows.
+                            dataRow["PORCENT_AHORRO"] = totalAhorro == 0 ? 0 : (ahorro / totalAhorro) * 100;
+                            dataRow["RECIBIR_AHORROS"] = totalAhorro == 0 ? 0 : recibirAhorroTotal * (ahorro / totalAhorro);
                             dataRow["APORTACIONES"] = aporte;
-                            dataRow["PORCENT_APORT"] = (aporte / totalAporte) * 100;
-                            dataRow["RECIBIR_APORT"] = recibirAporteTotal * (aporte / totalAporte);
+                            dataRow["PORCENT_APORT"] = totalAporte == 0 ? 0 : (aporte / totalAporte) * 100;
+                            dataRow["RECIBIR_APORT"] = totalAporte == 0 ? 0 : recibirAporteTotal * (aporte / totalAporte);
                             dataRow["INTERES"] = interes;
-                            dataRow["PORCENT_INTERES"] = (interes / totalInteres) * 100;
-                            dataRow["RECIBIR_INTERES"] = recibirInteresTotal * (interes / totalInteres);
+                            dataRow["PORCENT_INTERES"] = totalInteres == 0 ? 0 : (interes / totalInteres) * 100;
+                            dataRow["RECIBIR_INTERES"] = totalInteres == 0 ? 0 : recibirInteresTotal * (interes / totalInteres);
                             dataRow["BONO"] = 0;
                             dataRow["BONO_PROPORCIONAL"] = 0;
                             dataRow["SOBRANTE"] = 0;

@@ -49,6 +49,7 @@ namespace QuadeVan.Controllers
         }
 
         [HttpPost]
+        [ValidateAntiForgeryToken]
         public JsonResult UpdatePeriodo(string id, int? tipopago)
         {
 
@@ -481,13 +482,11 @@ namespace QuadeVan.Controllers
         }   
 
         [HttpDelete]
-        public void Delete(string id)
+        public void Delete(string id, int tipopago)
         {
-            // The period is looked up by ID alone. If several pay types share an ID, the first
-            // match is removed. First throws if there is no match.
-            PERIODO PERIODOS = db.PERIODO.First(e => e.ID == id);
-            db.PERIODO.Remove(PERIODOS);
-            db.SaveChanges();
+            // The period of that pay type is removed as UpdatePeriodo removes it: only when no
+            // record is linked to it.
+            UpdatePeriodo(id, tipopago);
         }
 
         

@@ -101,7 +101,7 @@ namespace QuadeVan.Controllers
                         AhorroSaldoFechaFin = (Ahorros * TCUSDLastDate);
 
                         AportacionHistorial = (Aportacion / TCUSDDate);
-                        AportacionSaldoFechaFin = (Ahorros / TCUSDLastDate);
+                        AportacionSaldoFechaFin = (Aportacion / TCUSDLastDate);
 
                         AhorroSaldoFechaIniUSD = (AportacionHistorial * TCUSDDate);
                         AportacionHistorialUSD = (AportacionSaldoFechaFin * TCUSDLastDate);

@@ -11,7 +11,7 @@ namespace QuadeVan.Tests
 
     /// <summary>
     /// The annual closing as the Bono_Educativo and Excedente pages run it: generate, generate again, apply.
-    /// Fiscal years 1946-1948; the members joined from 1944 and left in 1948, so they count in no other test's year.
+    /// Fiscal years 1943-1948; the members joined from 1943 and left by 1948, so they count in no other test's year.
     /// </summary>
     public class CierreTests
     {
@@ -46,6 +46,35 @@ namespace QuadeVan.Tests
             Assert.Equal("Debe generar el bono antes de aplicarlo", (string)otra["msg"]);
             using (var db = new QuadeVanEntities())
                 Assert.Equal("S", db.CIERRE.Single(c => c.ANO_FISCAL == 1946 && c.TIPO == "B").APLICADO);
+        }
+
+        [Fact]
+        public void A_year_whose_members_all_joined_during_it_gives_each_his_proportional_bonus()
+        {
+            int parcial = Socio(new DateTime(1943, 7, 1), baja: new DateTime(1944, 1, 1));
+
+            Assert.True((bool)Json(Mvc.Post<CierreController>("Generar", new { fiscal = 1943, excedente = 10000m, nota = "Solo parciales" }))["success"]);
+
+            using (var db = new QuadeVanEntities())
+            {
+                var linea = db.CIERRE_DETALLE.Single(d => d.ANO_FISCAL == 1943 && d.TIPO == "B" && d.SOCIO == parcial);
+                Assert.Equal(new object[] { "N", 1200m, Math.Round(1200m * 184 / 365, 2) }, new object[] { linea.COMPLETO, linea.BONO, linea.BONO_PROPORCIONAL });
+            }
+        }
+
+        [Fact]
+        public void A_year_with_savings_alone_gives_the_whole_surplus_to_the_savings()
+        {
+            int socio = Socio(new DateTime(1944, 1, 1), baja: new DateTime(1946, 1, 1));
+            Deposito(socio, "E", 50m, new DateTime(1945, 4, 1));
+
+            Assert.True((bool)Json(Mvc.Post<CierreController>("GenerarExcedenteSocio", new { fiscal = 1945, excedente = 900m, nota = "Solo ahorros" }))["success"]);
+
+            using (var db = new QuadeVanEntities())
+            {
+                var linea = db.CIERRE_DETALLE.Single(d => d.ANO_FISCAL == 1945 && d.TIPO == "E");
+                Assert.Equal(new[] { 900m, 0m, 0m }, new[] { linea.RECIBIR_AHORROS, linea.RECIBIR_APORT, linea.RECIBIR_INTERES });
+            }
         }
 
         [Fact]

@@ -85,7 +85,7 @@ namespace QuadeVan.Tests
 
         /// <summary>
         /// The confirmation page and its POST find the period by its key (ID, TIPO_PAGO): the other pay type's
-        /// period with the same ID stays.
+        /// period with the same ID stays. So does an HTTP DELETE, which also keeps a period that records use.
         /// </summary>
         [Fact]
         public void Delete_removes_the_period_of_the_given_pay_type_only()
@@ -100,10 +100,19 @@ namespace QuadeVan.Tests
             Assert.Equal("Index", ((RedirectToRouteResult)result).RouteValues["action"]);
             using (var db = new QuadeVanEntities())
                 Assert.Equal(new[] { 1 }, db.PERIODO.Where(p => p.ID == "052084").Select(p => p.TIPO_PAGO).ToArray());
+
+            Periodo("062084", 1, new DateTime(2084, 3, 15));
+            Periodo("062084", 2, new DateTime(2084, 3, 16));
+            Sql("INSERT INTO \"PLANILLA\" (\"PERIODO\", \"TIPO_PAGO\", \"APLICADO\") VALUES ('062084', 1, 'S')");
+            foreach (var tipopago in new[] { "2", "1" })
+                Mvc.Run<PeriodoController>("DELETE", "Delete", new System.Collections.Specialized.NameValueCollection { { "id", "062084" }, { "tipopago", tipopago } },
+                    new System.Collections.Specialized.NameValueCollection(), Admin);
+            using (var db = new QuadeVanEntities())
+                Assert.Equal(new[] { 1 }, db.PERIODO.Where(p => p.ID == "062084").Select(p => p.TIPO_PAGO).ToArray());
         }
 
         [Fact]
-        public void UpdatePeriodo_refuses_a_period_in_use_and_deletes_an_unused_one()
+        public void UpdatePeriodo_refuses_a_period_in_use_and_deletes_an_unused_one_on_a_post_with_the_anti_forgery_token()
         {
             Periodo("072085", 2, new DateTime(2085, 4, 1));
             Periodo("082085", 2, new DateTime(2085, 4, 16));
@@ -115,6 +124,7 @@ namespace QuadeVan.Tests
             Assert.False((bool)usado["success"]);
             Assert.Equal("El periodo no puede ser eliminado , ya tiene registros asociados", (string)usado["message"]);
             Assert.True((bool)libre["success"]);
+            Assert.True(PostConToken<PeriodoController>("UpdatePeriodo"));
             using (var db = new QuadeVanEntities())
                 Assert.Equal(new[] { "072085" }, db.PERIODO.Where(p => p.YEAR == "2085").Select(p => p.ID).ToArray());
         }
