@@ -178,7 +178,10 @@ namespace QuadeVan.Controllers
         public ActionResult DeleteConfirmed(int id)
         {
             AGENCIA aGENCIA = db.AGENCIA.Find(id);
-            // Find returns null for an unknown id, and Remove is reached with that value.
+            if (aGENCIA == null)
+            {
+                return HttpNotFound();
+            }
             db.AGENCIA.Remove(aGENCIA);
             db.SaveChanges();
             return RedirectToAction("Index");

@@ -124,6 +124,7 @@ namespace QuadeVan.Controllers
         // POST: /Profesions/Delete/5
 
         [HttpPost, ActionName("Delete")]
+        [ValidateAntiForgeryToken]
         public ActionResult DeleteConfirmed(int id)
         {
             PROFESION profesion = db.PROFESION.Find(id);

@@ -76,10 +76,10 @@ namespace QuadeVan.Repository
             {
 
                 var dbSet = db.Set<T>();
-                // AddOrUpdate attaches obj before the audit fields are set; the stamp still
-                // reaches SaveChanges because the change tracker detects it then.
-                dbSet.AddOrUpdate(obj);
+                // The audit fields are set first: for an existing row AddOrUpdate copies obj's
+                // values into the tracked row and does not attach obj itself.
                 SetAuditoriaModificacion(obj, USER);
+                dbSet.AddOrUpdate(obj);
                 db.SaveChanges();
                 return (0);
             }
@@ -113,6 +113,7 @@ namespace QuadeVan.Repository
                 catch(Exception ex)
                 {
                     Console.WriteLine(ex.Message);
+                    throw;
                 }
 
                 return (0);

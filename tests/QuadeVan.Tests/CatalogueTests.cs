@@ -40,7 +40,7 @@ namespace QuadeVan.Tests
         }
 
         [Fact]
-        public void Profesion_create_then_edit_keeps_the_audit_fields()
+        public void Profesion_create_then_edit_keeps_the_audit_fields_and_delete_takes_the_anti_forgery_token()
         {
             Mvc.Post<ProfesionsController>("Create", new { DESCRIPCION = "Topógrafo" });
             PROFESION creada;
@@ -61,6 +61,10 @@ namespace QuadeVan.Tests
                 Assert.Equal("admin", editada.USUARIO_MODIFICACION);
                 Assert.Equal("admin", editada.USUARIO_CREACION);
             }
+
+            Mvc.Post<ProfesionsController>("Delete", query: new { id = creada.ID });
+            Assert.Equal(0, Db.Scalar("SELECT count(*)::int FROM \"PROFESION\" WHERE \"ID\" = {0}", creada.ID));
+            Assert.True(Mvc.PostConToken<ProfesionsController>("DeleteConfirmed"));
         }
     
         [Fact]
@@ -107,7 +111,7 @@ namespace QuadeVan.Tests
         }
 
         [Fact]
-        public void Role_create_edit_and_delete()
+        public void Role_create_edit_and_delete_by_a_post_with_the_anti_forgery_token()
         {
             Mvc.Post<RoleController>("Create", new { Name = "Cajero" });
             var rol = ((List<RoleViewModel>)((ViewResult)Mvc.Get<RoleController>("Index")).Model).Single(r => r.Name == "Cajero");
@@ -116,6 +120,8 @@ namespace QuadeVan.Tests
             var editado = (RoleViewModel)((ViewResult)Mvc.Get<RoleController>("Details", new { id = rol.Id })).Model;
             Assert.Equal("Cajera", editado.Name);
 
+            Assert.Throws<System.Web.HttpException>(() => Mvc.Get<RoleController>("DeleteConfirmed", new { id = rol.Id }));
+            Assert.True(Mvc.PostConToken<RoleController>("DeleteConfirmed"));
             Mvc.Post<RoleController>("DeleteConfirmed", new { id = rol.Id });
             Assert.DoesNotContain(((List<RoleViewModel>)((ViewResult)Mvc.Get<RoleController>("Index")).Model), r => r.Id == rol.Id);
         }
