@@ -1,10 +1,10 @@
 -- QuadeVan: opening a new member's savings account and contributions record.
 -- Nothing in the application inserts AHORRO or APORTACION, yet the cash, savings, loan and payroll jobs
 -- look them up for every member that Beneficiarios/SaveBeneficiarios registers (it inserts PERSONA only):
---   AHORRO by SOCIO (SolicitudLogic.Ahorros, AhorroController BuscarSocio/GetDatoSocio, CajaController.2.cs
---   deposit, 4.cs withdrawal, PlanillaController.cs:332); its SALDO_ACTUAL is added to (CajaController.2.cs:1326).
---   APORTACION joined to PERSONA for the cash member search (CajaController.cs:89) and found by ID/SOCIO;
---   RETIROS is added to and subtracted from (CajaController.4.cs:386, 10.cs:406), so it starts at 0, not NULL.
+--   AHORRO by SOCIO (SolicitudLogic.Ahorros, AhorroController BuscarSocio/GetDatoSocio, CajaController.Create.cs
+--   deposit, Retiro.cs withdrawal, PlanillaController.cs:332); its SALDO_ACTUAL is added to (CajaController.Create.cs).
+--   APORTACION joined to PERSONA for the cash member search (CajaController.cs) and found by ID/SOCIO;
+--   RETIROS is added to and subtracted from (CajaController.Retiro.cs, Anulacion.cs), so it starts at 0, not NULL.
 -- This trigger opens both, one row each, when a PERSONA row is inserted: AHORRO with SALDO_ACTUAL 0 and
 -- APORTACION with TIPO_DEDUCCION 1 (deducción por planilla) and RETIROS 0.
 

@@ -5,18 +5,18 @@
 
 BEGIN;
 
--- Currencies. 1 = dollar, 2 = córdoba: CajaController.10.cs:335/348 (TIPO_FONDO.MONEDA 1 "DOLARES",
--- 2 "CORDOBAS"); savings and loans are written with MONEDA 1 "por defecto a dolares" (CajaController.2.cs:1152).
--- The cash forms label denominations "DESCRIPCION--SIMBOLO" (CajaController.3.cs:21).
+-- Currencies. 1 = dollar, 2 = córdoba: CajaController.Anulacion.cs (TIPO_FONDO.MONEDA 1 "DOLARES",
+-- 2 "CORDOBAS"); savings and loans are written with MONEDA 1 "por defecto a dolares" (CajaController.Create.cs).
+-- The cash forms label denominations "DESCRIPCION--SIMBOLO" (CajaController.RetiroForm.cs).
 INSERT INTO "TIPO_MONEDA" ("ID", "DESCRIPCION", "SIMBOLO", "USUARIO_CREACION", "FECHA_CREACION") VALUES
   (1, 'Dólar', 'US$', 'sistema', now()),
   (2, 'Córdoba', 'C$', 'sistema', now());
 
--- Cash funds. 7 is the loans (and savings) fund, skipped by the fund-usage alert (CajaController.2.cs:44,
--- 4.cs:36) and hard-coded for savings applied to loans and cheque withdrawals (AhorroController.cs:954,1372).
--- MONTO must not be 0: AlertaFondo divides SALDO_ACTUAL by it (CajaController.8.cs:326).
+-- Cash funds. 7 is the loans (and savings) fund, skipped by the fund-usage alert (CajaController.Create.cs,
+-- Retiro.cs) and hard-coded for savings applied to loans and cheque withdrawals (AhorroController.cs:954,1372).
+-- MONTO must not be 0: AlertaFondo divides SALDO_ACTUAL by it (CajaController.Montos.cs).
 -- SALDO_ACTUAL = amount used (starts at 0), SALDO_RESTANTE = cash left (starts at MONTO); a reimbursement
--- may top SALDO_RESTANTE up to MONTO (CajaController.2.cs:497).
+-- may top SALDO_RESTANTE up to MONTO (CajaController.Create.cs).
 INSERT INTO "TIPO_FONDO" ("ID", "DESCRIPCION", "MONTO", "MONEDA", "SALDO_RESTANTE", "SALDO_ACTUAL", "USUARIO_CREACION", "FECHA_CREACION") VALUES
   (1, 'Fondo de divisas en córdobas',      200000.00, 2, 200000.00, 0, 'sistema', now()),
   (2, 'Fondo de divisas en dólares',         5000.00, 1,   5000.00, 0, 'sistema', now()),
@@ -26,15 +26,15 @@ INSERT INTO "TIPO_FONDO" ("ID", "DESCRIPCION", "MONTO", "MONEDA", "SALDO_RESTANT
   (6, 'Fondo de caja rápida',               10000.00, 1,  10000.00, 0, 'sistema', now()),
   (7, 'Fondo de préstamos y ahorro',        50000.00, 1,  50000.00, 0, 'sistema', now());
 
--- Cash-desk transactions and their fund (TRANSACCION_CAJA.FONDO is read by CajaController.2.cs:43,
--- 4.cs:35, 10.cs:324, PlanillaController via EnumTransaccionCaja, Utilidades/stm3w_Enums.cs).
---  1/2 divisas (2.cs:110/298; 1 moves córdobas cantR/cantE, 2 dollars cantRD/cantED), 3 reembolso in córdobas
---  (2.cs:488-497), 4 ayuda funeral D/R (2.cs:661, 4.cs:71), 6 pago de préstamo (2.cs:892; PTA_CAJA),
---  7 depósito de ahorro (2.cs:1247; DEPOSITO_AHORRO), 8 ahorro (annulled like 7, 10.cs), 9 retiro de ahorro
---  (4.cs:395, AhorroController.cs:1347), 10 aportaciones (2.cs:1366; APORTACION), 14 retiro caja rápida
---  (4.cs:241, 5.cs:99), 17 retiro de aportaciones (4.cs:313-386). 3/5/13/15 are undone as fund reimbursements
---  by the fund's currency (10.cs:322-358); 11/15 print the savings voucher (11.cs:64). Create offers all
---  but 9/14/17, Retiro only 4/9/14/17 (CajaController.cs:68, 3.cs:27).
+-- Cash-desk transactions and their fund (TRANSACCION_CAJA.FONDO is read by CajaController.Create.cs,
+-- Retiro.cs, Anulacion.cs, PlanillaController via EnumTransaccionCaja, Utilidades/stm3w_Enums.cs).
+--  1/2 divisas (Create.cs; 1 moves córdobas cantR/cantE, 2 dollars cantRD/cantED), 3 reembolso in córdobas
+--  (Create.cs), 4 ayuda funeral D/R (Create.cs, Retiro.cs), 6 pago de préstamo (Create.cs; PTA_CAJA),
+--  7 depósito de ahorro (Create.cs; DEPOSITO_AHORRO), 8 ahorro (annulled like 7, Anulacion.cs), 9 retiro de ahorro
+--  (Retiro.cs, AhorroController.cs:1347), 10 aportaciones (Create.cs; APORTACION), 14 retiro caja rápida
+--  (Retiro.cs, TiposPagoPrestamos.cs), 17 retiro de aportaciones (Retiro.cs). 3/5/13/15 are undone as fund reimbursements
+--  by the fund's currency (Anulacion.cs); 11/15 print the savings voucher (Historial.cs). Create offers all
+--  but 9/14/17, Retiro only 4/9/14/17 (CajaController.cs, RetiroForm.cs).
 INSERT INTO "TRANSACCION_CAJA" ("ID_TRANSACCION_CAJA", "DESCRIPCION", "FONDO", "USUARIO_CREACION", "FECHA_CREACION") VALUES
   ( 1, 'Compra de divisas',                    1, 'sistema', now()),
   ( 2, 'Venta de divisas',                     2, 'sistema', now()),
@@ -55,9 +55,9 @@ INSERT INTO "TRANSACCION_CAJA" ("ID_TRANSACCION_CAJA", "DESCRIPCION", "FONDO", "
   (17, 'Retiro de aportaciones',               3, 'sistema', now());
 
 -- Receipt numbering. Every Caja Create/Retiro and GetConsecutivo reads the TIPO 'CAJA' row of the
--- transaction, or else the one with TRANSACCION null (CajaController.2.cs:72-79, 4.cs:51-52, 9.cs:23-36;
+-- transaction, or else the one with TRANSACCION null (CajaController.Create.cs, Retiro.cs, Comprobantes.cs;
 -- AhorroController.cs:928-935 for 6, :1347-1354 for 9). ULTIMO_VALOR is the number the next receipt takes:
--- it must convert with Convert.ToInt32 (2.cs:93, 4.cs:60) and is then advanced by
+-- it must convert with Convert.ToInt32 (Create.cs, Retiro.cs) and is then advanced by
 -- SolicitudLogic.ProximoCodigo(v, v.Length + 1), which keeps the width until every position is 9, so it starts zero-padded.
 -- The row of transaction 6 must be called 'RECUPERACION': AhorroController.cs:952/995 writes CAJA.CONSECUTIVO
 -- and advances the counter by that name.
@@ -76,13 +76,13 @@ INSERT INTO "CONSECUTIVOS" ("CONSECUTIVO", "TIPO", "TRANSACCION", "ULTIMO_VALOR"
 
 -- Pay types. 1 catorcenal (26 periods a year), 2 quincenal (24): PeriodoController.cs:182-399,
 -- Prestamo_SolicitudController.cs:1908-1960. DIAS steps instalment dates and gives 365/DIAS instalments a
--- year (CajaController.6.cs, Prestamo_SolicitudController.cs TablaAmortizacion); 0 would divide by zero.
+-- year (CajaController.DatoPrestamo.cs, Prestamo_SolicitudController.cs TablaAmortizacion); 0 would divide by zero.
 INSERT INTO "TIPO_PAGO" ("ID", "DESCRIPCION", "DIAS", "USUARIO_CREACION", "FECHA_CREACION") VALUES
   (1, 'Catorcenal', 14, 'sistema', now()),
   (2, 'Quincenal',  15, 'sistema', now());
 
 -- Loan types: 1 regular (guarantor checks), 2 escolar, 3 caja rápida
--- (Prestamo_SolicitudController.cs:253/474/648, CajaRapidaController.cs:1287/1346, CajaController.5.cs:99).
+-- (Prestamo_SolicitudController.cs:253/474/648, CajaRapidaController.cs:1287/1346, CajaController.TiposPagoPrestamos.cs).
 INSERT INTO "TIPO_PRESTAMO" ("ID", "DESCRIPCION", "USUARIO_CREACION", "FECHA_CREACION") VALUES
   (1, 'Préstamo regular',     'sistema', now()),
   (2, 'Préstamo escolar',     'sistema', now()),
@@ -93,7 +93,7 @@ INSERT INTO "TIPO_PRESTAMO" ("ID", "DESCRIPCION", "USUARIO_CREACION", "FECHA_CRE
 -- 2 sent to the committee (creates APROBACION, Prestamo_SolicitudController.cs:1125), 5 denied (Edit offers
 -- 2 and 5, :51), 4 approved and ready to formalize (PrestamosController.2.cs:36, 4.cs:58), 1/2/4/6 count as
 -- open (:263, :489), 6 active loan (PrestamosController.5.cs:202, CajaRapidaController), 7 closed: paid off,
--- guarantor changed or restructured (CajaController.2.cs:1239, PrestamosController.7.cs:179, 8.cs:79).
+-- guarantor changed or restructured (CajaController.Create.cs, PrestamosController.7.cs:179, 8.cs:79).
 -- 3 is named by nothing in src; it is the committee's rejection (the voting module is not in src).
 INSERT INTO "ESTADO_PRESTAMO" ("ID", "DESCRIPCION", "USUARIO_CREACION", "FECHA_CREACION") VALUES
   (1, 'Solicitud ingresada',               'sistema', now()),
@@ -152,7 +152,7 @@ INSERT INTO "TIPO_BENEFICIARIO" ("ID", "DESCRIPCION", "USUARIO_CREACION", "FECHA
   (2, 'Beneficiario de ayuda funeral',                   'sistema', now()),
   (3, 'Beneficiario en caso de fallecimiento del socio', 'sistema', now());
 
--- Bills and coins for the cash-count grids (CajaController.cs:72, 3.cs:21: TIPO_DENOMINACION joined with
+-- Bills and coins for the cash-count grids (CajaController.cs, RetiroForm.cs: TIPO_DENOMINACION joined with
 -- TIPO_MONEDA). CLASIFICACION 'B' billete, 'M' moneda. DENOMINACION_CAJA holds the counts of each receipt
 -- (ID_CAJA, CONSECUTIVO, written by Caja Create/Retiro), so it starts empty.
 INSERT INTO "TIPO_DENOMINACION" ("ID", "DESCRIPCION", "MONEDA", "CLASIFICACION", "VALOR") VALUES
