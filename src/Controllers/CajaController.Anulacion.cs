@@ -6,6 +6,7 @@ using System.Linq;
 using System.Web.Mvc;
 using QuadeVan.Models;
 using Microsoft.AspNet.Identity;
+using static QuadeVan.Utilidades.stm3w_Enums;
 
 namespace QuadeVan.Controllers
 {
@@ -16,19 +17,18 @@ namespace QuadeVan.Controllers
         public ActionResult DeleteConfirmed(string id, string CONSECUTIVO)
         {
 
-            DataTable dt_dv = new DataTable();
-            dt_dv.Columns.Add("PRESTAMO", typeof(int));
-            dt_dv.Columns.Add("CUOTA", typeof(int));
+            DataTable dt_detalle = new DataTable();
+            dt_detalle.Columns.Add("PRESTAMO", typeof(int));
+            dt_detalle.Columns.Add("CUOTA", typeof(int));
 
 
-            DataTable dt_dv_abono_adelantado = new DataTable();
-            dt_dv_abono_adelantado.Columns.Add("PERIODO", typeof(string));
-            dt_dv_abono_adelantado.Columns.Add("SOCIO_OCURRENCIA", typeof(int));
-            dt_dv_abono_adelantado.Columns.Add("SOCIO", typeof(int));
+            DataTable dt_ayuda_funeral = new DataTable();
+            dt_ayuda_funeral.Columns.Add("PERIODO", typeof(string));
+            dt_ayuda_funeral.Columns.Add("SOCIO_OCURRENCIA", typeof(int));
+            dt_ayuda_funeral.Columns.Add("SOCIO", typeof(int));
 
 
             DateTime? FECHA_DF = null;
-            DataRow dr = null;
 
             CAJA caja = db.CAJA.Where(p => p.ID == id && p.CONSECUTIVO == CONSECUTIVO).FirstOrDefault();
             if (ModelState.IsValid)
@@ -39,28 +39,18 @@ namespace QuadeVan.Controllers
                 }
                 else
                 {
-                    int TIPO_PAGO(int id__)
-                    {
-                        return db.CAJA.Where(p => p.ID == id && p.CONSECUTIVO == CONSECUTIVO).Select(p => p.PERSONA.TIPO_PAGO).FirstOrDefault();
-                    }
+                    var tipoPago = db.CAJA.Where(p => p.ID == id && p.CONSECUTIVO == CONSECUTIVO).Select(p => p.PERSONA.TIPO_PAGO).FirstOrDefault();
 
-                    var tipoPago = TIPO_PAGO(Convert.ToInt32(id));
-
-                    var periodo = db.spGetPeriodo(DateTime.Now.Date, Convert.ToInt32(tipoPago), 1).Select(p => p).FirstOrDefault();
+                    var periodo = db.spGetPeriodo(DateTime.Now.Date, tipoPago, 1).FirstOrDefault();
                     if (periodo == null)
                     {
                         ViewBag.Message = "El periodo no es valido.";
                     }
                     else
                     {
-                    string PERIODO_C(int id__)
-                        {
-                            return db.PERIODO.Where(p => p.ID == periodo && p.TIPO_PAGO == id__ && p.ESTADO == "C").Select(p => p.ID).FirstOrDefault();
-                        }
+                        var periodo_cerrado = db.PERIODO.Where(p => p.ID == periodo && p.TIPO_PAGO == tipoPago && p.ESTADO == "C").Select(p => p.ID).FirstOrDefault();
 
-                        var periodo_p = PERIODO_C(Convert.ToInt32(tipoPago));
-
-                        if (!string.IsNullOrEmpty(periodo_p))
+                        if (!string.IsNullOrEmpty(periodo_cerrado))
                         {
                             
                             ViewBag.Message = "El periodo se encuentra Cerrado";
@@ -82,7 +72,7 @@ namespace QuadeVan.Controllers
                                 {
                                     db.SaveChanges();
 
-                                    if (caja.TRANSACCION == 6)
+                                    if (caja.TRANSACCION == (int)EnumTransaccionCaja.PTA_CAJA)
                                     {
                                         var lstDetalle =
                                             (from d in db.CAJA_DETALLE
@@ -91,20 +81,19 @@ namespace QuadeVan.Controllers
 
                                         foreach (var d in lstDetalle)
                                         {
-                                            dr = dt_dv.NewRow();
-                                            dt_dv.Rows.Add(d.PRESTAMO, d.CUOTA);
+                                            dt_detalle.Rows.Add(d.PRESTAMO, d.CUOTA);
 
                                         }
 
-                                        foreach (DataRow row in dt_dv.Rows)
+                                        foreach (DataRow row in dt_detalle.Rows)
                                         {
 
-                                            var PRESTAMO = Convert.ToInt32(row["PRESTAMO"]);
-                                            var CUOTA = Convert.ToInt32(row["CUOTA"]);
+                                            var idPrestamo = Convert.ToInt32(row["PRESTAMO"]);
+                                            var cuota = Convert.ToInt32(row["CUOTA"]);
 
                                             var prestamo_det =
                                                 (from p in db.PRESTAMO_DETALLE
-                                                 where p.PRESTAMO == PRESTAMO && p.CANT_CUOTA == CUOTA
+                                                 where p.PRESTAMO == idPrestamo && p.CANT_CUOTA == cuota
                                                  select p.ID).FirstOrDefault();
 
                                             PRESTAMO_DETALLE pre_det = db.PRESTAMO_DETALLE.Find(prestamo_det);
@@ -118,8 +107,8 @@ namespace QuadeVan.Controllers
                                             pre_det.CONSECUTIVO = null;
                                             pre_det.TRANSACCION_CAJA = null;
                                             pre_det.APLICA_INTERES = true;
-                                            if (db.PRESTAMO.Find(PRESTAMO).ESTADO == 7)
-                                                db.PRESTAMO.Find(PRESTAMO).ESTADO = 6;
+                                            if (db.PRESTAMO.Find(idPrestamo).ESTADO == 7)
+                                                db.PRESTAMO.Find(idPrestamo).ESTADO = 6;
                                             db.SaveChanges();
                                         }
 
@@ -129,8 +118,7 @@ namespace QuadeVan.Controllers
                                         var tipo_pago = (from p in db.PERSONA where p.ID == caja.SOCIO select p.TIPO_PAGO)
                                             .FirstOrDefault();
                                         var periodo1 =
-                                            db.spGetPeriodo(DateTime.Now.Date, Convert.ToInt32(tipo_pago), 1)
-                                                        .Select(p => p)
+                                            db.spGetPeriodo(DateTime.Now.Date, tipo_pago, 1)
                                                         .FirstOrDefault();
 
                                         if (ahorro_detalle != null)
@@ -160,10 +148,10 @@ namespace QuadeVan.Controllers
                                             db.AHORRO.Find(idAhorro).SALDO_ACTUAL += caja.DOLAR;
                                             db.SaveChanges();
 
-                                            var apa = db.APLICACION_AHORRO.Find(ahorro_detalle.PERIODO, ahorro_detalle.AHORRO1.SOCIO, ahorro_detalle.TIPO_PAGO);
-                                            if (apa != null)
+                                            var aplicacion = db.APLICACION_AHORRO.Find(ahorro_detalle.PERIODO, ahorro_detalle.AHORRO1.SOCIO, ahorro_detalle.TIPO_PAGO);
+                                            if (aplicacion != null)
                                             {
-                                                db.Entry(apa).State = EntityState.Deleted;//Hacemos una eliminación
+                                                db.Entry(aplicacion).State = EntityState.Deleted;//Hacemos una eliminación
                                                 db.SaveChanges();
                                             }
                                         }
@@ -171,7 +159,7 @@ namespace QuadeVan.Controllers
 
 
                                     }
-                                    else if (caja.TRANSACCION == 10)
+                                    else if (caja.TRANSACCION == (int)EnumTransaccionCaja.APORTACION)
                                     {
                                         var lstDetalle =
                                             (from d in db.CAJA_DETALLE
@@ -180,20 +168,19 @@ namespace QuadeVan.Controllers
 
                                         foreach (var d in lstDetalle)
                                         {
-                                            dr = dt_dv.NewRow();
-                                            dt_dv.Rows.Add(d.APORTACION, d.CUOTA);
+                                            dt_detalle.Rows.Add(d.APORTACION, d.CUOTA);
 
                                         }
 
-                                        foreach (DataRow row in dt_dv.Rows)
+                                        foreach (DataRow row in dt_detalle.Rows)
                                         {
 
-                                            var APORTACION = Convert.ToInt32(row[0]);
-                                            var CUOTA = Convert.ToInt32(row["CUOTA"]);
+                                            var idAportacion = Convert.ToInt32(row[0]);
+                                            var cuota = Convert.ToInt32(row["CUOTA"]);
 
                                             var aportDet =
                                                 (from p in db.APORTACION_DETALLE
-                                                 where p.APORTACION == APORTACION && p.CUOTA == CUOTA
+                                                 where p.APORTACION == idAportacion && p.CUOTA == cuota
                                                  select p.ID).FirstOrDefault();
 
                                             APORTACION_DETALLE apo_det = db.APORTACION_DETALLE.Find(aportDet);
@@ -207,7 +194,7 @@ namespace QuadeVan.Controllers
 
 
                                     }
-                                    else if (caja.TRANSACCION == 4) //AYUDA_FUNERAL_DET
+                                    else if (caja.TRANSACCION == (int)EnumTransaccionCaja.PTA_FUNERAL) //AYUDA_FUNERAL_DET
                                     {
                                         var lstDetalle =
                                             (from d in db.AYUDA_FUNERAL_DET where d.ROC == caja.ID && d.SOCIO == caja.SOCIO select d).ToList();
@@ -215,11 +202,10 @@ namespace QuadeVan.Controllers
 
                                         foreach (var d in lstDetalle)
                                         {
-                                            dr = dt_dv_abono_adelantado.NewRow();
-                                            dt_dv_abono_adelantado.Rows.Add(d.PERIODO, d.SOCIO_OCURRENCIA, d.SOCIO);
+                                            dt_ayuda_funeral.Rows.Add(d.PERIODO, d.SOCIO_OCURRENCIA, d.SOCIO);
                                         }
 
-                                        foreach (DataRow row in dt_dv_abono_adelantado.Rows)
+                                        foreach (DataRow row in dt_ayuda_funeral.Rows)
                                         {
 
                                             string periodoFila = row["PERIODO"].ToString();
@@ -228,15 +214,15 @@ namespace QuadeVan.Controllers
 
                                             int socio_ocurrencia = Convert.ToInt32(row["SOCIO_OCURRENCIA"]);
 
-                                            var aportDet =
+                                            var ayudaDet =
                                                 db.AYUDA_FUNERAL_DET.Where(p => p.PERIODO == periodoFila && p.SOCIO_OCURRENCIA == socio_ocurrencia
                                                 && p.SOCIO == socio).FirstOrDefault();
 
-                                            db.Entry(aportDet).State = EntityState.Modified;
-                                            aportDet.PAGADO = "N";
-                                            aportDet.FECHA_PAGO = FECHA_DF;
-                                            aportDet.USUARIO_PAGO = "";
-                                            aportDet.ROC = "0";
+                                            db.Entry(ayudaDet).State = EntityState.Modified;
+                                            ayudaDet.PAGADO = "N";
+                                            ayudaDet.FECHA_PAGO = FECHA_DF;
+                                            ayudaDet.USUARIO_PAGO = "";
+                                            ayudaDet.ROC = "0";
                                             db.SaveChanges();
                                         }
 
@@ -249,15 +235,14 @@ namespace QuadeVan.Controllers
 
 
                                     }
-                                    else if (caja.TRANSACCION == 7 || caja.TRANSACCION == 8)
+                                    else if (caja.TRANSACCION == (int)EnumTransaccionCaja.DEPOSITO_AHORRO || caja.TRANSACCION == 8)
                                     {
 
                                         int idAhorroDet = (from d in db.AHORRO_DETALLE where d.ROC == id && d.CONSECUTIVO == CONSECUTIVO select d.ID).FirstOrDefault();
 
                                         var tipo_pago = (from p in db.PERSONA where p.ID == caja.SOCIO select p.TIPO_PAGO).FirstOrDefault();
                                         var periodo1 =
-                                           db.spGetPeriodo(DateTime.Now.Date, Convert.ToInt32(tipo_pago), 1)
-                                                       .Select(p => p)
+                                           db.spGetPeriodo(DateTime.Now.Date, tipo_pago, 1)
                                                        .FirstOrDefault();
 
                                         if (idAhorroDet > 0)
@@ -296,8 +281,7 @@ namespace QuadeVan.Controllers
                                         var tipo_pago = (from p in db.PERSONA where p.ID == caja.SOCIO select p.TIPO_PAGO)
                                             .FirstOrDefault();
                                         var periodo1 =
-                                           db.spGetPeriodo(DateTime.Now.Date, Convert.ToInt32(tipo_pago), 1)
-                                                       .Select(p => p)
+                                           db.spGetPeriodo(DateTime.Now.Date, tipo_pago, 1)
                                                        .FirstOrDefault();
 
 
@@ -337,33 +321,33 @@ namespace QuadeVan.Controllers
                                                      select f.FONDO).FirstOrDefault();
                                         var moneda = (from f in db.TIPO_FONDO where f.ID == fondo select f.MONEDA)
                                             .FirstOrDefault();
-                                        var fondoDiv = db.TIPO_FONDO.Find(fondo);
+                                        var tipoFondo = db.TIPO_FONDO.Find(fondo);
 
                                         decimal? restar = 0;
                                         decimal? sumar = 0;
 
                                         if (moneda == 1)//DOLARES
                                         {
-                                            restar = fondoDiv.SALDO_RESTANTE - caja.DOLAR;
-                                            sumar = fondoDiv.SALDO_ACTUAL + caja.DOLAR;
-                                            fondoDiv.SALDO_ACTUAL = sumar;
-                                            fondoDiv.SALDO_RESTANTE = restar;
-                                            fondoDiv.USUARIO_MODIFICACION = User.Identity.GetUserName();
-                                            fondoDiv.FECHA_MODIFICACION = DateTime.Now;
-                                            db.Entry(fondoDiv).State = EntityState.Modified;
+                                            restar = tipoFondo.SALDO_RESTANTE - caja.DOLAR;
+                                            sumar = tipoFondo.SALDO_ACTUAL + caja.DOLAR;
+                                            tipoFondo.SALDO_ACTUAL = sumar;
+                                            tipoFondo.SALDO_RESTANTE = restar;
+                                            tipoFondo.USUARIO_MODIFICACION = User.Identity.GetUserName();
+                                            tipoFondo.FECHA_MODIFICACION = DateTime.Now;
+                                            db.Entry(tipoFondo).State = EntityState.Modified;
                                             db.SaveChanges();
 
 
                                         }
                                         else if (moneda == 2)//CORDOBAS
                                         {
-                                            restar = fondoDiv.SALDO_RESTANTE - caja.CORDOBA;
-                                            sumar = fondoDiv.SALDO_ACTUAL + caja.CORDOBA;
-                                            fondoDiv.SALDO_ACTUAL = sumar;
-                                            fondoDiv.SALDO_RESTANTE = restar;
-                                            fondoDiv.USUARIO_MODIFICACION = User.Identity.GetUserName();
-                                            fondoDiv.FECHA_MODIFICACION = DateTime.Now;
-                                            db.Entry(fondoDiv).State = EntityState.Modified;
+                                            restar = tipoFondo.SALDO_RESTANTE - caja.CORDOBA;
+                                            sumar = tipoFondo.SALDO_ACTUAL + caja.CORDOBA;
+                                            tipoFondo.SALDO_ACTUAL = sumar;
+                                            tipoFondo.SALDO_RESTANTE = restar;
+                                            tipoFondo.USUARIO_MODIFICACION = User.Identity.GetUserName();
+                                            tipoFondo.FECHA_MODIFICACION = DateTime.Now;
+                                            db.Entry(tipoFondo).State = EntityState.Modified;
                                             db.SaveChanges();
                                         }
 
@@ -385,23 +369,23 @@ namespace QuadeVan.Controllers
 
 
                                         //ACTUALIZA SALDOS EN TIPO_FONDO
-                                        var fondo1 = (from f in db.TRANSACCION_CAJA
+                                        var fondo = (from f in db.TRANSACCION_CAJA
                                                       where f.ID_TRANSACCION_CAJA == caja.TRANSACCION
                                                       select f.FONDO).FirstOrDefault();
 
-                                        var fondoDiv1 = db.TIPO_FONDO.Find(fondo1);
+                                        var tipoFondo = db.TIPO_FONDO.Find(fondo);
 
                                         decimal? restar = 0;
                                         decimal? sumar = 0;
 
-                                        restar = fondoDiv1.SALDO_RESTANTE + caja.DOLAR;
-                                        sumar = fondoDiv1.SALDO_ACTUAL - caja.DOLAR;
-                                        fondoDiv1.SALDO_ACTUAL = sumar;
-                                        fondoDiv1.SALDO_RESTANTE = restar;
+                                        restar = tipoFondo.SALDO_RESTANTE + caja.DOLAR;
+                                        sumar = tipoFondo.SALDO_ACTUAL - caja.DOLAR;
+                                        tipoFondo.SALDO_ACTUAL = sumar;
+                                        tipoFondo.SALDO_RESTANTE = restar;
 
-                                        fondoDiv1.USUARIO_MODIFICACION = User.Identity.GetUserName();
-                                        fondoDiv1.FECHA_MODIFICACION = DateTime.Now;
-                                        db.Entry(fondoDiv1).State = EntityState.Modified;
+                                        tipoFondo.USUARIO_MODIFICACION = User.Identity.GetUserName();
+                                        tipoFondo.FECHA_MODIFICACION = DateTime.Now;
+                                        db.Entry(tipoFondo).State = EntityState.Modified;
                                         db.SaveChanges();
 
 
@@ -422,12 +406,12 @@ namespace QuadeVan.Controllers
                                     }
 
                                     //DEVUELVE AL FONDO LO QUE MOVIERON DIVISAS (1, 2), RETIRO DE APORTACIONES (17) Y AYUDA FUNERAL EN EFECTIVO (4)
-                                    if (caja.TRANSACCION == 1 || caja.TRANSACCION == 2 || caja.TRANSACCION == 17 || (caja.TRANSACCION == 4 && string.IsNullOrEmpty(caja.NUMERO_DEPOSITO)))
+                                    if (caja.TRANSACCION == 1 || caja.TRANSACCION == 2 || caja.TRANSACCION == 17 || (caja.TRANSACCION == (int)EnumTransaccionCaja.PTA_FUNERAL && string.IsNullOrEmpty(caja.NUMERO_DEPOSITO)))
                                     {
-                                        var fondoDiv2 = db.TIPO_FONDO.Find(caja.FONDO);
-                                        var monto = fondoDiv2.MONEDA == 1 ? caja.DOLAR : caja.CORDOBA;
-                                        fondoDiv2.SALDO_ACTUAL = fondoDiv2.SALDO_ACTUAL - monto;
-                                        fondoDiv2.SALDO_RESTANTE = fondoDiv2.SALDO_RESTANTE + monto;
+                                        var tipoFondo = db.TIPO_FONDO.Find(caja.FONDO);
+                                        var monto = tipoFondo.MONEDA == 1 ? caja.DOLAR : caja.CORDOBA;
+                                        tipoFondo.SALDO_ACTUAL = tipoFondo.SALDO_ACTUAL - monto;
+                                        tipoFondo.SALDO_RESTANTE = tipoFondo.SALDO_RESTANTE + monto;
                                         db.SaveChanges();
                                     }
 

@@ -1,16 +1,14 @@
 using QuadeVan.Models;
-using DevExpress.XtraReports.UI;
 using Microsoft.AspNet.Identity;
-using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Data.Entity;
 using System.Data.Entity.Validation;
 using System.Linq;
-using System.Web;
 using System.Web.Mvc;
 using LogicaNegocio = QuadeVan.Models.LogicaNegocio;
+using static QuadeVan.Utilidades.stm3w_Enums;
 
 namespace QuadeVan.Controllers
 {
@@ -27,35 +25,35 @@ namespace QuadeVan.Controllers
             string SolicitudTraccionCaja = "";
             string dato = "";
             int dato2 = 0;
-            var ci = 0.00m;
+            var montoFondo = 0.00m;
             decimal? restante = null;
             var actual_calculado = 0.00m;
             decimal? actual = null;
             var periodo = "";
             decimal Reembso = 0.00M;
-            decimal ListarSaldos = 0.00M;
+            decimal porcentaje = 0.00M;
 
 
             decimal montoRE;
             if (ModelState.IsValid)
             {
                 //se valida la transaccion
-                var tipo = db.TRANSACCION_CAJA.Where(f => f.ID_TRANSACCION_CAJA == caja.transaccion).Select(f => f.FONDO).FirstOrDefault();
-                if (tipo != 7)
+                var fondo = db.TRANSACCION_CAJA.Where(f => f.ID_TRANSACCION_CAJA == caja.transaccion).Select(f => f.FONDO).FirstOrDefault();
+                if (fondo != 7)
                 {
                     //VALOR DEL FONDO 
                     //VERIFICA EL PORCENTAJE JUNTO CON EL TIPO DE CAMBIO POR QUE PUEDE VARIAR
-                    ListarSaldos = AlertaFondo(tipo);
+                    porcentaje = AlertaFondo(fondo);
 
 
                 }
 
                 //TOTAL DEL FONDO
-                ci = db.TIPO_FONDO.Where(m => m.ID == tipo).Select(m => m.MONTO).FirstOrDefault();
+                montoFondo = db.TIPO_FONDO.Where(m => m.ID == fondo).Select(m => m.MONTO).FirstOrDefault();
                 //SALDO RESTANTE
-                restante = db.TIPO_FONDO.Where(m => m.ID == tipo).Select(m => m.SALDO_RESTANTE).FirstOrDefault();
+                restante = db.TIPO_FONDO.Where(m => m.ID == fondo).Select(m => m.SALDO_RESTANTE).FirstOrDefault();
                 //SALDO ACTUAL
-                actual = db.TIPO_FONDO.Where(m => m.ID == tipo).Select(m => m.SALDO_ACTUAL).FirstOrDefault();
+                actual = db.TIPO_FONDO.Where(m => m.ID == fondo).Select(m => m.SALDO_ACTUAL).FirstOrDefault();
                 //Buscando el tipo de pago del Socio
                 var socio = db.PERSONA.FirstOrDefault(p => p.ID == caja.socio);
 
@@ -95,7 +93,7 @@ namespace QuadeVan.Controllers
                         caja.ID = consecutivo;
                     }
                     //busca el periodo 
-                    var periodo_caja = db.spGetPeriodo(DateTime.Now, Convert.ToInt32(socio.TIPO_PAGO), 1).Select(p => p).FirstOrDefault();
+                    var periodo_caja = db.spGetPeriodo(DateTime.Now, socio.TIPO_PAGO, 1).FirstOrDefault();
                     if (string.IsNullOrEmpty(periodo_caja))
                     {
                         ErrorDescripcion = "El Periodo no existe";
@@ -131,17 +129,17 @@ namespace QuadeVan.Controllers
                                     restante = restante + Convert.ToDecimal(caja.cantE);
 
                                     //COMPARANDO PORCENTAJE DEL FONDO
-                                    if (ListarSaldos >= 60.0m)
+                                    if (porcentaje >= 60.0m)
                                     {
                                         Error = false;
                                         ErrorDescripcion = "El fondo para esta transacción ya agoto su 60%, favor proceda a realizar un reembolso para continuar";
                                     }
-                                    if (ListarSaldos >= 100.0m)
+                                    if (porcentaje >= 100.0m)
                                     {
                                         Error = false;
                                         ErrorDescripcion = "El fondo para esta transacción ya se agoto, favor proceda a realizar un reembolso para continuar";
                                     }
-                                    else if (ListarSaldos < 60.0m)
+                                    else if (porcentaje < 60.0m)
                                     {
                                         //guarda el registro
                                         using (QuadeVanEntities cre = new QuadeVanEntities())
@@ -151,7 +149,7 @@ namespace QuadeVan.Controllers
                                                 ID = caja.ID,
                                                 CONSECUTIVO = caja.consecutivo,
                                                 TRANSACCION = caja.transaccion,
-                                                FONDO = tipo,
+                                                FONDO = fondo,
                                                 TIPO_CAMBIO = caja.tc,
                                                 SOCIO = caja.socio,
                                                 CORDOBA = caja.monto_cordoba,
@@ -252,7 +250,7 @@ namespace QuadeVan.Controllers
 
 
                                                         //Buscando el tipo de fondo
-                                                        TIPO_FONDO tp = db.TIPO_FONDO.Find(tipo);
+                                                        TIPO_FONDO tp = db.TIPO_FONDO.Find(fondo);
                                                         tp.SALDO_ACTUAL = actual_calculado;
                                                         tp.SALDO_RESTANTE = restante - Convert.ToDecimal(caja.cantR);
                                                         db.Entry(tp).State = EntityState.Modified;
@@ -315,17 +313,17 @@ namespace QuadeVan.Controllers
                                     restante = restante + Convert.ToDecimal(caja.cantED);
 
                                     //COMPARANDO PORCENTAJE DEL FONDO
-                                    if (ListarSaldos >= 60.0m)
+                                    if (porcentaje >= 60.0m)
                                     {
                                         Error = false;
                                         ErrorDescripcion = "El fondo para esta transacción ya agoto su 60%, favor proceda a realizar un reembolso para continuar";
                                     }
-                                    if (ListarSaldos >= 100.0m)
+                                    if (porcentaje >= 100.0m)
                                     {
                                         Error = false;
                                         ErrorDescripcion = "El fondo para esta transacción ya se agoto, favor proceda a realizar un reembolso para continuar";
                                     }
-                                    else if (ListarSaldos < 60.0m)
+                                    else if (porcentaje < 60.0m)
                                     {
                                         //Hacer validacion de porcentaje del fondo
                                         if (Reembso >= 60.0M)
@@ -348,7 +346,7 @@ namespace QuadeVan.Controllers
                                                     ID = caja.ID,
                                                     CONSECUTIVO = caja.consecutivo,
                                                     TRANSACCION = caja.transaccion,
-                                                    FONDO = tipo,
+                                                    FONDO = fondo,
                                                     TIPO_CAMBIO = caja.tc,
                                                     SOCIO = caja.socio,
                                                     CORDOBA = caja.monto_cordoba,
@@ -447,7 +445,7 @@ namespace QuadeVan.Controllers
                                                             }
 
                                                             //Buscando el tipo de fondo
-                                                            TIPO_FONDO tp = db.TIPO_FONDO.Find(tipo);
+                                                            TIPO_FONDO tp = db.TIPO_FONDO.Find(fondo);
                                                             tp.SALDO_ACTUAL = actual_calculado;
                                                             tp.SALDO_RESTANTE = (restante - Convert.ToDecimal(caja.cantRD));
                                                             db.Entry(tp).State = EntityState.Modified;
@@ -494,8 +492,8 @@ namespace QuadeVan.Controllers
                                 }
                                 else
                                 {
-                                    montoRE = Convert.ToDecimal(restante) + Convert.ToDecimal(caja.monto_cordoba);
-                                    if (montoRE > ci)
+                                    montoRE = Convert.ToDecimal(restante) + caja.monto_cordoba;
+                                    if (montoRE > montoFondo)
                                     {
                                         Error = false;
                                         ErrorDescripcion = "El reembolso más el saldo del fondo supera el techo del mismo";
@@ -510,7 +508,7 @@ namespace QuadeVan.Controllers
                                                 ID = caja.ID,
                                                 CONSECUTIVO = caja.consecutivo,
                                                 TRANSACCION = caja.transaccion,
-                                                FONDO = tipo,
+                                                FONDO = fondo,
                                                 TIPO_CAMBIO = caja.tc,
                                                 SOCIO = caja.socio,
                                                 CORDOBA = caja.monto_cordoba,
@@ -602,7 +600,7 @@ namespace QuadeVan.Controllers
                                                         }
 
                                                         // busca el tipo de fondo
-                                                        TIPO_FONDO tp = db.TIPO_FONDO.Find(tipo);
+                                                        TIPO_FONDO tp = db.TIPO_FONDO.Find(fondo);
                                                         tp.SALDO_ACTUAL = actual - caja.monto_cordoba;
                                                         tp.SALDO_RESTANTE = restante + caja.monto_cordoba;
                                                         db.Entry(tp).State = EntityState.Modified;
@@ -658,9 +656,9 @@ namespace QuadeVan.Controllers
                                 }
                             }
                             //HACIENDO PAGO DE AYUDA
-                            else if (caja.transaccion == 4)
+                            else if (caja.transaccion == (int)EnumTransaccionCaja.PTA_FUNERAL)
                             {
-                                decimal MontoG = 0;
+                                decimal montoAyuda = 0;
                                 if (caja.FormaPago == "AA")
                                 {
                                     Error = false;
@@ -669,8 +667,8 @@ namespace QuadeVan.Controllers
                                 else
                                 {
                                     // se llama a la funcion solicitud logic para que busque el periodo
-                                    periodo = LogicaNegocio.SolicitudLogic.PeriodoSistemaUno(Convert.ToInt32(socio.TIPO_PAGO), caja.periodesc_funeral);
-                                    if (string.IsNullOrEmpty(periodo) || periodo == null)
+                                    periodo = LogicaNegocio.SolicitudLogic.PeriodoSistemaUno(socio.TIPO_PAGO, caja.periodesc_funeral);
+                                    if (string.IsNullOrEmpty(periodo))
                                     {
                                         ErrorDescripcion = "El Periodo no existe";
                                         Error = false;
@@ -683,22 +681,22 @@ namespace QuadeVan.Controllers
                                         if (estado_funeral == "A")
                                         {
                                             int validacion_socio = Convert.ToInt32(caja.socio_ocurrencia);
-                                            List<decimal> lista_msj = db.AYUDA_FUNERAL_DET.Where(c => c.PAGADO == "N"
+                                            List<decimal> montos_ayuda = db.AYUDA_FUNERAL_DET.Where(c => c.PAGADO == "N"
                                             && c.PERIODO == periodo && c.SOCIO_OCURRENCIA == caja.socio_ocurrencia
                                             && c.SOCIO == caja.socio).Select(c => c.MONTO).ToList();
 
                                             //COMPARANDO PORCENTAJE DEL FONDO
-                                            if (ListarSaldos >= 60.0m)
+                                            if (porcentaje >= 60.0m)
                                             {
                                                 Error = false;
                                                 ErrorDescripcion = "El fondo para esta transacción ya agoto su 60%, favor proceda a realizar un reembolso para continuar";
                                             }
-                                            if (ListarSaldos >= 100.0m)
+                                            if (porcentaje >= 100.0m)
                                             {
                                                 Error = false;
                                                 ErrorDescripcion = "El fondo para esta transacción ya se agoto, favor proceda a realizar un reembolso para continuar";
                                             }
-                                            else if (ListarSaldos < 60.0m)
+                                            else if (porcentaje < 60.0m)
                                             {
 
 
@@ -710,7 +708,7 @@ namespace QuadeVan.Controllers
                                                         ID = caja.ID,
                                                         CONSECUTIVO = caja.consecutivo,
                                                         TRANSACCION = caja.transaccion,
-                                                        FONDO = tipo,
+                                                        FONDO = fondo,
                                                         TIPO_CAMBIO = caja.tc,
                                                         SOCIO = caja.socio,
                                                         CORDOBA = caja.monto_cordoba,
@@ -809,9 +807,9 @@ namespace QuadeVan.Controllers
                                                                 }
 
                                                                 //Buscando el tipo de fondo
-                                                                TIPO_FONDO tp = cre.TIPO_FONDO.Find(tipo);
+                                                                TIPO_FONDO tp = cre.TIPO_FONDO.Find(fondo);
                                                                 tp.SALDO_ACTUAL = actual + caja.monto_cordoba;
-                                                                tp.SALDO_RESTANTE = restante - Convert.ToDecimal(caja.monto_cordoba);
+                                                                tp.SALDO_RESTANTE = restante - caja.monto_cordoba;
                                                                 cre.Entry(tp).State = EntityState.Modified;
                                                                 cre.SaveChanges();
                                                                 dato2 = caja.transaccion;
@@ -820,13 +818,13 @@ namespace QuadeVan.Controllers
                                                             }
 
 
-                                                            if (lista_msj.Count > 0)
+                                                            if (montos_ayuda.Count > 0)
                                                             {
-                                                                MontoG = lista_msj.Sum();
+                                                                montoAyuda = montos_ayuda.Sum();
                                                             }
                                                             else
                                                             {
-                                                                MontoG = 0;
+                                                                montoAyuda = 0;
                                                             }
 
                                                             var cad = new CAJA_DETALLE()
@@ -835,7 +833,7 @@ namespace QuadeVan.Controllers
                                                                 CONSECUTIVO = caja.consecutivo,
                                                                 TRANSACCION_CAJA = 0,
                                                                 CUOTA = 1,
-                                                                CANTIDAD = MontoG,
+                                                                CANTIDAD = montoAyuda,
                                                                 INTERES = 0.00M,
                                                                 SALDO_ACTUAL = 0.00M,
                                                                 PERIODO = periodo
@@ -903,11 +901,11 @@ namespace QuadeVan.Controllers
                             //Error descripcion es si hay una validacion de en la base de datos
                             //si no hay ninguno de estos casos se procede a realizar la creacion de la caja con su detalle 
                             //si  hay errores se realizara un Rollback
-                            else if (caja.transaccion == 6)
+                            else if (caja.transaccion == (int)EnumTransaccionCaja.PTA_CAJA)
                             {
                                 int CANTIDAD_CUOTAS = Convert.ToInt32(caja.cant_cuotas);
                                 string ID_CAJA = "";
-                                double MONTO_10 = 0;
+                                double maximoAplicar = 0;
 
                                 int prest = Convert.ToInt32(caja.prestamo);
 
@@ -920,20 +918,16 @@ namespace QuadeVan.Controllers
                                 var cuotas_pagadas = db.PRESTAMO_DETALLE.Where(c => c.PAGADA == "S" && c.PRESTAMO == prest)
                                    .Select(c => new { c.ID, c.CUOTA, c.CANT_CUOTA, c.AMORTIZACION, c.INTERES }).ToList();
 
-                                var cuotas_paralela = db.PRESTAMO_DETALLE.Where(c => c.PRESTAMO == prest)
-                                   .Select(c => new { c.ID, c.CUOTA, c.CANT_CUOTA, c.AMORTIZACION, c.INTERES }).ToList();
-
                                 //DAME LOS DIAS DE PAGO DEL SOCIO 
                                 var dias_pago = db.PERSONA.Where(t => t.ID == caja.socio).Select(t => t.TIPO_PAGO1.DIAS).FirstOrDefault();
                                 //DAME EL TIPO DE PERIODOS DE PAGO DEL PRESTAMO 
-                                var periodo_pago = db.PRESTAMO.Where(p => p.ID == caja.prestamo).Select(p => p.TIPO_PAGO).FirstOrDefault();
+                                var tipo_pago_prestamo = db.PRESTAMO.Where(p => p.ID == caja.prestamo).Select(p => p.TIPO_PAGO).FirstOrDefault();
                                 //DAME LOS DIAS DEL PERIODO DE PAGO
-                                var tp = db.TIPO_PAGO.Where(t => t.ID == periodo_pago).Select(t => t.DIAS).FirstOrDefault();
+                                var dias_pago_prestamo = db.TIPO_PAGO.Where(t => t.ID == tipo_pago_prestamo).Select(t => t.DIAS).FirstOrDefault();
                                 //DIVIDE 365 ENTRE LOS DIAS DE PAGO DEL CLIENTE 
-                                var div = 365 / Convert.ToInt32(dias_pago);
+                                var pagosAnio = 365 / Convert.ToInt32(dias_pago);
 
-                                var Guardar_v = true;
-                                DataRow Linea_A = null;
+                                var guardar = true;
                                 DataTable info = new DataTable();
                                 info.Columns.Add("ID", typeof(int));
                                 info.Columns.Add("CUOTA", typeof(decimal));
@@ -971,30 +965,30 @@ namespace QuadeVan.Controllers
 
                                 // Variables de Aplicación de Ahorros
                                 var Ahorro = LogicaNegocio.SolicitudLogic.Ahorros(caja.socio);
-                                var MontSaldoPrestShorro = LogicaNegocio.SolicitudLogic.MontoPrestamo(caja.socio);
+                                var montoPrestamo = LogicaNegocio.SolicitudLogic.MontoPrestamo(caja.socio);
                                 var Cuota = db.PERSONA.Where(x => x.ID == caja.socio).Select(p => p.CUOTA_AHORRO).FirstOrDefault();
                                 var Cantidad = Convert.ToDouble(Cuota);
-                                var MontoDeberiaSer = Convert.ToDouble(MontSaldoPrestShorro) + Cantidad;
+                                var MontoDeberiaSer = Convert.ToDouble(montoPrestamo) + Cantidad;
 
                                 if (caja.FormaPago == "AA")
                                 {
                                     int tipopago = db.PERSONA.Where(s => s.ID == caja.socio).Select(s => s.TIPO_PAGO).FirstOrDefault();
-                                    periodo = db.spGetPeriodo(DateTime.Now.Date, Convert.ToInt32(periodo_pago), 1).Select(p => p).FirstOrDefault();
+                                    periodo = db.spGetPeriodo(DateTime.Now.Date, tipo_pago_prestamo, 1).FirstOrDefault();
 
                                     if (periodo == null)
                                     {
-                                        Guardar_v = false;
+                                        guardar = false;
                                         Error = false;
                                         ErrorDescripcion = "Debe aperturar el Periodo.";
 
                                     }
                                     else
                                     {
-                                        var listaAplicacionShorro = db.APLICACION_AHORRO.Where(a => a.PERIODO.ToString() == periodo && a.TIPO_PAGO == tipopago && a.SOCIO == caja.socio).Select(a => a.ROC).Count();
+                                        var aplicacionesAhorro = db.APLICACION_AHORRO.Where(a => a.PERIODO.ToString() == periodo && a.TIPO_PAGO == tipopago && a.SOCIO == caja.socio).Select(a => a.ROC).Count();
 
-                                        if (listaAplicacionShorro > 0)
+                                        if (aplicacionesAhorro > 0)
                                         {
-                                            Guardar_v = false;
+                                            guardar = false;
                                             Error = false;
                                             ErrorDescripcion = "El socio ya hizo uso de su derecho de aplicar ahorros a su deudas en este periodo!";
                                         }
@@ -1003,23 +997,23 @@ namespace QuadeVan.Controllers
 
                                             if (MontoDeberiaSer > Convert.ToDouble(Ahorro))
                                             {
-                                                Guardar_v = false;
+                                                guardar = false;
                                                 Error = false;
                                                 ErrorDescripcion = "El socio no puede aplicar sus ahorros, porque son menores al total de sus deudas.";
                                             }
 
                                             else
                                             {
-                                                MONTO_10 = Convert.ToDouble(Ahorro) * 0.25;
-                                                if (MONTO_10 < Convert.ToDouble(caja.monto_dolar))
+                                                maximoAplicar = Convert.ToDouble(Ahorro) * 0.25;
+                                                if (maximoAplicar < Convert.ToDouble(caja.monto_dolar))
                                                 {
-                                                    Guardar_v = false;
+                                                    guardar = false;
                                                     Error = false;
-                                                    ErrorDescripcion = "Sus ahorros solo pueden cubrir: " + MONTO_10 + ",  sobre el total.";
+                                                    ErrorDescripcion = "Sus ahorros solo pueden cubrir: " + maximoAplicar + ",  sobre el total.";
                                                 }
                                                 else
                                                 {
-                                                    Guardar_v = true;
+                                                    guardar = true;
                                                 }
                                             }
 
@@ -1028,9 +1022,9 @@ namespace QuadeVan.Controllers
                                 }
                                 else
                                 {
-                                    Guardar_v = true;
+                                    guardar = true;
                                 }
-                                if (Guardar_v)
+                                if (guardar)
                                 {
                                     using (QuadeVanEntities cre = new QuadeVanEntities())
                                     {
@@ -1039,7 +1033,7 @@ namespace QuadeVan.Controllers
                                             ID = consecutivo,
                                             CONSECUTIVO = caja.consecutivo,
                                             TRANSACCION = caja.transaccion,
-                                            FONDO = tipo,
+                                            FONDO = fondo,
                                             TIPO_CAMBIO = caja.tc,
                                             SOCIO = caja.socio,
                                             CORDOBA = caja.monto_cordoba,
@@ -1055,22 +1049,16 @@ namespace QuadeVan.Controllers
                                         };
 
 
-                                        //buscando el consecutivo
-                                        var direccion = cuotas;
-
-
-                                        foreach (var rowS in direccion)
+                                        foreach (var rowS in cuotas)
                                         {
 
-                                            //se crea la fila donde se insertara los datos
-                                            Linea_A = info.NewRow();
                                             //se guardan los datos de las fila en las columnas
                                             info.Rows.Add(rowS.ID, rowS.CUOTA, rowS.AMORTIZACION, rowS.INTERES, rowS.SALDO, rowS.CANT_CUOTA, User.Identity.GetUserName(), DateTime.Now, "N", DateTime.Now, User.Identity.GetUserName(), 0, caja.transaccion, caja.prestamo, System.DBNull.Value);
 
                                         }
 
                                         var cajas_de = new List<CAJA_DETALLE>();
-                                        if (cuotas_pagadas.Count() >= div)
+                                        if (cuotas_pagadas.Count() >= pagosAnio)
                                         {
                                             cajas_de = info.Rows.Cast<DataRow>().Select(rowS => new CAJA_DETALLE
                                             {
@@ -1093,7 +1081,7 @@ namespace QuadeVan.Controllers
                                                 cantidad_cuotas_pagadas = cantidad_cuotas_pagadas + 1;
 
 
-                                                if (cantidad_cuotas_pagadas <= div)
+                                                if (cantidad_cuotas_pagadas <= pagosAnio)
                                                 {
                                                     DataRow dr = info_aux.NewRow();
                                                     dr["ID"] = rowS["ID"];
@@ -1175,7 +1163,7 @@ namespace QuadeVan.Controllers
                                                 CONSECUTIVO = caja.consecutivo,
                                                 TRANSACCION_CAJA = caja.transaccion,
                                                 PERIODO = periodo,//periodo actual
-                                                TIPO_PAGO = Convert.ToInt32(socio.TIPO_PAGO), //Tipo de pago del Socio
+                                                TIPO_PAGO = socio.TIPO_PAGO, //Tipo de pago del Socio
                                                 CONCEPTO = "Aplicación de Ahorro para pago de Prestamo"
                                             };
                                             cre.AHORRO_DETALLE.Add(aplica_ahorro);
@@ -1186,7 +1174,7 @@ namespace QuadeVan.Controllers
                                             {
                                                 PERIODO = periodo,
                                                 SOCIO = Convert.ToInt32(caja.socio),
-                                                TIPO_PAGO = Convert.ToInt32(socio.TIPO_PAGO),
+                                                TIPO_PAGO = socio.TIPO_PAGO,
                                                 ROC = cajas.ID,
                                             };
                                             cre.APLICACION_AHORRO.Add(aplicacion_ahorro);
@@ -1195,7 +1183,7 @@ namespace QuadeVan.Controllers
                                         Error = true;
                                     }
 
-                                    if (cuotas_pagadas.Count() >= div)
+                                    if (cuotas_pagadas.Count() >= pagosAnio)
                                     {
                                         //actualiza registros en la base de datos de la tabla detalle de la tabla prestamo
                                         foreach (DataRow rowS in info.Rows)
@@ -1220,7 +1208,7 @@ namespace QuadeVan.Controllers
                                             //se busca la cuota para actualizarla
                                             var mm = db.PRESTAMO_DETALLE.Find(Convert.ToInt32(rowS["ID"]));
 
-                                            if (Convert.ToInt32(rowS["CANT_CUOTA"]) <= div)
+                                            if (Convert.ToInt32(rowS["CANT_CUOTA"]) <= pagosAnio)
                                             {
                                                 mm.USUARIO_MODIFICACION = rowS["USUARIO_MODIFICACION"].ToString();
                                                 mm.FECHA_MODIFICACION = Convert.ToDateTime(rowS["FECHA_MODIFICACION"]);
@@ -1266,7 +1254,7 @@ namespace QuadeVan.Controllers
 
                             }
                             //DEPOSITO DE AHORROS 
-                            else if (caja.transaccion == 7)
+                            else if (caja.transaccion == (int)EnumTransaccionCaja.DEPOSITO_AHORRO)
                             {
                                 if (caja.FormaPago == "AA")
                                 {
@@ -1289,7 +1277,7 @@ namespace QuadeVan.Controllers
                                             ID = caja.ID,
                                             CONSECUTIVO = caja.consecutivo,
                                             TRANSACCION = caja.transaccion,
-                                            FONDO = tipo,
+                                            FONDO = fondo,
                                             TIPO_CAMBIO = caja.tc,
                                             SOCIO = caja.socio,
                                             CORDOBA = caja.monto_cordoba,
@@ -1338,7 +1326,7 @@ namespace QuadeVan.Controllers
                                                     CONSECUTIVO = caja.consecutivo,
                                                     TRANSACCION_CAJA = caja.transaccion,
                                                     PERIODO = periodo_caja,//periodo actual
-                                                    TIPO_PAGO = Convert.ToInt32(socio.TIPO_PAGO), //Tipo de pago del Socio
+                                                    TIPO_PAGO = socio.TIPO_PAGO, //Tipo de pago del Socio
                                                     CONCEPTO = "Deposito de Ahorro"
                                                 };
 
@@ -1387,10 +1375,10 @@ namespace QuadeVan.Controllers
                             //Error descripcion es si hay una validacion de en la base de datos
                             //si no hay ninguno de estos casos se procede a realizar la creacion de la caja con su detalle 
                             //si  hay errores se realizara un Rollback
-                            else if (caja.transaccion == 10)
+                            else if (caja.transaccion == (int)EnumTransaccionCaja.APORTACION)
                             {
-                                var Guardar_v = false;
-                                DataRow Linea_A = null;
+                                var guardar = false;
+                                DataRow linea = null;
                                 DataTable info = new DataTable();
                                 info.Columns.Add("ID", typeof(int));
                                 info.Columns.Add("CUOTA", typeof(decimal));
@@ -1413,37 +1401,29 @@ namespace QuadeVan.Controllers
                                 else
                                 {
                                     int tipopago = db.PERSONA.Where(p => p.ID == caja.socio).Select(p => p.TIPO_PAGO).FirstOrDefault();
-                                    periodo = db.spGetPeriodo(DateTime.Now.Date, Convert.ToInt32(tipopago), 1).Select(p => p).FirstOrDefault();
+                                    periodo = db.spGetPeriodo(DateTime.Now.Date, tipopago, 1).FirstOrDefault();
 
                                     int apor = Convert.ToInt32(caja.aportacion);
                                     int cuotas_aportacion = Convert.ToInt32(caja.cant_cuotas_aportacion);
 
                                     //se hace la validacion del numero de cuotas y la fecha de aportacion para crear el detalle de la caja
-                                    var montoListcuotasap = db.APORTACION_DETALLE.Where(c => c.PAGADO == "N" && c.APORTACION == apor)
+                                    var cuotasAportacion = db.APORTACION_DETALLE.Where(c => c.PAGADO == "N" && c.APORTACION == apor)
                                         .Select(c => new { c.ID, c.CUOTA, c.MONTO, c.PERIODO, c.APORTACION, c.ANIO })
                                         .OrderBy(x => x.ID).Take(cuotas_aportacion).ToList();
 
-                                    var montoListcuotasap2 = db.APORTACION_DETALLE.Where(c => c.PAGADO == "S" && c.APORTACION == apor)
-                                        .Select(c => new { c.ID, c.CUOTA, c.MONTO, c.PERIODO, c.APORTACION, c.ANIO }).ToList();
-
-
-
-                                    var montoListcuotasap3 = db.APORTACION_DETALLE.Where(c => c.APORTACION == apor)
-                                     .Select(c => new { c.ID, c.CUOTA, c.MONTO, c.PERIODO, c.APORTACION, c.ANIO }).ToList();
-
                                     if (periodo == null)
                                     {
-                                        Guardar_v = false;
+                                        guardar = false;
                                         Error = false;
                                         ErrorDescripcion = "Debe aperturar el Periodo.";
 
                                     }
                                     else
                                     {
-                                        Guardar_v = true;
+                                        guardar = true;
                                     }
 
-                                    if (Guardar_v)
+                                    if (guardar)
                                     {
                                         //guarda el registro
                                         using (QuadeVanEntities cre = new QuadeVanEntities())
@@ -1453,7 +1433,7 @@ namespace QuadeVan.Controllers
                                                 ID = caja.ID,
                                                 CONSECUTIVO = caja.consecutivo,
                                                 TRANSACCION = caja.transaccion,
-                                                FONDO = tipo,
+                                                FONDO = fondo,
                                                 TIPO_CAMBIO = caja.tc,
                                                 SOCIO = caja.socio,
                                                 CORDOBA = caja.monto_cordoba,
@@ -1483,27 +1463,25 @@ namespace QuadeVan.Controllers
                                             //ejemplo si del total de 12 cuotas le ponemos a pagar 10 la 10 quedara pendiente
                                             //si le ponemos a pagar 13 las 12 que en si es el total se pagaran 
                                             // la 13 dependen el estado en el que se encuentra esa caja porcierre
-                                            var direccion = montoListcuotasap;
-
-                                            foreach (var rowS in direccion)
+                                            foreach (var rowS in cuotasAportacion)
                                             {
 
                                                 //se crea la fila donde se insertara los datos
-                                                Linea_A = info.NewRow();
+                                                linea = info.NewRow();
                                                 //se guardan los datos de las fila en las columnas
-                                                Linea_A["ID"] = rowS.ID;
-                                                Linea_A["CUOTA"] = rowS.CUOTA;
-                                                Linea_A["MONTO"] = rowS.MONTO;
-                                                Linea_A["INTERES"] = 0.00M;
-                                                Linea_A["PERIODO"] = rowS.PERIODO;
-                                                Linea_A["PAGADO"] = "N";
-                                                Linea_A["FECHA_PAGO"] = DateTime.Now;
-                                                Linea_A["USUARIO_PAGO"] = User.Identity.GetUserName();
-                                                Linea_A["ROC"] = 0;
-                                                Linea_A["TRANSACCION_CAJA"] = caja.transaccion;
-                                                Linea_A["APORTACION"] = rowS.APORTACION;//Numero de Aportacion
-                                                Linea_A["ANIO"] = rowS.ANIO;
-                                                info.Rows.Add(Linea_A);
+                                                linea["ID"] = rowS.ID;
+                                                linea["CUOTA"] = rowS.CUOTA;
+                                                linea["MONTO"] = rowS.MONTO;
+                                                linea["INTERES"] = 0.00M;
+                                                linea["PERIODO"] = rowS.PERIODO;
+                                                linea["PAGADO"] = "N";
+                                                linea["FECHA_PAGO"] = DateTime.Now;
+                                                linea["USUARIO_PAGO"] = User.Identity.GetUserName();
+                                                linea["ROC"] = 0;
+                                                linea["TRANSACCION_CAJA"] = caja.transaccion;
+                                                linea["APORTACION"] = rowS.APORTACION;//Numero de Aportacion
+                                                linea["ANIO"] = rowS.ANIO;
+                                                info.Rows.Add(linea);
                                             }
 
                                             var cajas_dea = new List<CAJA_DETALLE>();
@@ -1532,8 +1510,8 @@ namespace QuadeVan.Controllers
                                             }
                                             catch (Exception)
                                             {
-                                                var dndb = cre.GetValidationErrors().Select(ve => string.Format("{0}: {1}", ve.Entry.Entity, string.Join(",", ve.ValidationErrors.Select(mve => mve.ErrorMessage))));
-                                                ErrorDescripcion = string.Join(",", dndb);
+                                                var errores = cre.GetValidationErrors().Select(ve => string.Format("{0}: {1}", ve.Entry.Entity, string.Join(",", ve.ValidationErrors.Select(mve => mve.ErrorMessage))));
+                                                ErrorDescripcion = string.Join(",", errores);
                                                 Error = false;
                                                 return new JsonResult
                                                 {

@@ -1,9 +1,7 @@
 using System;
 using System.Data;
 using System.Linq;
-using System.Web;
 using System.Web.Mvc;
-using QuadeVan.Models;
 using Microsoft.AspNet.Identity;
 
 namespace QuadeVan.Controllers

@@ -1,10 +1,7 @@
 using System;
 using System.Data;
 using System.Linq;
-using System.Web;
 using System.Web.Mvc;
-using System.Security.Cryptography;
-using QuadeVan.Models;
 using Microsoft.AspNet.Identity;
 
 
@@ -15,19 +12,17 @@ namespace QuadeVan.Controllers
         //Obtiene la cantidad de meses para el prestamo
         public JsonResult GetDatoPrestamo(int prestamo, string paga)
         {
-            // cuotasMes is returned as cantMeses, and in every mode it counts unpaid instalments,
-            // not calendar months.
-            int         cuotasMes = 0;
+            // Returned as cantMeses: in every mode it counts unpaid instalments, not calendar months.
+            int         cuotasPendientes = 0;
             // Number of payments in a year, computed as 365 divided by the member's payment
             // interval in days.
-            int         diasAplic = 1;
+            int         pagosAnio = 1;
             bool        resultado = false;
             decimal     totalMontoAmortize;
-            string      mens = "";
-            string      varRetiro;
+            string      mensaje = "";
+            string      retiro;
             decimal     amortize = 0;
             decimal     cuota = 0;
-            DataRow     row = null;
             
             // 19.03.2022 se define el datatable dtPrestamo
             DataTable dtPrestamo = new DataTable();
@@ -47,22 +42,6 @@ namespace QuadeVan.Controllers
             dtPrestamo.Columns.Add("PERIODO", typeof(string));
             dtPrestamo.Columns.Add("ROW", typeof(string));
 
-            // 19.03.2022 se define el datatable mPrestamos
-            DataTable mPrestamos = new DataTable();
-            mPrestamos.Columns.Add("ID", typeof(int));
-            mPrestamos.Columns.Add("CUOTA", typeof(decimal));
-            mPrestamos.Columns.Add("AMORTIZACION", typeof(decimal));
-            mPrestamos.Columns.Add("INTERES", typeof(decimal));
-            mPrestamos.Columns.Add("CANT_CUOTA", typeof(int));
-            mPrestamos.Columns.Add("USUARIO_MODIFICACION", typeof(string));
-            mPrestamos.Columns.Add("FECHA_MODIFICACION", typeof(DateTime));
-            mPrestamos.Columns.Add("PAGADA", typeof(string));
-            mPrestamos.Columns.Add("FECHA_PAGO", typeof(DateTime));
-            mPrestamos.Columns.Add("USUARIO_PAGO", typeof(string));
-            mPrestamos.Columns.Add("ROC", typeof(int));
-            mPrestamos.Columns.Add("TRANSACCION_CAJA", typeof(int));
-            mPrestamos.Columns.Add("PRESTAMO", typeof(int));
-            mPrestamos.Columns.Add("PERIODO", typeof(string));
 
             // Any failure, such as a DIAS of 0 making the yearly division throw, is caught below.
             // Its message is returned with result false, and the figures already set are still
@@ -92,7 +71,7 @@ namespace QuadeVan.Controllers
                 // every figure at 0 and still reports success.
                 if (paga == "PT")
                 {
-                    cuotasMes = dataCuotas.Count();
+                    cuotasPendientes = dataCuotas.Count();
                     var consulta = db.PRESTAMO_DETALLE.Where(c => c.PAGADA == "N" && c.PRESTAMO == prestamo);
                     var cuotasImpagas = consulta.Select(c => new
                     {
@@ -116,34 +95,22 @@ namespace QuadeVan.Controllers
 
                     }).ToList();
 
-                    // 19.03.2022, se obtienen todas las cuotas del prestamo
-                    var query1 = db.PRESTAMO_DETALLE.Where(c => c.PRESTAMO == prestamo);
-                    var todas = query1.Select(c => new
-                    {
-                        c.ID,
-                        c.CUOTA,
-                        c.CANT_CUOTA,
-                        c.AMORTIZACION,
-                        c.INTERES
-
-                    }).ToList();
 
 
                     // aqui se determina si el prestamo es retirado
-                    varRetiro = db.PRESTAMO.Where(r => r.ID == prestamo).Select(r => r.RETIRO).FirstOrDefault();
+                    retiro = db.PRESTAMO.Where(r => r.ID == prestamo).Select(r => r.RETIRO).FirstOrDefault();
 
                     // En la PERSONA se saca el TIPO_PAGO para determinar la cantidad de pagos en el año
-                    var tipoPago = db.PERSONA.Where(t => t.ID == idSocio).Select(t => t.TIPO_PAGO1.DIAS).FirstOrDefault();
+                    var diasPago = db.PERSONA.Where(t => t.ID == idSocio).Select(t => t.TIPO_PAGO1.DIAS).FirstOrDefault();
 
                     // 19.03.2022 se determina la cantidad de pagos en el año
-                    diasAplic = 365 / Convert.ToInt32(tipoPago);
+                    pagosAnio = 365 / Convert.ToInt32(diasPago);
                     // Aqui se genera el new row de la tabla de cuotas impagas
                     foreach (var item in cuotasImpagas)
                     {
                         // The rows hold the unpaid instalments so the sums below can read CUOTA
                         // and AMORTIZACION from them. The audit columns are filled with the
                         // current user and time, and PERIODO and ROW stay empty.
-                        row = dtPrestamo.NewRow();
                         dtPrestamo.Rows.Add(item.ID,
                             item.CUOTA,
                             item.AMORTIZACION,
@@ -171,7 +138,7 @@ namespace QuadeVan.Controllers
                     // total. Otherwise the ones still inside that first year may count in full.
                     // For example, with DIAS 30 the year is 365 / 30 = 12 payments, so 13 paid
                     // instalments take this branch.
-                    if (pagadas.Count() > diasAplic)
+                    if (pagadas.Count() > pagosAnio)
                     {
                         foreach (DataRow drow in dtPrestamo.Rows)
                         {
@@ -180,19 +147,19 @@ namespace QuadeVan.Controllers
                     }
                     else
                     {
-                        // v_tel starts at the number of paid instalments and goes up by one per
+                        // posicion starts at the number of paid instalments and goes up by one per
                         // unpaid row, so it tracks the position of that row in the payment
                         // schedule.
-                        int v_tel = pagadas.Count();
+                        int posicion = pagadas.Count();
 
                         // RETIRO "S" marks a withdrawal loan, and both branches below add
                         // AMORTIZACION for every unpaid row.
-                        if (varRetiro == "S")
+                        if (retiro == "S")
                         {
                             foreach (DataRow drow in dtPrestamo.Rows)
                             {
-                                v_tel += 1;
-                                if (v_tel <= diasAplic)
+                                posicion += 1;
+                                if (posicion <= pagosAnio)
                                 {
                                     totalMontoAmortize += Convert.ToDecimal(drow["AMORTIZACION"]);
                                 }
@@ -211,8 +178,8 @@ namespace QuadeVan.Controllers
                             // unpaid rows add CUOTA and the rest add AMORTIZACION.
                             foreach (DataRow drow in dtPrestamo.Rows)
                             {
-                                v_tel += 1;
-                                if (v_tel <= diasAplic)
+                                posicion += 1;
+                                if (posicion <= pagosAnio)
                                 {
                                     totalMontoAmortize += Convert.ToDecimal(drow["CUOTA"]);
                                 }
@@ -239,7 +206,7 @@ namespace QuadeVan.Controllers
                     // CT charges a quarter of the unpaid instalments, rounded down by integer
                     // division. For example, 10 unpaid gives 2 and 3 unpaid gives 0, so no rows
                     // are summed and the total stays 0.
-                    cuotasMes = (dataCuotas.Count() / 4);
+                    cuotasPendientes = (dataCuotas.Count() / 4);
 
                     var consulta = db.PRESTAMO_DETALLE.Where(c => c.PAGADA == "N" && c.PRESTAMO == prestamo);
                     var cuotasImpagas = consulta.Select(c => new
@@ -250,7 +217,7 @@ namespace QuadeVan.Controllers
                         c.AMORTIZACION,
                         c.INTERES
 
-                    }).OrderBy(x => x.ID).Take(cuotasMes).ToList();
+                    }).OrderBy(x => x.ID).Take(cuotasPendientes).ToList();
 
                     // 19.03.2022, se obtienen las cuotas que se han pagado para determinar el comienzo del calculo
                     var query = db.PRESTAMO_DETALLE.Where(c => c.PAGADA == "S" && c.PRESTAMO == prestamo);
@@ -264,29 +231,17 @@ namespace QuadeVan.Controllers
 
                     }).ToList();
 
-                    // 19.03.2022, se obtienen todas las cuotas del prestamo
-                    var query1 = db.PRESTAMO_DETALLE.Where(c => c.PRESTAMO == prestamo);
-                    var todas = query1.Select(c => new
-                    {
-                        c.ID,
-                        c.CUOTA,
-                        c.CANT_CUOTA,
-                        c.AMORTIZACION,
-                        c.INTERES
-
-                    }).ToList();
 
 
                     // En la PERSONA se saca el TIPO_PAGO para determinar la cantidad de pagos en el año
-                    var tipoPago = db.PERSONA.Where(t => t.ID == idSocio).Select(t => t.TIPO_PAGO1.DIAS).FirstOrDefault();
+                    var diasPago = db.PERSONA.Where(t => t.ID == idSocio).Select(t => t.TIPO_PAGO1.DIAS).FirstOrDefault();
 
                     // 19.03.2022 se determina la cantidad de pagos en el año
-                    diasAplic = 365 / Convert.ToInt32(tipoPago);
+                    pagosAnio = 365 / Convert.ToInt32(diasPago);
 
                     // Aquí se genera el new row de la tabla de cuotas impagas
                     foreach (var item in cuotasImpagas)
                     {
-                        row = dtPrestamo.NewRow();
                         dtPrestamo.Rows.Add(item.ID,
                             item.CUOTA,
                             item.AMORTIZACION,
@@ -309,7 +264,7 @@ namespace QuadeVan.Controllers
 
                     // Same first-year rule as the PT branch, but it applies only to the rows taken
                     // for this partial repayment. No RETIRO check is made here.
-                    if (pagadas.Count() > diasAplic)
+                    if (pagadas.Count() > pagosAnio)
                     {
                         foreach (DataRow drow in dtPrestamo.Rows)
                         {
@@ -318,12 +273,12 @@ namespace QuadeVan.Controllers
                     }
                     else
                     {
-                        int v_tel = pagadas.Count();
+                        int posicion = pagadas.Count();
 
                         foreach (DataRow drow in dtPrestamo.Rows)
                         {
-                            v_tel += 1;
-                            if (v_tel <= diasAplic)
+                            posicion += 1;
+                            if (posicion <= pagosAnio)
                             {
                                 totalMontoAmortize += Convert.ToDecimal(drow["CUOTA"]);
                             }
@@ -343,7 +298,7 @@ namespace QuadeVan.Controllers
                 }
                 else if (paga == "AB")
                 {
-                    cuotasMes = dataCuotas.Count();
+                    cuotasPendientes = dataCuotas.Count();
                     cuota = db.PRESTAMO_DETALLE.Where(p => p.PRESTAMO == prestamo).Select(p => p.CUOTA).FirstOrDefault();
                 }
 
@@ -351,13 +306,13 @@ namespace QuadeVan.Controllers
             }
             catch (Exception e)
             {
-                mens = e.Message;
+                mensaje = e.Message;
                 resultado = false;
             }
 
             // total and monto are rounded to 2 decimals, and the call always answers with JSON
             // even after an error.
-            return new JsonResult { Data = new { result = resultado, message = mens, cantMeses = cuotasMes, total = Math.Round(amortize, 2), monto = Math.Round(cuota, 2) } };
+            return new JsonResult { Data = new { result = resultado, message = mensaje, cantMeses = cuotasPendientes, total = Math.Round(amortize, 2), monto = Math.Round(cuota, 2) } };
         }
     }
 }

@@ -1,15 +1,10 @@
-using DevExpress.Web.Mvc;
-using DevExpress.XtraReports.UI;
 using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Linq;
 using System.Web.Mvc;
 using QuadeVan.Models;
-using System.Data.Entity;
-using System.Data.SqlClient;
-using Microsoft.AspNet.Identity;
-using Newtonsoft.Json;
+using static QuadeVan.Utilidades.stm3w_Enums;
 
 namespace QuadeVan.Controllers
 {
@@ -57,16 +52,16 @@ namespace QuadeVan.Controllers
             {
                 return RedirectToAction("ComprobanteDivisas", "Caja", new { comprobante = comprobante, consecutivo = consecutivo });
             }
-            else if (tipoTransaccion == 6)
+            else if (tipoTransaccion == (int)EnumTransaccionCaja.PTA_CAJA)
             {
                 return RedirectToAction("ComprobanteRecuperacion", "Caja", new { comprobante = comprobante, consecutivo = consecutivo });
             }
-            else if (tipoTransaccion == 7 || tipoTransaccion==8 || tipoTransaccion==9 || tipoTransaccion==11 || tipoTransaccion == 10 || tipoTransaccion == 17 || tipoTransaccion == 15 || tipoTransaccion==17)
+            else if (tipoTransaccion == (int)EnumTransaccionCaja.DEPOSITO_AHORRO || tipoTransaccion==8 || tipoTransaccion==9 || tipoTransaccion==11 || tipoTransaccion == (int)EnumTransaccionCaja.APORTACION || tipoTransaccion == 17 || tipoTransaccion == 15)
             {
                 return RedirectToAction("ComprobanteAhorro", "Caja", new { comprobante = comprobante, consecutivo = consecutivo });
             }
 
-            else if (tipoTransaccion == 4)
+            else if (tipoTransaccion == (int)EnumTransaccionCaja.PTA_FUNERAL)
             {
                 // The funeral aid voucher view depends on the row's TIPO: "D" goes to the deposit
                 // voucher and "R" to the aid delivery form; any other value falls through to the
@@ -102,12 +97,12 @@ namespace QuadeVan.Controllers
         public ActionResult Reporte()
         {
             // These strings are the options for the ViewBag.Actividad filter list.
-            List<string> anulada = new List<string>();
-            anulada.Add("Pendiente");
-            anulada.Add("Pagados");
+            List<string> actividades = new List<string>();
+            actividades.Add("Pendiente");
+            actividades.Add("Pagados");
 
             ViewBag.pago = new SelectList(db.TIPO_PAGO, "ID", "DESCRIPCION");
-            ViewBag.Actividad = new SelectList(anulada);
+            ViewBag.Actividad = new SelectList(actividades);
 
             return View();
         }

@@ -1,13 +1,8 @@
-using QuadeVan.Models;
-using QuadeVan.Models.LogicaNegocio;
 using System;
 using System.Data;
-using System.Data.Entity.Validation;
 using System.Linq;
 using System.Web.Mvc;
 using QuadeVan.Models.ViewModels;
-using System.Data.SqlClient;
-using System.Data.Entity.Infrastructure;
 using Microsoft.AspNet.Identity;
 
 namespace QuadeVan.Controllers
@@ -22,17 +17,11 @@ namespace QuadeVan.Controllers
         /// </summary>
         public JsonResult GetMontoAportacion(int aportacion, string paga, int cuotas)
         {
-            int Cuotas = 0;
             int totalregis = 1;
             bool Resultado = false;
             string Msg = "";
-            string _usuario = "";
-            int numpersona = 0;
-            int tipocuota = 0;
             decimal TotalPagar = 0;
             decimal totalMora = 0;
-            string st = "";
-            DataRow newrow = null;
             DataTable taperiodos = new DataTable();
             taperiodos.Columns.Add("ID", typeof(int));
             taperiodos.Columns.Add("CUOTA", typeof(decimal));
@@ -46,22 +35,6 @@ namespace QuadeVan.Controllers
 
             try
             {
-                var TotalPeriodos = (from d in this.db.APORTACION_DETALLE
-                                    where d.APORTACION == aportacion && d.PAGADO == "N"
-                                    select new
-                                    {
-                                        d.ID,
-                                        d.APORTACION,
-                                        d.FECHA_TRANSACCION,
-                                        d.CUOTA,
-                                        d.MONTO,
-                                        INTERES = 0
-                                    }).ToList();
-
-                var numsocio = (from s in this.db.APORTACION
-                                where s.ID == aportacion
-                                select s.SOCIO).FirstOrDefault();
-
                 // Any other value of paga skips all work and returns R false, an empty message and
                 // zero amounts.
                 if (paga == "AB")
@@ -82,31 +55,8 @@ namespace QuadeVan.Controllers
                                       .OrderBy(o => o.ID)
                                       .Take(totalregis).ToList();
 
-
-                    var cuotasPagadas = (from c in this.db.APORTACION_DETALLE
-                                         where c.PAGADO == "S" && c.APORTACION == aportacion
-                                         select new
-                                         {
-                                             c.ID,
-                                             c.CUOTA,
-                                             c.MONTO,
-                                             c.PERIODO
-                                         }).ToList();
-
-
-                    var totalpagos = (from c in this.db.APORTACION_DETALLE
-                                      where c.APORTACION == aportacion
-                                      select new
-                                      {
-                                          c.ID,
-                                          c.CUOTA,
-                                          c.MONTO,
-                                          c.PERIODO
-                                      }).ToList();
-
                     foreach (var i in cuotaspagaran)
                     {
-                        newrow = taperiodos.NewRow();
                         // Each row is stamped with the current server time and the logged-in user
                         // name. INTERES and ROC are always 0 here.
                         taperiodos.Rows.Add(new object[] { i.ID, i.CUOTA, i.MONTO, 0, i.PERIODO, "N", DateTime.Now, User.Identity.GetUserName(), 0 });
@@ -124,7 +74,6 @@ namespace QuadeVan.Controllers
                     }
 
                     //obtener totales
-                    int PeriodosPagados = cuotasPagadas.Count();
                     // The total owed is principal only, because no interest is added to the rows.
                     TotalPagar = Monto;
                     totalMora = (from p in this.db.APORTACION_DETALLE where p.APORTACION == aportacion select p.CUOTA).FirstOrDefault();
@@ -174,13 +123,13 @@ namespace QuadeVan.Controllers
 
             try
             {
-                var gettipopago = (from p in this.db.PERSONA where p.ID == socio select p.TIPO_PAGO).FirstOrDefault();
+                var tipopago = (from p in this.db.PERSONA where p.ID == socio select p.TIPO_PAGO).FirstOrDefault();
 
                 // The period text is turned into a period ID that depends on the member's pay
                 // type. An empty result means no such period exists for that pay type.
-                per =QuadeVan.Models.LogicaNegocio.SolicitudLogic.PeriodoSistemaUno(gettipopago, periodo);
+                per =QuadeVan.Models.LogicaNegocio.SolicitudLogic.PeriodoSistemaUno(tipopago, periodo);
 
-                if (string.IsNullOrEmpty(per) || per ==null)
+                if (string.IsNullOrEmpty(per))
                 {
                     Msg = "El Periodo no existe";
                     Resultado = false;
@@ -188,7 +137,7 @@ namespace QuadeVan.Controllers
                 else
                 {
                     var estadoPeriodo = (from x in this.db.PERIODO
-                                         where x.ID == per && x.TIPO_PAGO == gettipopago
+                                         where x.ID == per && x.TIPO_PAGO == tipopago
                                          select x.ESTADO).FirstOrDefault();
                     // Only periods whose ESTADO is "A" allow a payout. Any other state, or a
                     // missing period, gives the closed-period message.
@@ -197,22 +146,22 @@ namespace QuadeVan.Controllers
 
                         // Only unpaid detail rows (PAGADO "N") for this member, this deceased
                         // member and this period count toward the total.
-                        var detalleAyudafu = this.db.AYUDA_FUNERAL_DET.Where(b => b.PERIODO == per && b.SOCIO_OCURRENCIA == socio_ocur && b.SOCIO == socio && b.PAGADO == "N").ToList();
-                        if (detalleAyudafu.Count() > 0)
+                        var detalleAyuda = this.db.AYUDA_FUNERAL_DET.Where(b => b.PERIODO == per && b.SOCIO_OCURRENCIA == socio_ocur && b.SOCIO == socio && b.PAGADO == "N").ToList();
+                        if (detalleAyuda.Count() > 0)
                         {
-                            foreach (var i in detalleAyudafu)
+                            foreach (var i in detalleAyuda)
                             {
                                 totalPagoAF = totalPagoAF + i.MONTO;
 
                             }
                             // The deceased's name, date and relationship come from the aid header
                             // for the same period and deceased member.
-                            var _ayudaFune = this.db.AYUDA_FUNERAL.Where(b => b.PERIODO == per && b.SOCIO == socio_ocur).FirstOrDefault();
+                            var ayudaFuneral = this.db.AYUDA_FUNERAL.Where(b => b.PERIODO == per && b.SOCIO == socio_ocur).FirstOrDefault();
 
                             // The date is formatted with the server culture's short date pattern.
-                            FechaOcur = _ayudaFune.FECHA_OCURRENCIA.ToShortDateString();
-                            FalleNom = _ayudaFune.NOMBRE_FALLECIDO;
-                            parentezco = _ayudaFune.PARENTESCO;
+                            FechaOcur = ayudaFuneral.FECHA_OCURRENCIA.ToShortDateString();
+                            FalleNom = ayudaFuneral.NOMBRE_FALLECIDO;
+                            parentezco = ayudaFuneral.PARENTESCO;
 
 
 
@@ -283,11 +232,11 @@ namespace QuadeVan.Controllers
                     totalPagoAF = totalPagoAF + i.MONTO;
                 }
 
-                var _ayudaFune = this.db.AYUDA_FUNERAL.Where(b => b.PERIODO == PeriodoInicio && b.SOCIO == socio).FirstOrDefault();
+                var ayudaFuneral = this.db.AYUDA_FUNERAL.Where(b => b.PERIODO == PeriodoInicio && b.SOCIO == socio).FirstOrDefault();
 
-                FechaOcur = _ayudaFune.FECHA_OCURRENCIA.ToShortDateString();
-                FalleNom = _ayudaFune.NOMBRE_FALLECIDO;
-                parentezco = _ayudaFune.PARENTESCO;
+                FechaOcur = ayudaFuneral.FECHA_OCURRENCIA.ToShortDateString();
+                FalleNom = ayudaFuneral.NOMBRE_FALLECIDO;
+                parentezco = ayudaFuneral.PARENTESCO;
 
 
 
@@ -316,8 +265,7 @@ namespace QuadeVan.Controllers
             // 0 percent.
             if (string.IsNullOrEmpty(saldoActual.ToString()))
             {
-                decimal n = 0;
-                saldoActual = n;
+                saldoActual = 0;
             }
             decimal porcentaje = 0;
 

@@ -10,6 +10,7 @@ using QuadeVan.Models.LogicaNegocio;
 using System.Data.Entity;
 using System.Data.Entity.Infrastructure;
 using System.Data.Entity.Validation;
+using static QuadeVan.Utilidades.stm3w_Enums;
 
 namespace QuadeVan.Controllers
 {
@@ -21,13 +22,12 @@ namespace QuadeVan.Controllers
             bool bandera = false;
             string mensaje = "";
             string descripcion = "";
-            string Transaccion = "";
-            string transaccion_string = "";
-            decimal monto_cordoba;
-            decimal? Saldo_ac_dolar;
-            decimal? Saldo_re_dolar;
+            string roc = "";
+            string documento = "";
+            decimal? saldo_actual;
+            decimal? saldo_restante;
             string period = "";
-            int transa = 0;
+            int tipo_transaccion = 0;
             decimal porcentaje = 0;
             if (ModelState.IsValid)
             {
@@ -37,29 +37,28 @@ namespace QuadeVan.Controllers
                 {
                     porcentaje = AlertaFondo(fondo);
                 }
-                monto_cordoba = db.TIPO_FONDO.Where(m => m.ID == fondo).Select(m => m.MONTO).FirstOrDefault();
-                Saldo_re_dolar = db.TIPO_FONDO.Where(m => m.ID == fondo).Select(m => m.SALDO_RESTANTE).FirstOrDefault();
-                Saldo_ac_dolar = db.TIPO_FONDO.Where(m => m.ID == fondo).Select(m => m.SALDO_ACTUAL).FirstOrDefault();
-                if (string.IsNullOrEmpty(Saldo_ac_dolar.ToString())) {
-                    Saldo_ac_dolar = 0;
+                saldo_restante = db.TIPO_FONDO.Where(m => m.ID == fondo).Select(m => m.SALDO_RESTANTE).FirstOrDefault();
+                saldo_actual = db.TIPO_FONDO.Where(m => m.ID == fondo).Select(m => m.SALDO_ACTUAL).FirstOrDefault();
+                if (string.IsNullOrEmpty(saldo_actual.ToString())) {
+                    saldo_actual = 0;
                 }
-                if (string.IsNullOrEmpty(Saldo_re_dolar.ToString()))
+                if (string.IsNullOrEmpty(saldo_restante.ToString()))
                 {
-                    Saldo_re_dolar = 0;
+                    saldo_restante = 0;
                 }
                 PERSONA socio = db.PERSONA.Where(p => p.ID == caja.socio).FirstOrDefault();
-                string max3 = db.CONSECUTIVOS.Where(x => x.TIPO == "CAJA" && x.TRANSACCION == caja.transaccion).Select(p => p.ULTIMO_VALOR).FirstOrDefault();
-                if (max3 == null) { max3 = db.CONSECUTIVOS.Where(x => x.TIPO == "CAJA" && x.TRANSACCION == null).Select(p => p.ULTIMO_VALOR).FirstOrDefault(); }
-                if (string.IsNullOrEmpty(max3))
+                string ultimo_valor = db.CONSECUTIVOS.Where(x => x.TIPO == "CAJA" && x.TRANSACCION == caja.transaccion).Select(p => p.ULTIMO_VALOR).FirstOrDefault();
+                if (ultimo_valor == null) { ultimo_valor = db.CONSECUTIVOS.Where(x => x.TIPO == "CAJA" && x.TRANSACCION == null).Select(p => p.ULTIMO_VALOR).FirstOrDefault(); }
+                if (string.IsNullOrEmpty(ultimo_valor))
                 {
                     bandera = false;
                     mensaje = "Debe configurar un consecutivo para la Caja";
                 }
                 else
                 {
-                    if (Convert.ToInt32(max3) > Convert.ToInt32(caja.ID))
-                        caja.ID = max3;
-                    string periodo = db.spGetPeriodo(DateTime.Now, socio.TIPO_PAGO, 1).Select(p => p).FirstOrDefault();
+                    if (Convert.ToInt32(ultimo_valor) > Convert.ToInt32(caja.ID))
+                        caja.ID = ultimo_valor;
+                    string periodo = db.spGetPeriodo(DateTime.Now, socio.TIPO_PAGO, 1).FirstOrDefault();
                     if (string.IsNullOrEmpty(periodo))
                     {
                         mensaje = "El Periodo no existe";
@@ -68,7 +67,7 @@ namespace QuadeVan.Controllers
                     else
                     {
                         /****fondo 7 para prestamos*****/
-                        if (caja.transaccion == 4)
+                        if (caja.transaccion == (int)EnumTransaccionCaja.PTA_FUNERAL)
                         {
                             if (caja.FormaPago == "AA")
                             {
@@ -78,7 +77,7 @@ namespace QuadeVan.Controllers
                             else
                             {
                             descripcion = "Pago de Ayuda Funeral";
-                            Saldo_ac_dolar = Convert.ToDecimal(Saldo_ac_dolar) + caja.monto_cordoba; //es el monto de la ayuda funeral
+                            saldo_actual = Convert.ToDecimal(saldo_actual) + caja.monto_cordoba; //es el monto de la ayuda funeral
 
                             if (porcentaje >= 60)
                             {
@@ -123,8 +122,8 @@ namespace QuadeVan.Controllers
                                             try
                                             {
                                                 context.SaveChanges();
-                                                Transaccion = caj.ID;
-                                                transaccion_string = caj.ID;
+                                                roc = caj.ID;
+                                                documento = caj.ID;
                                                 string sig = SolicitudLogic.ProximoCodigo(caja.ID, caja.ID.Length + 1);
                                                 var proximo = context.CONSECUTIVOS.Where(p => p.CONSECUTIVO == caja.consecutivo).FirstOrDefault();
                                                 context.Entry(proximo).State = EntityState.Modified;
@@ -184,24 +183,24 @@ namespace QuadeVan.Controllers
                                                             }
                                                         }
                                                     }
-                                                    var fondo2 = context.TIPO_FONDO.Find(fondo);
-                                                    fondo2.SALDO_ACTUAL = Saldo_ac_dolar;
-                                                    fondo2.SALDO_RESTANTE = Saldo_re_dolar - caja.monto_cordoba;
-                                                    context.Entry(fondo2).State = EntityState.Modified;
+                                                    var tipoFondo = context.TIPO_FONDO.Find(fondo);
+                                                    tipoFondo.SALDO_ACTUAL = saldo_actual;
+                                                    tipoFondo.SALDO_RESTANTE = saldo_restante - caja.monto_cordoba;
+                                                    context.Entry(tipoFondo).State = EntityState.Modified;
                                                     context.SaveChanges();
-                                                    transa = caja.transaccion;
+                                                    tipo_transaccion = caja.transaccion;
                                                 }
-                                                foreach (var help in caja.helpfuneral)
+                                                foreach (var ayuda in caja.helpfuneral)
                                                 {
-                                                    AYUDA_FUNERAL help2 = context.AYUDA_FUNERAL.Find(help.PERIODO, caja.socio_ocurrencia, help.TIPO_PAGO);
-                                                    if(help2 != null)
+                                                    AYUDA_FUNERAL ayuda_funeral = context.AYUDA_FUNERAL.Find(ayuda.PERIODO, caja.socio_ocurrencia, ayuda.TIPO_PAGO);
+                                                    if(ayuda_funeral != null)
                                                     {
-                                                        context.Entry(help2).State = EntityState.Modified;
-                                                        help2.APLICADO = "S";
-                                                        help2.FECHA_APLICACION = DateTime.Now;
-                                                        help2.USUARIO_APLICO = User.Identity.GetUserName();
-                                                        help2.ROC = Transaccion;
-                                                        help2.CONSECUTIVO = caja.consecutivo;
+                                                        context.Entry(ayuda_funeral).State = EntityState.Modified;
+                                                        ayuda_funeral.APLICADO = "S";
+                                                        ayuda_funeral.FECHA_APLICACION = DateTime.Now;
+                                                        ayuda_funeral.USUARIO_APLICO = User.Identity.GetUserName();
+                                                        ayuda_funeral.ROC = roc;
+                                                        ayuda_funeral.CONSECUTIVO = caja.consecutivo;
                                                         context.SaveChanges();
                                                     }
   
@@ -225,7 +224,7 @@ namespace QuadeVan.Controllers
                                                     }
                                                 }
                                                 bandera = false;
-                                                return new JsonResult() { Data = new { Error = bandera, Mensaje = mensaje, ROC = Transaccion, Doc = transaccion_string, periodo = descripcion, lobo = transa, consecu = caja.consecutivo } };
+                                                return new JsonResult() { Data = new { Error = bandera, Mensaje = mensaje, ROC = roc, Doc = documento, periodo = descripcion, lobo = tipo_transaccion, consecu = caja.consecutivo } };
                                             }
                                         }
                                     }
@@ -248,7 +247,7 @@ namespace QuadeVan.Controllers
                             else
                             {
                                 descripcion = "Retiro de Caja Rapida";
-                                Saldo_ac_dolar = Convert.ToDecimal(Saldo_ac_dolar) + caja.monto_dolar;
+                                saldo_actual = Convert.ToDecimal(saldo_actual) + caja.monto_dolar;
 
                             if (porcentaje >= 60)
                             {
@@ -299,14 +298,14 @@ namespace QuadeVan.Controllers
                                         context.CAJA_DETALLE.Add(det);
                                         context.SaveChanges();
                                         SolicitudLogic.ActualizarConsecutivo(caj.ID, "CAJA", caja.transaccion, caja.consecutivo);
-                                        Transaccion = caj.ID;
-                                        transaccion_string = caj.ID;
-                                        var fondo2 = db.TIPO_FONDO.Find(fondo);
-                                        fondo2.SALDO_ACTUAL = Saldo_ac_dolar;
-                                        fondo2.SALDO_RESTANTE = Saldo_re_dolar - caja.monto_dolar;
-                                        db.Entry(fondo2).State = EntityState.Modified;
+                                        roc = caj.ID;
+                                        documento = caj.ID;
+                                        var tipoFondo = db.TIPO_FONDO.Find(fondo);
+                                        tipoFondo.SALDO_ACTUAL = saldo_actual;
+                                        tipoFondo.SALDO_RESTANTE = saldo_restante - caja.monto_dolar;
+                                        db.Entry(tipoFondo).State = EntityState.Modified;
                                         db.SaveChanges();
-                                        transa = caja.transaccion;
+                                        tipo_transaccion = caja.transaccion;
                                         PRESTAMO credito = db.PRESTAMO.Find(caja.prestamo);
                                         credito.DESEMBOLSO = "S";
                                         db.Entry(credito).State = EntityState.Modified;
@@ -327,7 +326,7 @@ namespace QuadeVan.Controllers
                             else
                             {
                                 descripcion = "Retiro de Aportaciones";
-                                Saldo_ac_dolar = Convert.ToDecimal(Saldo_ac_dolar) + caja.monto_cordoba; //es la cantidad de cordobas que va a retirar
+                                saldo_actual = Convert.ToDecimal(saldo_actual) + caja.monto_cordoba; //es la cantidad de cordobas que va a retirar
 
                             if (porcentaje >= 60)
                             {
@@ -391,17 +390,17 @@ namespace QuadeVan.Controllers
                                             context.CAJA_DETALLE.Add(det);
                                             context.SaveChanges();
                                             SolicitudLogic.ActualizarConsecutivo(caj.ID, "CAJA", caja.transaccion, caja.consecutivo);
-                                            Transaccion = caj.ID;
-                                            transaccion_string = caj.ID;
+                                            roc = caj.ID;
+                                            documento = caj.ID;
 
                                             var aportacion = db.APORTACION.Find(caja.aportacion);
                                             aportacion.RETIROS = aportacion.RETIROS + caja.monto_cordoba;
                                             db.Entry(aportacion).State = EntityState.Modified;
                                             db.SaveChanges();
-                                            var fondo2 = db.TIPO_FONDO.Find(fondo);
-                                            fondo2.SALDO_ACTUAL = Saldo_ac_dolar;
-                                            fondo2.SALDO_RESTANTE = Saldo_re_dolar - caja.monto_cordoba;
-                                            db.Entry(fondo2).State = EntityState.Modified;
+                                            var tipoFondo = db.TIPO_FONDO.Find(fondo);
+                                            tipoFondo.SALDO_ACTUAL = saldo_actual;
+                                            tipoFondo.SALDO_RESTANTE = saldo_restante - caja.monto_cordoba;
+                                            db.Entry(tipoFondo).State = EntityState.Modified;
                                             db.SaveChanges();
                                             bandera = true;
                                         }
@@ -415,8 +414,7 @@ namespace QuadeVan.Controllers
                             if (caja.FormaPago == "AA")
                             {
                                 /******Verificar cuanto tiene el socio de total que podria sacar por ahorros y aportacion*********/
-                                var soci = db.PERSONA.Where(s => s.ID == caja.socio).FirstOrDefault();
-                                period = db.spGetPeriodo(DateTime.Now, soci.TIPO_PAGO, 1).Select(p => p).FirstOrDefault();
+                                period = db.spGetPeriodo(DateTime.Now, socio.TIPO_PAGO, 1).FirstOrDefault();
                                 if (string.IsNullOrEmpty(period))
                                 {
                                     bandera = false;
@@ -427,7 +425,7 @@ namespace QuadeVan.Controllers
                                     decimal montoPrestamo = SolicitudLogic.MontoPrestamo(caja.socio);
                                     decimal montoAhorro = SolicitudLogic.Ahorros(caja.socio);
                                     decimal montoAportacion = SolicitudLogic.AportacionesPeriodo(caja.socio, period);
-                                    decimal sumaTotal = montoPrestamo + montoAportacion + soci.CUOTA_AHORRO;
+                                    decimal sumaTotal = montoPrestamo + montoAportacion + socio.CUOTA_AHORRO;
 
                                     if (montoPrestamo > 0)
                                     {
@@ -438,7 +436,7 @@ namespace QuadeVan.Controllers
                                         }
                                         else
                                         {
-                                            porcentaje_retiro = new decimal(0.25);
+                                            porcentaje_retiro = 0.25m;
                                             decimal maximoretirar = montoAhorro * porcentaje_retiro;
                                             if (caja.monto_dolar > maximoretirar)
                                             {
@@ -473,9 +471,9 @@ namespace QuadeVan.Controllers
                                                     context.CAJA.Add(caj);
                                                     context.SaveChanges();
                                                     SolicitudLogic.ActualizarConsecutivo(caj.ID, "CAJA", caja.transaccion, caja.consecutivo);
-                                                    transa = caja.transaccion;
-                                                    Transaccion = caj.ID;
-                                                    transaccion_string = caj.ID;
+                                                    tipo_transaccion = caja.transaccion;
+                                                    roc = caj.ID;
+                                                    documento = caj.ID;
                                                     var ahorro = db.AHORRO.Where(a => a.SOCIO == caja.socio).Select(a => a.ID).FirstOrDefault();
                                                     AHORRO_DETALLE detalle = new AHORRO_DETALLE()
                                                     {
@@ -502,7 +500,7 @@ namespace QuadeVan.Controllers
                                     }
                                     else
                                     {
-                                        porcentaje_retiro = new decimal(0.9);
+                                        porcentaje_retiro = 0.9m;
                                         decimal maximoretirar = montoAhorro * porcentaje_retiro;//Para obtener el 90%
                                         if (caja.monto_dolar > maximoretirar)
                                         {
@@ -537,9 +535,9 @@ namespace QuadeVan.Controllers
                                                 context.CAJA.Add(caj);
                                                 context.SaveChanges();
                                                 SolicitudLogic.ActualizarConsecutivo(caj.ID, "CAJA", caja.transaccion, caja.consecutivo);
-                                                transa = caja.transaccion;
-                                                Transaccion = caj.ID;
-                                                transaccion_string = caj.ID;
+                                                tipo_transaccion = caja.transaccion;
+                                                roc = caj.ID;
+                                                documento = caj.ID;
                                                 var ahorro = db.AHORRO.Where(a => a.SOCIO == caja.socio).Select(a => a.ID).FirstOrDefault();
                                                 AHORRO_DETALLE detalle = new AHORRO_DETALLE()
                                                 {
@@ -578,7 +576,7 @@ namespace QuadeVan.Controllers
             {
                 bandera = false;
             }
-            return new JsonResult() { Data = new { Error = bandera, Mensaje = mensaje, ROC = Transaccion, Doc = transaccion_string, periodo = descripcion, lobo = transa, consecu = caja.consecutivo } };
+            return new JsonResult() { Data = new { Error = bandera, Mensaje = mensaje, ROC = roc, Doc = documento, periodo = descripcion, lobo = tipo_transaccion, consecu = caja.consecutivo } };
         }
 
         List<Object> GetListByDataTable(System.Data.DataTable dt)

@@ -1,13 +1,5 @@
-using DevExpress.XtraReports.UI;
-using System.Data.Entity.Infrastructure;
 using System.Linq;
 using System.Web.Mvc;
-using QuadeVan.Models;
-using System.Security.Policy;
-using System.Web;
-using System.Data.SqlClient;
-using Microsoft.AspNet.Identity.Owin;
-using System.Security.Claims;
 
 namespace QuadeVan.Controllers
 {

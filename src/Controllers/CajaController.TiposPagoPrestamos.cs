@@ -1,21 +1,7 @@
-using QuadeVan.Models;
-using DevExpress.Web;
-using DevExpress.Web.Mvc;
-using Microsoft.AspNet.Identity;
-using Microsoft.AspNet.Identity.EntityFramework;
-using Microsoft.AspNet.Identity.Owin;
 using System.Collections.Generic;
 using System.Linq;
-using System.Security.Claims;
-using System.Web;
 using System.Web.Mvc;
-using QuadeVan.Utilidades;
 using System.Data;
-using static QuadeVan.Utilidades.stm3w_Enums;
-using QuadeVan.Reports;
-using Newtonsoft.Json;
-using System.Data.Entity;
-using System.Web.UI;
 
 namespace QuadeVan.Controllers
 {

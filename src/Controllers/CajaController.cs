@@ -1,16 +1,9 @@
-using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Web;
 using System.Web.Mvc;
-using System.Data.SqlClient;
 using System.Data;
 using QuadeVan.Models;
-using Newtonsoft.Json;
-using System.ComponentModel.DataAnnotations;
-using System.Web.Helpers;
 using System.Data.Entity;
-using System.Security.Policy;
 
 namespace QuadeVan.Controllers
 {
