@@ -22,7 +22,6 @@ namespace QuadeVan.Controllers
     {
         private List<getDetailsSocio> _datoPersona;
         private QuadeVanEntities db = new QuadeVanEntities();
-        private SolicitudLogic logic = new SolicitudLogic();
 
         /// <summary>
         /// Every controller instance loads all PERSONA rows for ViewBag.PersonaList, on every
@@ -67,8 +66,7 @@ namespace QuadeVan.Controllers
             double saldo = Convert.ToDouble(Monto);
             // factor = 1 - (1 + r)^-n. With r = 0.02 and n = 6, factor ≈ 0.1120, and Monto 1000
             // gives a cuota of about 178.5258 per period.
-            double factor = 1d - Math.Pow(1d + tasa, Plazo * -1);
-            int numeroCuota = 0;
+            double factor = 1d - Math.Pow(1d + tasa, -Plazo);
 
             for (int numero = 1; numero <= Plazo; numero++)
             {
@@ -81,10 +79,9 @@ namespace QuadeVan.Controllers
                 // saldo is the balance after this payment, and it is what the row stores as
                 // SALDO_PRINCIPAL. The last row ends near zero but is not forced to exactly zero.
                 saldo = saldo - amortizacion;
-                numeroCuota++;
 
                 // Rows whose principal portion is not positive are skipped without advancing the
-                // date, while numeroCuota still counts them. CANT_CUOTA can therefore show gaps.
+                // date, while numero still counts them. CANT_CUOTA can therefore show gaps.
                 if (amortizacion > 0d)
                 {
                     int? dias = db.TIPO_PAGO.Where(d => d.ID == Tipo_Pago).Select(d => d.DIAS).FirstOrDefault();
@@ -108,7 +105,7 @@ namespace QuadeVan.Controllers
                         }
                         fecha = fechaCuota;
                     }
-                    AgregarFila(tabla, fecha, saldo, cuota, numeroCuota, interesCuota, amortizacion);
+                    AgregarFila(tabla, fecha, saldo, cuota, numero, interesCuota, amortizacion);
                 }
             }
             return tabla;
@@ -188,7 +185,7 @@ namespace QuadeVan.Controllers
             int cantPrestamosRes = 0;
             int cuotas = 0;
             int prestamo = 0;
-            decimal aportaciones = default(decimal);
+            decimal aportaciones = 0m;
             DateTime fechaInicio = default(DateTime);
             DateTime fechaFin = default(DateTime);
             DataTable tabla = new DataTable();
@@ -209,8 +206,8 @@ namespace QuadeVan.Controllers
 
                 // The first payment falls one period after the selected period's FECHA_HASTA. An
                 // unknown period gives default(DateTime), and the schedule then starts in year 1.
-                DateTime fechaPago = db.PERIODO.Where(p => p.ID == model.periodo && p.TIPO_PAGO == model.TIpoPago).Select(p => p.FECHA_HASTA).FirstOrDefault();
-                int? dias = db.TIPO_PAGO.Where(t => t.ID == model.TIpoPago).Select(t => t.DIAS).FirstOrDefault();
+                DateTime fechaPago = db.PERIODO.Where(p => p.ID == model.periodo && p.TIPO_PAGO == model.TipoPago).Select(p => p.FECHA_HASTA).FirstOrDefault();
+                int? dias = db.TIPO_PAGO.Where(t => t.ID == model.TipoPago).Select(t => t.DIAS).FirstOrDefault();
                 DateTime fechaPrimerPago = fechaPago.AddDays(Convert.ToDouble(dias));
                 aportaciones = saldoAportaciones;
 
@@ -288,7 +285,7 @@ namespace QuadeVan.Controllers
                         capacidadPago = limite - deducciones;
                         // The whole schedule is built in memory before the period check on
                         // capacity, so that cuota is available for the diferencia calculation.
-                        tabla = TablaAmortizacion(model.TIpoPago, model.Socio, model.TipoPrestamo, model.Monto_solicitado, model.plazo, fechaPrimerPago);
+                        tabla = TablaAmortizacion(model.TipoPago, model.Socio, model.TipoPrestamo, model.Monto_solicitado, model.plazo, fechaPrimerPago);
 
                         ResumenTabla resumen = ResumirTabla(tabla);
                         cuotas = resumen.Cuotas;
@@ -319,7 +316,7 @@ namespace QuadeVan.Controllers
                     if (tabla.Rows.Count > 0)
                     {
                         // The rate of the same configuration row as the schedule's (TablaAmortizacion).
-                        decimal tasa = db.PRESTAMO_CONFIG.Where(c => c.TIPO_PRESTAMO == model.TipoPrestamo && c.TIPO_PAGO == model.TIpoPago).Select(c => c.INTERES).FirstOrDefault();
+                        decimal tasa = db.PRESTAMO_CONFIG.Where(c => c.TIPO_PRESTAMO == model.TipoPrestamo && c.TIPO_PAGO == model.TipoPago).Select(c => c.INTERES).FirstOrDefault();
 
                         List<PRESTAMO_DETALLE_TEMP> detalle = tabla.Rows.Cast<DataRow>().Select(row => new PRESTAMO_DETALLE_TEMP
                         {
@@ -359,7 +356,7 @@ namespace QuadeVan.Controllers
                                 INTERES_PRINCIPAL = Convert.ToDecimal(interes),
                                 TOTAL = Convert.ToDecimal(total),
                                 DESEMBOLSO = "N",
-                                TIPO_PAGO = model.TIpoPago,
+                                TIPO_PAGO = model.TipoPago,
                                 PERIODO = model.periodo
                             };
 
@@ -465,8 +462,8 @@ namespace QuadeVan.Controllers
                 double disponible = 0d;
                 double capacidadPago = 0d;
 
-                DateTime fechaPago = db.PERIODO.Where(p => p.ID == model.periodo && p.TIPO_PAGO == model.TIpoPago).Select(p => p.FECHA_HASTA).FirstOrDefault();
-                int? dias = db.TIPO_PAGO.Where(t => t.ID == model.TIpoPago).Select(t => t.DIAS).FirstOrDefault();
+                DateTime fechaPago = db.PERIODO.Where(p => p.ID == model.periodo && p.TIPO_PAGO == model.TipoPago).Select(p => p.FECHA_HASTA).FirstOrDefault();
+                int? dias = db.TIPO_PAGO.Where(t => t.ID == model.TipoPago).Select(t => t.DIAS).FirstOrDefault();
                 DateTime fechaPrimerPago = fechaPago.AddDays(Convert.ToDouble(dias));
 
                 if (model.Monto_solicitado < 2000m)
@@ -526,7 +523,7 @@ namespace QuadeVan.Controllers
                         double deducciones = Convert.ToDouble(model.Cuota_Ahorro) + Convert.ToDouble(saldoPrestamos) + Convert.ToDouble(saldoAportaciones);
                         disponible = Convert.ToDouble(saldoAhorro) * factor;
                         capacidadPago = limite - deducciones;
-                        tabla = TablaAmortizacion(model.TIpoPago, model.Socio, model.TipoPrestamo, model.Monto_solicitado, model.plazo, fechaPrimerPago);
+                        tabla = TablaAmortizacion(model.TipoPago, model.Socio, model.TipoPrestamo, model.Monto_solicitado, model.plazo, fechaPrimerPago);
 
                         ResumenTabla resumen = ResumirTabla(tabla);
                         cuotas = resumen.Cuotas;
@@ -557,7 +554,7 @@ namespace QuadeVan.Controllers
                     // receives the figures, with prestamo = 0.
                     if (tabla.Rows.Count > 0 && diferencia == 0d)
                     {
-                        decimal tasa = db.PRESTAMO_CONFIG.Where(c => c.TIPO_PRESTAMO == model.TipoPrestamo && c.TIPO_PAGO == model.TIpoPago).Select(c => c.INTERES).FirstOrDefault();
+                        decimal tasa = db.PRESTAMO_CONFIG.Where(c => c.TIPO_PRESTAMO == model.TipoPrestamo && c.TIPO_PAGO == model.TipoPago).Select(c => c.INTERES).FirstOrDefault();
                         List<PRESTAMO_DETALLE> detalle = tabla.Rows.Cast<DataRow>().Select(row => CrearDetalle(row)).ToList();
 
                         using (QuadeVanEntities contexto = new QuadeVanEntities())
@@ -581,7 +578,7 @@ namespace QuadeVan.Controllers
                                 INTERES_PRINCIPAL = Convert.ToDecimal(interes),
                                 TOTAL = Convert.ToDecimal(total),
                                 DESEMBOLSO = "N",
-                                TIPO_PAGO = model.TIpoPago,
+                                TIPO_PAGO = model.TipoPago,
                                 CAMBIO_FIADOR = "N",
                                 REESTRUCTURACION = "N",
                                 PERIODO = model.periodo,
@@ -711,8 +708,8 @@ namespace QuadeVan.Controllers
                 double disponible = 0d;
                 double capacidadPago = 0d;
 
-                DateTime fechaPago = db.PERIODO.Where(p => p.ID == model.periodo && p.TIPO_PAGO == model.TIpoPago).Select(p => p.FECHA_HASTA).FirstOrDefault();
-                int? dias = db.TIPO_PAGO.Where(t => t.ID == model.TIpoPago).Select(t => t.DIAS).FirstOrDefault();
+                DateTime fechaPago = db.PERIODO.Where(p => p.ID == model.periodo && p.TIPO_PAGO == model.TipoPago).Select(p => p.FECHA_HASTA).FirstOrDefault();
+                int? dias = db.TIPO_PAGO.Where(t => t.ID == model.TipoPago).Select(t => t.DIAS).FirstOrDefault();
                 DateTime fechaPrimerPago = fechaPago.AddDays(Convert.ToDouble(dias));
 
                 if (model.Monto_solicitado < 2000m)
@@ -740,7 +737,7 @@ namespace QuadeVan.Controllers
                             }
                             capacidadPago = limite - deducciones;
                             disponible = derechoCalculado;
-                            tabla = TablaAmortizacion(model.TIpoPago, model.Socio, model.TipoPrestamo, model.Monto_solicitado, model.plazo, fechaPrimerPago);
+                            tabla = TablaAmortizacion(model.TipoPago, model.Socio, model.TipoPrestamo, model.Monto_solicitado, model.plazo, fechaPrimerPago);
 
                             ResumenTabla resumen = ResumirTabla(tabla);
                             cuotas = resumen.Cuotas;
@@ -779,7 +776,7 @@ namespace QuadeVan.Controllers
 
                     if (tabla.Rows.Count > 0)
                     {
-                        decimal tasa = db.PRESTAMO_CONFIG.Where(c => c.TIPO_PRESTAMO == model.TipoPrestamo && c.TIPO_PAGO == model.TIpoPago).Select(c => c.INTERES).FirstOrDefault();
+                        decimal tasa = db.PRESTAMO_CONFIG.Where(c => c.TIPO_PRESTAMO == model.TipoPrestamo && c.TIPO_PAGO == model.TipoPago).Select(c => c.INTERES).FirstOrDefault();
                         List<PRESTAMO_DETALLE> detalle = tabla.Rows.Cast<DataRow>().Select(row =>
                         {
                             PRESTAMO_DETALLE item = CrearDetalle(row);
@@ -812,7 +809,7 @@ namespace QuadeVan.Controllers
                                 DESEMBOLSO = "N",
                                 CAMBIO_FIADOR = "N",
                                 REESTRUCTURACION = "N",
-                                TIPO_PAGO = model.TIpoPago,
+                                TIPO_PAGO = model.TipoPago,
                                 RETIRO = "S",
                                 PERIODO = model.periodo,
                                 TIPO_DEDUCCION = model.TIPO_DEDUCCION
@@ -895,7 +892,7 @@ namespace QuadeVan.Controllers
             double amortizacion = 0d;
             double interes = 0d;
             double total = 0d;
-            decimal saldoPrestamos = default(decimal);
+            decimal saldoPrestamos = 0m;
             int cantPrestamos = 0;
             int cuotas = 0;
             int prestamo = 0;
@@ -912,13 +909,13 @@ namespace QuadeVan.Controllers
 
                 // This uses FECHA_DESDE where the other actions use FECHA_HASTA, so the first date
                 // lands one period earlier relative to the period.
-                DateTime fechaPago = db.PERIODO.Where(p => p.ID == model.periodo && p.TIPO_PAGO == model.TIpoPago).Select(p => p.FECHA_DESDE).FirstOrDefault();
-                int? dias = db.TIPO_PAGO.Where(t => t.ID == model.TIpoPago).Select(t => t.DIAS).FirstOrDefault();
+                DateTime fechaPago = db.PERIODO.Where(p => p.ID == model.periodo && p.TIPO_PAGO == model.TipoPago).Select(p => p.FECHA_DESDE).FirstOrDefault();
+                int? dias = db.TIPO_PAGO.Where(t => t.ID == model.TipoPago).Select(t => t.DIAS).FirstOrDefault();
                 DateTime fechaPrimerPago = fechaPago.AddDays(Convert.ToDouble(dias));
 
                 if (model.Monto_solicitado < 2000m)
                 {
-                    decimal interesConfig = db.PRESTAMO_CONFIG.Where(c => c.TIPO_PRESTAMO == model.TipoPrestamo && c.TIPO_PAGO == model.TIpoPago).Select(c => c.INTERES).FirstOrDefault();
+                    decimal interesConfig = db.PRESTAMO_CONFIG.Where(c => c.TIPO_PRESTAMO == model.TipoPrestamo && c.TIPO_PAGO == model.TipoPago).Select(c => c.INTERES).FirstOrDefault();
                     decimal tasa = interesConfig / 100m;
 
                     // With no outstanding loans, 90% of savings can be withdrawn; otherwise 25%.
@@ -954,7 +951,7 @@ namespace QuadeVan.Controllers
                                 derechoCalculado = Convert.ToDouble(saldoAhorro) * 2d;
                             }
                             disponible = derechoCalculado;
-                            tabla = TablaAmortizacion(model.TIpoPago, model.Socio, model.TipoPrestamo, model.Monto_solicitado, model.plazo, fechaPrimerPago);
+                            tabla = TablaAmortizacion(model.TipoPago, model.Socio, model.TipoPrestamo, model.Monto_solicitado, model.plazo, fechaPrimerPago);
                             // Only a one-row schedule feeds the totals. If the rate configuration
                             // is missing the table is empty, and cuota, interes and total stay 0
                             // while result is still true.
@@ -1055,8 +1052,8 @@ namespace QuadeVan.Controllers
                 double disponible = 0d;
                 double capacidadPago = 0d;
 
-                DateTime fechaPago = db.PERIODO.Where(p => p.ID == model.periodo && p.TIPO_PAGO == model.TIpoPago).Select(p => p.FECHA_HASTA).FirstOrDefault();
-                int? dias = db.TIPO_PAGO.Where(t => t.ID == model.TIpoPago).Select(t => t.DIAS).FirstOrDefault();
+                DateTime fechaPago = db.PERIODO.Where(p => p.ID == model.periodo && p.TIPO_PAGO == model.TipoPago).Select(p => p.FECHA_HASTA).FirstOrDefault();
+                int? dias = db.TIPO_PAGO.Where(t => t.ID == model.TipoPago).Select(t => t.DIAS).FirstOrDefault();
                 DateTime fechaPrimerPago = fechaPago.AddDays(Convert.ToDouble(dias));
 
                 if (model.Monto_solicitado < 2000m)
@@ -1116,7 +1113,7 @@ namespace QuadeVan.Controllers
                         double deducciones = Convert.ToDouble(model.Cuota_Ahorro) + Convert.ToDouble(saldoPrestamos);
                         disponible = Convert.ToDouble(saldoAhorro) * factor;
                         capacidadPago = limite - deducciones;
-                        tabla = TablaAmortizacion(model.TIpoPago, model.Socio, model.TipoPrestamo, model.Monto_solicitado, model.plazo, fechaPrimerPago);
+                        tabla = TablaAmortizacion(model.TipoPago, model.Socio, model.TipoPrestamo, model.Monto_solicitado, model.plazo, fechaPrimerPago);
                         foreach (DataRow fila in tabla.Rows)
                         {
                             cuotas++;
@@ -1151,7 +1148,7 @@ namespace QuadeVan.Controllers
 
                     if (tabla.Rows.Count > 0)
                     {
-                        decimal tasa = db.PRESTAMO_CONFIG.Where(c => c.TIPO_PRESTAMO == model.TipoPrestamo && c.TIPO_PAGO == model.TIpoPago).Select(c => c.INTERES).FirstOrDefault();
+                        decimal tasa = db.PRESTAMO_CONFIG.Where(c => c.TIPO_PRESTAMO == model.TipoPrestamo && c.TIPO_PAGO == model.TipoPago).Select(c => c.INTERES).FirstOrDefault();
                         List<PRESTAMO_DETALLE> detalle = tabla.Rows.Cast<DataRow>().Select(row => CrearDetalle(row)).ToList();
 
                         using (QuadeVanEntities contexto = new QuadeVanEntities())
@@ -1175,7 +1172,7 @@ namespace QuadeVan.Controllers
                                 INTERES_PRINCIPAL = Convert.ToDecimal(interes),
                                 TOTAL = Convert.ToDecimal(total),
                                 DESEMBOLSO = "N",
-                                TIPO_PAGO = model.TIpoPago,
+                                TIPO_PAGO = model.TipoPago,
                                 PERIODO = model.periodo,
                                 RETIRO = "N"
                             };
@@ -1287,9 +1284,8 @@ namespace QuadeVan.Controllers
 
                     double tasa = Convert.ToDouble(interes) / 100d;
                     double saldo = Convert.ToDouble(Monto);
-                    double factor = 1d - Math.Pow(1d + tasa, Cuota * -1);
+                    double factor = 1d - Math.Pow(1d + tasa, -Cuota);
                     double totalInteres = 0d;
-                    int numeroCuota = 0;
 
                     for (int numero = 1; numero <= Cuota; numero++)
                     {
@@ -1297,7 +1293,6 @@ namespace QuadeVan.Controllers
                         double cuota = Math.Round(Convert.ToDouble(Monto) * tasa / factor, 4);
                         double amortizacion = cuota - interesCuota;
                         saldo = saldo - amortizacion;
-                        numeroCuota++;
                         totalInteres += interesCuota;
 
                         if (amortizacion > 0d)
@@ -1308,7 +1303,7 @@ namespace QuadeVan.Controllers
                                 // The first installment is one period after FECHA_DESDE. Later
                                 // ones add one period each time from that date.
                                 fechaPrimerPago = fechaDesde.AddDays(Convert.ToDouble(dias));
-                                AgregarFila(tabla, fechaPrimerPago, saldo, cuota, numeroCuota, interesCuota, amortizacion);
+                                AgregarFila(tabla, fechaPrimerPago, saldo, cuota, numero, interesCuota, amortizacion);
                                 if (numero == Cuota)
                                 {
                                     fechaFin = fechaPrimerPago;
@@ -1324,7 +1319,7 @@ namespace QuadeVan.Controllers
                                 {
                                     fechaCuota = fechaPrimerPago.AddDays(Convert.ToDouble(dias));
                                 }
-                                AgregarFila(tabla, fechaCuota, saldo, cuota, numeroCuota, interesCuota, amortizacion);
+                                AgregarFila(tabla, fechaCuota, saldo, cuota, numero, interesCuota, amortizacion);
                                 // fechaFin is the date of the last installment. For a skipped last
                                 // row it stays default(DateTime).
                                 if (numero == Cuota)

@@ -157,7 +157,7 @@ namespace QuadeVan.Tests
 
         private static object Credito(int socio, int tipoPago, string periodo, decimal monto, int plazo, string derecho = "1x1")
         {
-            return new { Socio = socio, Salario = 1200m, Cuota_Ahorro = 25m, TIpoPago = tipoPago, TipoPrestamo = 3, derecho, periodo, Monto_solicitado = monto, plazo, TIPO_DEDUCCION = 1 };
+            return new { Socio = socio, Salario = 1200m, Cuota_Ahorro = 25m, TipoPago = tipoPago, TipoPrestamo = 3, derecho, periodo, Monto_solicitado = monto, plazo, TIPO_DEDUCCION = 1 };
         }
 
         private static void TipoPago(int id)

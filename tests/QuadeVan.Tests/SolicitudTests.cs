@@ -135,7 +135,7 @@ namespace QuadeVan.Tests
             }));
             var rapida = Json(Post<CajaRapidaController>("Disponibilidad_Credito", new
             {
-                Socio = socio, Salario = 12000m, Cuota_Ahorro = 25m, TIpoPago = 1006, TipoPrestamo = 3, derecho = "1.5x1", periodo = "232083", Monto_solicitado = 600m, plazo = 2, TIPO_DEDUCCION = 1
+                Socio = socio, Salario = 12000m, Cuota_Ahorro = 25m, TipoPago = 1006, TipoPrestamo = 3, derecho = "1.5x1", periodo = "232083", Monto_solicitado = 600m, plazo = 2, TIPO_DEDUCCION = 1
             }));
 
             Assert.True((bool)simulacion["r"], (string)simulacion["m"]);

@@ -25,11 +25,7 @@ namespace QuadeVan.Models.ViewModels
         public decimal Cuota_Ahorro { get; set; }
 
         public int TipoPrestamo { get; set; }
-        /// <summary>
-        /// This property name is spelled TIpoPago as it stands, and views bind to it by that exact
-        /// name.
-        /// </summary>
-        public int TIpoPago { get; set; }
+        public int TipoPago { get; set; }
 
         public string derecho { get; set; }
         [DisplayFormat(DataFormatString = "{0:N}")]
