@@ -1,7 +1,6 @@
 using QuadeVan.Models;
 using QuadeVan.Models.LogicaNegocio;
 using QuadeVan.Models.ViewModels;
-using DevExpress.XtraReports.UI;
 using Microsoft.AspNet.Identity;
 using System;
 using System.Collections.Generic;
@@ -31,12 +30,12 @@ namespace QuadeVan.Controllers
             {
                 return new HttpStatusCodeResult(HttpStatusCode.BadRequest);
             }
-            PERSONA persona2 = db.PERSONA.Find(persona);
-            if (persona2 == null)
+            PERSONA socio = db.PERSONA.Find(persona);
+            if (socio == null)
             {
                 return HttpNotFound();
             }
-            return View(persona2);
+            return View(socio);
         }
 
         // GET: AFUNERAL/Create
@@ -93,7 +92,7 @@ namespace QuadeVan.Controllers
         {
             var tipo = false;
             var Mensaje = "";           
-            var NoEmepleado = "";
+            var NoEmpleado = "";
             var Nombre = "";
             var Agencia = "";
             var pago = "";
@@ -107,7 +106,7 @@ namespace QuadeVan.Controllers
                 if (DatosPersona != null)
                 {
                     tipo = true;
-                    NoEmepleado = DatosPersona.NO_EMPLEADO;
+                    NoEmpleado = DatosPersona.NO_EMPLEADO;
                     Nombre = DatosPersona.NOMBRES;
                     Agencia = DatosPersona.AGENCIA1.NOMBRE;
                     pago = DatosPersona.TIPO_PAGO.ToString();
@@ -121,7 +120,7 @@ namespace QuadeVan.Controllers
                 }
             }
 
-            return new JsonResult { Data = new { tipo, Mensaje, NoEmepleado, Nombre, Agencia, pago, descTipoPago } };
+            return new JsonResult { Data = new { tipo, Mensaje, NoEmpleado, Nombre, Agencia, pago, descTipoPago } };
         }
 
         [HttpPost]
@@ -132,7 +131,7 @@ namespace QuadeVan.Controllers
             string per = "";
             per = SolicitudLogic.PeriodoSistemaUno(tipo_pago, periodo);
 
-            if (string.IsNullOrEmpty(per) || per == null)
+            if (string.IsNullOrEmpty(per))
             {
                 Mensaje = "El Periodo no existe";
                 tipo = false;
@@ -170,16 +169,14 @@ namespace QuadeVan.Controllers
             ViewBag.TIPO_PAGO = new SelectList(db.TIPO_PAGO, "ID", "DESCRIPCION");
 
             string per = "";
-            var tipo = false;
             var Mensaje = "";
             if (ModelState.IsValid)
             {
                 per = SolicitudLogic.PeriodoSistemaUno(model.TIPO_PAGO, model.PERIODO);
 
-                if (string.IsNullOrEmpty(per) || per == null)
+                if (string.IsNullOrEmpty(per))
                 {
                     Mensaje = "El Periodo no existe";
-                    tipo = false;
                 }
                 else
                 {
@@ -202,22 +199,22 @@ namespace QuadeVan.Controllers
                         var personas = db.PERSONA.Where(p => p.AYUDA_FUNERAL == "S" && p.FECHA_BAJA == null && p.ID != model.SOCIO && p.TIPO_PAGO == model.TIPO_PAGO)
                                     .Select(p => new { ID = p.ID }).ToList();
 
-                        var valida = (from p in db.AYUDA_FUNERAL
+                        var periodoPendiente = (from p in db.AYUDA_FUNERAL
                                       where p.PERIODO == per && p.TIPO_PAGO == model.TIPO_PAGO && p.SOCIO == model.SOCIO && p.APLICADO == "N"
                                       select p.PERIODO).FirstOrDefault();
 
-                        var valida2 = (from p in db.AYUDA_FUNERAL
+                        var periodoAplicado = (from p in db.AYUDA_FUNERAL
                                        where p.PERIODO == per && p.TIPO_PAGO == model.TIPO_PAGO && p.SOCIO == model.SOCIO && p.APLICADO == "S"
                                        select p.PERIODO).FirstOrDefault();
 
-                        if(valida2!=null)
+                        if(periodoAplicado!=null)
                         {
                        
                             ViewBag.Mensaje = "$( window ).load(function() { PeriodoPago();}); ";
                             return View(model);
                         }
 
-                        if (valida != null)
+                        if (periodoPendiente != null)
                         {
                             var del = db.AYUDA_FUNERAL_DET.Where(p => p.PERIODO == per && p.TIPO_PAGO == model.TIPO_PAGO && p.SOCIO_OCURRENCIA == model.SOCIO)
                                    .Select(p => new { PERIODO = p.PERIODO, LINEA = p.LINEA, OCURRENCIA = p.SOCIO_OCURRENCIA, SOCIO = p.SOCIO }).ToList();
@@ -238,13 +235,13 @@ namespace QuadeVan.Controllers
 
                                                }).FirstOrDefault();
 
-                                AYUDA_FUNERAL_DET ayudafuneral = db.AYUDA_FUNERAL_DET.Find(Elimina.PERIODO, Elimina.LINEA, Elimina.OCURRENCIA, Elimina.SOCIO, Elimina.TIPOPAGO);
-                                db.AYUDA_FUNERAL_DET.Remove(ayudafuneral);
+                                AYUDA_FUNERAL_DET detalle = db.AYUDA_FUNERAL_DET.Find(Elimina.PERIODO, Elimina.LINEA, Elimina.OCURRENCIA, Elimina.SOCIO, Elimina.TIPOPAGO);
+                                db.AYUDA_FUNERAL_DET.Remove(detalle);
                                 db.SaveChanges();
                             }
 
-                            AYUDA_FUNERAL ayudafuneral1 = db.AYUDA_FUNERAL.Find(per, model.SOCIO, model.TIPO_PAGO);
-                            db.AYUDA_FUNERAL.Remove(ayudafuneral1);
+                            AYUDA_FUNERAL ayudafuneral = db.AYUDA_FUNERAL.Find(per, model.SOCIO, model.TIPO_PAGO);
+                            db.AYUDA_FUNERAL.Remove(ayudafuneral);
                             db.SaveChanges();
 
                             if (personas.Count>0)
@@ -288,7 +285,6 @@ namespace QuadeVan.Controllers
                                         context.AYUDA_FUNERAL_DET.Add(det);
                                         context.SaveChanges();
 
-                                        tipo = true;
 
 
                                         ViewBag.Mensaje = "$( window ).load(function() { Funeraria();}); ";
@@ -300,7 +296,6 @@ namespace QuadeVan.Controllers
                             else
                             {
                                 Mensaje = "No hay socios";
-                                tipo = false;
                             }                          
                         }
 
@@ -347,7 +342,6 @@ namespace QuadeVan.Controllers
                                         context.AYUDA_FUNERAL_DET.Add(det);
                                         context.SaveChanges();
 
-                                        tipo = true;
 
 
                                         ViewBag.Mensaje = "$( window ).load(function() { Funeraria();}); ";
@@ -359,7 +353,6 @@ namespace QuadeVan.Controllers
                             else
                             {
                                 Mensaje = "No hay socios";
-                                tipo = false;
                             }
                                
                             
@@ -370,7 +363,6 @@ namespace QuadeVan.Controllers
                     else
                     {
                         Mensaje = "El Periodo se encuentra cerrado, para generar la ayuda funeral debe ser con un periodo abierto, comuniquese con su Administrador!!!";
-                        tipo = false;
                     }
                 }
 
@@ -587,28 +579,28 @@ namespace QuadeVan.Controllers
         public ActionResult PagosAyudaFuneral(String pInicio, String pFin,int pago,String actividad)
         {
 
-            var PerInico = SolicitudLogic.PeriodoSistemaUno(pago, pInicio);
+            var PerInicio = SolicitudLogic.PeriodoSistemaUno(pago, pInicio);
 
             var PerFin = SolicitudLogic.PeriodoSistemaUno(pago, pFin);
 
-            String activi = "";
+            String pagado = "";
 
             if (actividad == "Pendiente")
             {
-                activi = "N";
+                pagado = "N";
             }
             else
             {
-                activi = "S";
+                pagado = "S";
             }
 
 
             ControlDePago rpt = new ControlDePago();
-            rpt.Parameters[0].Value = PerInico;
+            rpt.Parameters[0].Value = PerInicio;
             rpt.Parameters[0].Visible = false;
             rpt.Parameters[1].Value = PerFin;
             rpt.Parameters[1].Visible = false;
-            rpt.Parameters[2].Value = activi;
+            rpt.Parameters[2].Value = pagado;
             rpt.Parameters[2].Visible = false;
             rpt.Parameters[3].Value = pago;
             rpt.Parameters[3].Visible = false;
@@ -641,9 +633,7 @@ namespace QuadeVan.Controllers
         public ActionResult AyudaFuneralEntregada(String pInicio,  int pago)
         {
 
-            var PerInico = pInicio;
-
-            var PerFin = SolicitudLogic.PeriodoSistemaUno(pago, pInicio);
+            var IdPeriodo = SolicitudLogic.PeriodoSistemaUno(pago, pInicio);
 
 
       
@@ -651,9 +641,9 @@ namespace QuadeVan.Controllers
             //AYUDA FUNERAL ENTREGADA
 
             rptAyudaEntregada rpt = new rptAyudaEntregada();
-            rpt.Parameters[0].Value = PerFin;
+            rpt.Parameters[0].Value = IdPeriodo;
             rpt.Parameters[0].Visible = false;
-            rpt.Parameters[1].Value = PerInico;
+            rpt.Parameters[1].Value = pInicio;
             rpt.Parameters[1].Visible = false;
             rpt.Parameters[2].Value = pago;
             rpt.Parameters[2].Visible = false;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Data;
 using System.Data.Entity;
 using System.Linq;
-using System.Web;
 using System.Web.Mvc;
 using QuadeVan.Models;
 using QuadeVan.Models.LogicaNegocio;
@@ -74,16 +73,16 @@ namespace QuadeVan.Controllers
         {
             int maximo = 100;
             bool guardar = false;
-            string mostar = "";
+            string mensaje = "";
             int socio = 0;
             if (ModelState.IsValid)
             {
                 decimal? suma;
                 suma = null;
-                int bene1 = db.BENEFICIARIOS.Where(b => b.TIPO_BENEFICIARIO == 1 && b.SOCIO == beneficiarios.SOCIO).Select(b => b.ID).Count();
-                int bene2 = db.BENEFICIARIOS.Where(b => b.TIPO_BENEFICIARIO == 2 && b.SOCIO == beneficiarios.SOCIO && b.PARENTESCO == 2).Select(b => b.ID).Count();
-                int bene3 = db.BENEFICIARIOS.Where(b => b.TIPO_BENEFICIARIO == 3 && b.SOCIO == beneficiarios.SOCIO).Select(b => b.ID).Count();
-                if (bene1 > 0)
+                int cantAhorro = db.BENEFICIARIOS.Where(b => b.TIPO_BENEFICIARIO == 1 && b.SOCIO == beneficiarios.SOCIO).Select(b => b.ID).Count();
+                int cantHijos = db.BENEFICIARIOS.Where(b => b.TIPO_BENEFICIARIO == 2 && b.SOCIO == beneficiarios.SOCIO && b.PARENTESCO == 2).Select(b => b.ID).Count();
+                int cantFallecimiento = db.BENEFICIARIOS.Where(b => b.TIPO_BENEFICIARIO == 3 && b.SOCIO == beneficiarios.SOCIO).Select(b => b.ID).Count();
+                if (cantAhorro > 0)
                 {
                     suma = db.BENEFICIARIOS.Where(b => b.TIPO_BENEFICIARIO == 1 && b.SOCIO == beneficiarios.SOCIO).Select(b => b.PORCENTAJE).Sum();
 
@@ -94,10 +93,10 @@ namespace QuadeVan.Controllers
                 }
                 if (beneficiarios.TIPO_BENEFICIARIO == 1)
                 {
-                    if ((bene1 + 1) > 3)
+                    if ((cantAhorro + 1) > 3)
                     {
                         guardar = false;
-                        mostar = "El Socio ya tiene 3 beneficiarios de ahorro";
+                        mensaje = "El Socio ya tiene 3 beneficiarios de ahorro";
                         ModelState.AddModelError("Valid_cantBene", "El Socio ya tiene 3 beneficiarios de ahorro");
                     }
                     else
@@ -106,7 +105,7 @@ namespace QuadeVan.Controllers
                         {
                             ModelState.AddModelError("Valid_Porcent", "La sumatoria de los porcentaje de los beneficiarios sobre pasa el 100%");
                             guardar = false;
-                            mostar = "La sumatoria de los porcentaje de los beneficiarios sobre pasa el 100%";
+                            mensaje = "La sumatoria de los porcentaje de los beneficiarios sobre pasa el 100%";
                         }
                         else
                         {
@@ -114,7 +113,7 @@ namespace QuadeVan.Controllers
                             {
                                 ModelState.AddModelError("Valid_cedula", "La cedula ya existe");
                                 guardar = false;
-                                mostar = "La cedula ya existe";
+                                mensaje = "La cedula ya existe";
                             }
                             else
                             {
@@ -144,11 +143,11 @@ namespace QuadeVan.Controllers
                 }
                 else if (beneficiarios.TIPO_BENEFICIARIO == 2)
                 {
-                    if ((bene2 + 1) > 5)
+                    if ((cantHijos + 1) > 5)
                     {
                         ModelState.AddModelError("Valid_cantBene", "El Socio ya tiene 5 hijos registrados");
                         guardar = false;
-                        mostar = "El socio ya tiene 5 hijos registrados";
+                        mensaje = "El socio ya tiene 5 hijos registrados";
                     }
                     else
                     {
@@ -156,7 +155,7 @@ namespace QuadeVan.Controllers
                         {
                             ModelState.AddModelError("Valid_cedula", "La cedula ya existe");
                             guardar = false;
-                            mostar = "La cedula ya existe";
+                            mensaje = "La cedula ya existe";
                         }
                         else
                         {
@@ -185,11 +184,11 @@ namespace QuadeVan.Controllers
                 }
                 else if (beneficiarios.TIPO_BENEFICIARIO == 3)
                 {
-                    if (bene3 >= 1)
+                    if (cantFallecimiento >= 1)
                     {
                         ModelState.AddModelError("Valid_cantBene", "El Socio ya tiene registrado un beneficiario en caso de fallecimiento");
                         guardar = false;
-                        mostar = "El Socio ya tiene registrado un beneficiario en caso de fallecimiento";
+                        mensaje = "El Socio ya tiene registrado un beneficiario en caso de fallecimiento";
                     }
                     else
                     {
@@ -197,7 +196,7 @@ namespace QuadeVan.Controllers
                         {
                             ModelState.AddModelError("Valid_cedula", "La cedula ya existe");
                             guardar = false;
-                            mostar = "La cedula ya existe";
+                            mensaje = "La cedula ya existe";
                         }
                         else
                         {
@@ -252,7 +251,7 @@ namespace QuadeVan.Controllers
             else
             {
                 guardar = false;
-                mostar = "Debe llenar todos los campos requeridos";
+                mensaje = "Debe llenar todos los campos requeridos";
             }
             ViewBag.PARENTESCO = new SelectList(db.PARENTESCO, "ID", "DESCRIPCION", beneficiarios.PARENTESCO);
             ViewBag.SOCIO = new SelectList(db.PERSONA.Where(x => x.ID == beneficiarios.SOCIO), "ID", "NOMBRES", beneficiarios.SOCIO);
@@ -262,7 +261,7 @@ namespace QuadeVan.Controllers
                 Data = new
                 {
                     success = guardar,
-                    mensaje = mostar,
+                    mensaje = mensaje,
                     socio = socio
                 }
             };
@@ -290,25 +289,25 @@ namespace QuadeVan.Controllers
         {
             int maximo = 100;
             bool guardar = false;
-            string mostar = "";
+            string mensaje = "";
             int socio = 0;
             if (ModelState.IsValid)
             {
                 decimal? suma;
                 suma = null;
-                decimal? pjs;
-                pjs = null;
-                int bene1 = db.BENEFICIARIOS.Where(b => b.TIPO_BENEFICIARIO == 1 && b.SOCIO == beneficiarios.SOCIO).Select(b => b.ID).Count();
-                int pb1 = db.BENEFICIARIOS.Where(b => b.TIPO_BENEFICIARIO == 1 && b.SOCIO == beneficiarios.SOCIO && b.ID == beneficiarios.ID).Select(b => b.ID).Count();
-                int bene2 = db.BENEFICIARIOS.Where(b => b.TIPO_BENEFICIARIO == 2 && b.SOCIO == beneficiarios.SOCIO && b.PARENTESCO == 2).Select(b => b.ID).Count();
-                int bene3 = db.BENEFICIARIOS.Where(b => b.TIPO_BENEFICIARIO == 3 && b.SOCIO == beneficiarios.SOCIO).Select(b => b.ID).Count();
-                if (pb1 > 0)
+                decimal? porcentajeAnterior;
+                porcentajeAnterior = null;
+                int cantAhorro = db.BENEFICIARIOS.Where(b => b.TIPO_BENEFICIARIO == 1 && b.SOCIO == beneficiarios.SOCIO).Select(b => b.ID).Count();
+                int cantAnterior = db.BENEFICIARIOS.Where(b => b.TIPO_BENEFICIARIO == 1 && b.SOCIO == beneficiarios.SOCIO && b.ID == beneficiarios.ID).Select(b => b.ID).Count();
+                int cantHijos = db.BENEFICIARIOS.Where(b => b.TIPO_BENEFICIARIO == 2 && b.SOCIO == beneficiarios.SOCIO && b.PARENTESCO == 2).Select(b => b.ID).Count();
+                int cantFallecimiento = db.BENEFICIARIOS.Where(b => b.TIPO_BENEFICIARIO == 3 && b.SOCIO == beneficiarios.SOCIO).Select(b => b.ID).Count();
+                if (cantAnterior > 0)
                 {
                     suma = db.BENEFICIARIOS.Where(b => b.TIPO_BENEFICIARIO == 1 && b.SOCIO == beneficiarios.SOCIO).Select(b => b.PORCENTAJE).Sum();
-                    pjs = db.BENEFICIARIOS.Where(b => b.TIPO_BENEFICIARIO == 1 && b.SOCIO == beneficiarios.SOCIO && b.ID == beneficiarios.ID).Select(b => b.PORCENTAJE).Sum();
-                    if (pjs > 0)
+                    porcentajeAnterior = db.BENEFICIARIOS.Where(b => b.TIPO_BENEFICIARIO == 1 && b.SOCIO == beneficiarios.SOCIO && b.ID == beneficiarios.ID).Select(b => b.PORCENTAJE).Sum();
+                    if (porcentajeAnterior > 0)
                     {
-                        suma = suma - pjs;
+                        suma = suma - porcentajeAnterior;
                     }
 
                 }
@@ -319,10 +318,10 @@ namespace QuadeVan.Controllers
 
                 if (beneficiarios.TIPO_BENEFICIARIO == 1)
                 {
-                    if ((bene1 - pb1 + 1) > 3)
+                    if ((cantAhorro - cantAnterior + 1) > 3)
                     {
                         guardar = false;
-                        mostar = "El Socio ya tiene 3 beneficiarios de ahorro";
+                        mensaje = "El Socio ya tiene 3 beneficiarios de ahorro";
                         ModelState.AddModelError("Valid_cantBene", "El Socio ya tiene 3 beneficiarios de ahorro");
                     }
                     else
@@ -331,7 +330,7 @@ namespace QuadeVan.Controllers
                         {
                             ModelState.AddModelError("Valid_Porcent", "La sumatoria de los porcentaje de los beneficiarios sobre pasa el 100%");
                             guardar = false;
-                            mostar = "La sumatoria de los porcentaje de los beneficiarios sobre pasa el 100%";
+                            mensaje = "La sumatoria de los porcentaje de los beneficiarios sobre pasa el 100%";
                         }
                         else
                         {
@@ -348,11 +347,11 @@ namespace QuadeVan.Controllers
                 }
                 else if (beneficiarios.TIPO_BENEFICIARIO == 2)
                 {
-                    if (bene2 > 5)
+                    if (cantHijos > 5)
                     {
                         ModelState.AddModelError("Valid_cantBene", "El Socio ya tiene 5 hijos registrados");
                         guardar = false;
-                        mostar = "El socio ya tiene 5 hijos registrados";
+                        mensaje = "El socio ya tiene 5 hijos registrados";
                     }
                     else
                     {
@@ -368,11 +367,11 @@ namespace QuadeVan.Controllers
                 }
                 else if (beneficiarios.TIPO_BENEFICIARIO == 3)
                 {
-                    if (bene3 > 1)
+                    if (cantFallecimiento > 1)
                     {
                         ModelState.AddModelError("Valid_cantBene", "El Socio ya tiene registrado un beneficiario en caso de fallecimiento");
                         guardar = false;
-                        mostar = "El Socio ya tiene registrado un beneficiario en caso de fallecimiento";
+                        mensaje = "El Socio ya tiene registrado un beneficiario en caso de fallecimiento";
                     }
                     else
                     {
@@ -390,7 +389,7 @@ namespace QuadeVan.Controllers
             else
             {
                 guardar = false;
-                mostar = "Debe llenar todos los campos requeridos";
+                mensaje = "Debe llenar todos los campos requeridos";
             }
             ViewBag.PARENTESCO = new SelectList(db.PARENTESCO, "ID", "DESCRIPCION", beneficiarios.PARENTESCO);
             ViewBag.SOCIO = new SelectList(db.PERSONA, "ID", "NOMBRES", beneficiarios.SOCIO);
@@ -400,7 +399,7 @@ namespace QuadeVan.Controllers
                 Data = new
                 {
                     success = guardar,
-                    mensaje = mostar,
+                    mensaje = mensaje,
                     socio = socio
                 }
             };
@@ -449,43 +448,43 @@ namespace QuadeVan.Controllers
         public JsonResult SaveBeneficiarios(BeneficiariosViewModel Bene)
         {
             int maximo = 100;
-            bool tran = false;
+            bool guardar = false;
             string Mensaje = "";
             if (ModelState.IsValid)
             {
                 Bene.Beneficiario = (Bene.Beneficiario ?? new List<BENEFICIARIOS>()).Concat(Bene.BeneficiarioFuneral ?? new List<BENEFICIARIOS>()).ToList();
                 if (!string.IsNullOrEmpty(Bene.CEDULA) && !string.IsNullOrEmpty(Bene.NO_EMPLEADO))
                 {
-                    string clpersona = db.PERSONA.Where(x => x.CEDULA == Bene.CEDULA).Select(p => p.CEDULA).FirstOrDefault();
-                    string Nmpersona = db.PERSONA.Where(x => x.NO_EMPLEADO == Bene.NO_EMPLEADO).Select(p => p.NO_EMPLEADO).FirstOrDefault();
-                    if (!string.IsNullOrEmpty(clpersona))
+                    string cedulaExistente = db.PERSONA.Where(x => x.CEDULA == Bene.CEDULA).Select(p => p.CEDULA).FirstOrDefault();
+                    string empleadoExistente = db.PERSONA.Where(x => x.NO_EMPLEADO == Bene.NO_EMPLEADO).Select(p => p.NO_EMPLEADO).FirstOrDefault();
+                    if (!string.IsNullOrEmpty(cedulaExistente))
                     {
-                        if (clpersona != Bene.CEDULA)
+                        if (cedulaExistente != Bene.CEDULA)
                         {
-                            if (!string.IsNullOrEmpty(Nmpersona))
+                            if (!string.IsNullOrEmpty(empleadoExistente))
                             {
-                                if (Nmpersona != Bene.NO_EMPLEADO)
+                                if (empleadoExistente != Bene.NO_EMPLEADO)
                                 {
                                     decimal? suma = 0;
 
-                                    foreach (var tem in Bene.Beneficiario)
+                                    foreach (var beneficiario in Bene.Beneficiario)
                                     {
-                                        if (tem.TIPO_BENEFICIARIO == 1)
+                                        if (beneficiario.TIPO_BENEFICIARIO == 1)
                                         {
-                                            suma = tem.PORCENTAJE + suma;
+                                            suma = beneficiario.PORCENTAJE + suma;
                                         }
                                     }
 
                                     if (suma > maximo)
                                     {
-                                        tran= false;
+                                        guardar = false;
                                         Mensaje = "La sumatoria de los porcentajes no puede exceder del 100%";
                                     }
                                     else
                                     {
                                         using (QuadeVanEntities aqui = new QuadeVanEntities())
                                         {
-                                            PERSONA personaa = new PERSONA
+                                            PERSONA persona = new PERSONA
                                             {
                                                 NO_EMPLEADO = Bene.NO_EMPLEADO,
                                                 CEDULA = Bene.CEDULA,
@@ -505,13 +504,13 @@ namespace QuadeVan.Controllers
                                                 TIPO_PAGO = Bene.TIPO_PAGO,
                                                 AGENCIA = Bene.AGENCIA,
                                             };
-                                            foreach (var tem in Bene.Beneficiario)
+                                            foreach (var beneficiario in Bene.Beneficiario)
                                             {
-                                                personaa.BENEFICIARIOS.Add(tem);
+                                                persona.BENEFICIARIOS.Add(beneficiario);
                                             }
-                                            aqui.PERSONA.Add(personaa);
+                                            aqui.PERSONA.Add(persona);
                                             aqui.SaveChanges();
-                                            tran = true;
+                                            guardar = true;
                                         }
                                     }
 
@@ -519,7 +518,7 @@ namespace QuadeVan.Controllers
                                 else
                                 {
                                     ModelState.AddModelError("Valid_empleado", "Ya existe el numero de empleado");
-                                    tran = false;
+                                    guardar = false;
                                     Mensaje = "Ya existe el numero de empleado";
                                 }
                             }
@@ -527,34 +526,34 @@ namespace QuadeVan.Controllers
                         else
                         {
                             ModelState.AddModelError("Valid_Cedula", "Ya existe el numero de cedula");
-                            tran = false;
+                            guardar = false;
                             Mensaje = "Ya existe el numero de cedula";
                         }
                     }
-                    else if (!string.IsNullOrEmpty(Nmpersona))
+                    else if (!string.IsNullOrEmpty(empleadoExistente))
                     {
-                        if (Nmpersona != Bene.NO_EMPLEADO)
+                        if (empleadoExistente != Bene.NO_EMPLEADO)
                         {
                             decimal? suma = 0;
 
-                            foreach (var tem in Bene.Beneficiario)
+                            foreach (var beneficiario in Bene.Beneficiario)
                             {
-                                if (tem.TIPO_BENEFICIARIO == 1)
+                                if (beneficiario.TIPO_BENEFICIARIO == 1)
                                 {
-                                    suma = tem.PORCENTAJE + suma;
+                                    suma = beneficiario.PORCENTAJE + suma;
                                 }
                             }
 
                             if (suma > maximo)
                             {
-                                tran = false;
+                                guardar = false;
                                 Mensaje = "La sumatoria de los porcentajes no puede exceder del 100%";
                             }
                             else
                             {
                                 using (QuadeVanEntities aqui = new QuadeVanEntities())
                                 {
-                                    PERSONA personaa = new PERSONA
+                                    PERSONA persona = new PERSONA
                                     {
                                         NO_EMPLEADO = Bene.NO_EMPLEADO,
                                         CEDULA = Bene.CEDULA,
@@ -574,20 +573,20 @@ namespace QuadeVan.Controllers
                                         TIPO_PAGO = Bene.TIPO_PAGO,
                                         AGENCIA = Bene.AGENCIA,
                                     };
-                                    foreach (var tem in Bene.Beneficiario)
+                                    foreach (var beneficiario in Bene.Beneficiario)
                                     {
-                                        personaa.BENEFICIARIOS.Add(tem);
+                                        persona.BENEFICIARIOS.Add(beneficiario);
                                     }
-                                    aqui.PERSONA.Add(personaa);
+                                    aqui.PERSONA.Add(persona);
                                     aqui.SaveChanges();
-                                    tran = true;
+                                    guardar = true;
                                 }
                             }
                         }
                         else
                         {
                             ModelState.AddModelError("Valid_empleado", "Ya existe el numero de empleado");
-                            tran = false;
+                            guardar = false;
                             Mensaje = "Ya existe el numero de empleado";
                         }
                     }
@@ -595,24 +594,24 @@ namespace QuadeVan.Controllers
                     {
                         decimal? suma = 0;
 
-                        foreach (var tem in Bene.Beneficiario)
+                        foreach (var beneficiario in Bene.Beneficiario)
                         {
-                            if (tem.TIPO_BENEFICIARIO == 1)
+                            if (beneficiario.TIPO_BENEFICIARIO == 1)
                             {
-                                suma = tem.PORCENTAJE + suma;
+                                suma = beneficiario.PORCENTAJE + suma;
                             }
                         }
 
                         if (suma > maximo)
                         {
-                            tran = false;
+                            guardar = false;
                             Mensaje = "La sumatoria de los porcentajes no puede exceder del 100%";
                         }
                         else
                         {
                             using (QuadeVanEntities aqui = new QuadeVanEntities())
                             {
-                                PERSONA personaa = new PERSONA
+                                PERSONA persona = new PERSONA
                                 {
                                     NO_EMPLEADO = Bene.NO_EMPLEADO,
                                     CEDULA = Bene.CEDULA,
@@ -632,13 +631,13 @@ namespace QuadeVan.Controllers
                                     TIPO_PAGO = Bene.TIPO_PAGO,
                                     AGENCIA = Bene.AGENCIA,
                                 };
-                                foreach (var tem in Bene.Beneficiario)
+                                foreach (var beneficiario in Bene.Beneficiario)
                                 {
-                                    personaa.BENEFICIARIOS.Add(tem);
+                                    persona.BENEFICIARIOS.Add(beneficiario);
                                 }
-                                aqui.PERSONA.Add(personaa);
+                                aqui.PERSONA.Add(persona);
                                 aqui.SaveChanges();
-                                tran = true;
+                                guardar = true;
                             }
                         }
                     }
@@ -646,18 +645,18 @@ namespace QuadeVan.Controllers
                 else
                 {
                     ModelState.AddModelError("valor_cedula", "La cedula no puede estar vacia");
-                    tran = false;
+                    guardar = false;
                 }
             }
             else
             {
-                tran = false;
+                guardar = false;
             }
             return new JsonResult
             {
                 Data = new
                 {
-                    CrearUsuario = tran,
+                    CrearUsuario = guardar,
                     Mensaje = Mensaje
                 }
             };

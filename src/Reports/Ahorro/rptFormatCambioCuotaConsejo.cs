@@ -1,5 +1,4 @@
 using System.Collections;
-using System.Linq;
 using QuadeVan.Models;
 
 namespace QuadeVan.Reports.Ahorro
