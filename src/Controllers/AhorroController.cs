@@ -1,19 +1,16 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Web;
 using System.Data;
 using System.Data.Entity;
 using System.Data.Entity.Validation;
-using System.Data.SqlClient;
 using System.Web.Mvc;
 using Microsoft.AspNet.Identity;
 using QuadeVan.Models;
-using DevExpress.XtraReports;
-using DevExpress.XtraReports.UI;
 using QuadeVan.Models.LogicaNegocio;
 using QuadeVan.Reports.Ahorro;
 using QuadeVan.Models.ViewModels;
+using static QuadeVan.Utilidades.stm3w_Enums;
 
 namespace QuadeVan.Controllers
 {
@@ -90,21 +87,21 @@ namespace QuadeVan.Controllers
 
             if (!string.IsNullOrEmpty(Socio.ToString()))
             {
-                var Per = db.PERSONA
+                var persona = db.PERSONA
                   .Where(p => p.ID == Socio
                   && p.FECHA_BAJA == null).FirstOrDefault();
 
-                if (Per != null)
+                if (persona != null)
                 {
                     existe = true;
-                    empleado = Per.NO_EMPLEADO;
-                    nombre = Per.NOMBRES;
-                    agencia = Per.AGENCIA1.NOMBRE;
-                    salario = Per.SALARIO.ToString("N2");
-                    cuota = Per.CUOTA_AHORRO.ToString("N2");
-                    fecha_ingreso = Per.FECHA_INGRESO.ToString("dd/MM/yyyy");
-                    periodo = db.spGetPeriodo(DateTime.Now.Date, Per.TIPO_PAGO,2)
-                        .Select(p => p).FirstOrDefault();
+                    empleado = persona.NO_EMPLEADO;
+                    nombre = persona.NOMBRES;
+                    agencia = persona.AGENCIA1.NOMBRE;
+                    salario = persona.SALARIO.ToString("N2");
+                    cuota = persona.CUOTA_AHORRO.ToString("N2");
+                    fecha_ingreso = persona.FECHA_INGRESO.ToString("dd/MM/yyyy");
+                    periodo = db.spGetPeriodo(DateTime.Now.Date, persona.TIPO_PAGO,2)
+                        .FirstOrDefault();
 
                     if (string.IsNullOrEmpty(periodo))
                     {
@@ -113,9 +110,9 @@ namespace QuadeVan.Controllers
                     }
                     else
                     {
-                        periodo_pago = db.spGetPeriodo(DateTime.Now.Date, Per.TIPO_PAGO, 1)
-                        .Select(p => p).FirstOrDefault();
-                        PERIODO per = db.PERIODO.Find(periodo_pago, Per.TIPO_PAGO);
+                        periodo_pago = db.spGetPeriodo(DateTime.Now.Date, persona.TIPO_PAGO, 1)
+                        .FirstOrDefault();
+                        PERIODO per = db.PERIODO.Find(periodo_pago, persona.TIPO_PAGO);
                         if (per.ESTADO == "A")
                         {
                             fecha_pago = per.FECHA_PAGO.ToString("dd/MM/yyyy");
@@ -138,7 +135,7 @@ namespace QuadeVan.Controllers
                             
                             /* todo el ahorro extraordinario realizado en un solo periodo*/
                             var tp= db.spGetAplicacionAhorro(Socio, per.ID, per.TIPO_PAGO)
-                            .Select(p => p).FirstOrDefault();
+                            .FirstOrDefault();
 
                             if (tp > 0)
                             {
@@ -146,7 +143,7 @@ namespace QuadeVan.Controllers
                             }
 
                             pp_id = per.ID;
-                            var fec_ahorro = (from a in db.AHORRO
+                            var monto_deposito = (from a in db.AHORRO
                                           join b in db.AHORRO_DETALLE
                                           on a.ID equals b.AHORRO
                                           where a.SOCIO == Socio
@@ -155,7 +152,7 @@ namespace QuadeVan.Controllers
                                           && b.EXTRAORDINARIO==false
                                           select b.MONTO).FirstOrDefault();
 
-                            if (fec_ahorro > 0)
+                            if (monto_deposito > 0)
                             {
                                 ahorro_periodo = Convert.ToDecimal(ahorros);
                             }
@@ -260,10 +257,10 @@ namespace QuadeVan.Controllers
 
             var tipo_pago = db.PERSONA.Where(p => p.ID == consulta.socio).Select(p => p.TIPO_PAGO).FirstOrDefault();
 
-            var ptm =
-                db.spGetPeriodo(DateTime.Now.Date, Convert.ToInt32(tipo_pago),1).Select(p => p).FirstOrDefault();
+            var periodo =
+                db.spGetPeriodo(DateTime.Now.Date, tipo_pago,1).FirstOrDefault();
 
-            var prox_pagar = db.spGetPeriodo(DateTime.Now.Date, Convert.ToInt32(tipo_pago), 2).Select(p => p).FirstOrDefault();
+            var periodo_texto = db.spGetPeriodo(DateTime.Now.Date, tipo_pago, 2).FirstOrDefault();
             var ahorro_id = db.AHORRO.Where(a => a.SOCIO == consulta.socio)
                 .Select(a => a.ID).FirstOrDefault();
 
@@ -275,7 +272,7 @@ namespace QuadeVan.Controllers
                 tasa = 0.9;
             }
 
-            if (ptm == null)
+            if (periodo == null)
             {
                 existe = false;
                 mensaje = "Debe aperturar el Periodo.";
@@ -284,25 +281,25 @@ namespace QuadeVan.Controllers
             {
                 max = 500;
 
-                int ahorro_ext = db.AHORRO_DETALLE
-                    .Where(e => e.AHORRO == ahorro_id && e.PERIODO ==ptm
+                int id_ahorro_ext = db.AHORRO_DETALLE
+                    .Where(e => e.AHORRO == ahorro_id && e.PERIODO ==periodo
                     && e.EXTRAORDINARIO == true && e.TRANSACCION == "E")
                     .Select(e => e.ID).FirstOrDefault();
 
-                if (ahorro_ext > 0)
+                if (id_ahorro_ext > 0)
                 {
-                    var mayor = db.AHORRO_DETALLE
-                        .Where(e => e.AHORRO == ahorro_id && e.PERIODO == ptm
+                    var monto_ahorro = db.AHORRO_DETALLE
+                        .Where(e => e.AHORRO == ahorro_id && e.PERIODO == periodo
                         && e.EXTRAORDINARIO == true && e.TRANSACCION == "E")
                         .Select(e => e.MONTO).Sum();
-                    if(Convert.ToDouble(mayor) > max)
+                    if(Convert.ToDouble(monto_ahorro) > max)
                     {
                         existe = true;
-                        mensaje = "Ya realizo el monto maximo de 2000 en ahorro extraordinario para este periodo." + prox_pagar;
+                        mensaje = "Ya realizo el monto maximo de 2000 en ahorro extraordinario para este periodo." + periodo_texto;
                     }
                     else
                     {
-                        var max2 = max - Convert.ToDouble(mayor);
+                        var max2 = max - Convert.ToDouble(monto_ahorro);
 
                         max_pagado = max;   
 
@@ -311,7 +308,7 @@ namespace QuadeVan.Controllers
                         monto_inicial = Convert.ToDouble(ahorros);
                         monto_permitido = aplicacion_ptmo;
                         monto = aplicacion_ptmo;
-                        monto_ahorrado = Convert.ToDouble(mayor);
+                        monto_ahorrado = Convert.ToDouble(monto_ahorro);
 
                         existe = true;
                     }
@@ -334,21 +331,21 @@ namespace QuadeVan.Controllers
             {
                 max = 1000;
 
-                int ahorro_ext = db.AHORRO_DETALLE
-                    .Where(e => e.AHORRO == ahorro_id && e.PERIODO == ptm
+                int id_ahorro_ext = db.AHORRO_DETALLE
+                    .Where(e => e.AHORRO == ahorro_id && e.PERIODO == periodo
                     && e.EXTRAORDINARIO == true && e.TRANSACCION == "E")
                     .Select(e => e.ID).FirstOrDefault();
 
-                if (ahorro_ext > 0)
+                if (id_ahorro_ext > 0)
                 {
                     var monto_ahorro = db.AHORRO_DETALLE
-                        .Where(e => e.AHORRO == ahorro_id && e.PERIODO == ptm
+                        .Where(e => e.AHORRO == ahorro_id && e.PERIODO == periodo
                         && e.EXTRAORDINARIO == true && e.TRANSACCION == "E")
                         .Select(e => e.MONTO).Sum();
                     if (Convert.ToDouble(monto_ahorro) > max)
                     {
                         existe = true;
-                        mensaje = "Ya realizo el monto maximo de 2000 en ahorro extraordinario para este periodo." + prox_pagar;
+                        mensaje = "Ya realizo el monto maximo de 2000 en ahorro extraordinario para este periodo." + periodo_texto;
                     }
                     else
                     {
@@ -386,22 +383,22 @@ namespace QuadeVan.Controllers
             {
                 max = 1500;
 
-                int ahorro_ext = db.AHORRO_DETALLE
-                    .Where(e => e.AHORRO == ahorro_id && e.PERIODO == ptm
+                int id_ahorro_ext = db.AHORRO_DETALLE
+                    .Where(e => e.AHORRO == ahorro_id && e.PERIODO == periodo
                     && e.EXTRAORDINARIO == true && e.TRANSACCION == "E")
                     .Select(e => e.ID).FirstOrDefault();
 
-                if (ahorro_ext > 0)
+                if (id_ahorro_ext > 0)
                 {
                     var monto_ahorro = db.AHORRO_DETALLE
-                        .Where(e => e.AHORRO == ahorro_id && e.PERIODO == ptm
+                        .Where(e => e.AHORRO == ahorro_id && e.PERIODO == periodo
                         && e.EXTRAORDINARIO == true && e.TRANSACCION == "E")
                         .Select(e => e.MONTO).Sum();
 
                     if (Convert.ToDouble(monto_ahorro) > max)
                     {
                         existe = true;
-                        mensaje = "Ya realizo el monto maximo de 2000 en ahorro extraordinario para este periodo." + prox_pagar;
+                        mensaje = "Ya realizo el monto maximo de 2000 en ahorro extraordinario para este periodo." + periodo_texto;
                     }
                     else
                     {
@@ -439,21 +436,21 @@ namespace QuadeVan.Controllers
             {
                 max = 2000;
 
-                int ahorro_ext = db.AHORRO_DETALLE
-                    .Where(e => e.AHORRO == ahorro_id && e.PERIODO == ptm
+                int id_ahorro_ext = db.AHORRO_DETALLE
+                    .Where(e => e.AHORRO == ahorro_id && e.PERIODO == periodo
                     && e.EXTRAORDINARIO == true && e.TRANSACCION == "E")
                     .Select(e => e.ID).FirstOrDefault();
 
-                if (ahorro_ext > 0)
+                if (id_ahorro_ext > 0)
                 {
                     var monto_ahorro = db.AHORRO_DETALLE
-                      .Where(e => e.AHORRO == ahorro_id && e.PERIODO == ptm
+                      .Where(e => e.AHORRO == ahorro_id && e.PERIODO == periodo
                       && e.EXTRAORDINARIO == true && e.TRANSACCION == "E")
                       .Select(e => e.MONTO).Sum();
                     if (Convert.ToDouble(monto_ahorro) > max)
                     {
                         existe = true;
-                        mensaje = "Ya realizo el monto maximo de 2000 en ahorro extraordinario para este periodo." + prox_pagar;
+                        mensaje = "Ya realizo el monto maximo de 2000 en ahorro extraordinario para este periodo." + periodo_texto;
                     }
                     else
                     {
@@ -496,8 +493,6 @@ namespace QuadeVan.Controllers
                 monto_permitido = aplicacion_ptmo;
                 monto = aplicacion_ptmo;
                 monto_ahorrado = 0;
-
-                existe = true;
 
                 existe = true;
                 mensaje = "El socio no tiene la antiguedad suficiente para realizar ahorros extraordinarios";
@@ -560,7 +555,7 @@ namespace QuadeVan.Controllers
             decimal interes = 0;
             decimal inters = 0;
             decimal amort = 0;
-            int diasPermitidos = 1;
+            int pagosAnio = 1;
             decimal totalPeriodos = 0;
             decimal totalAplicar = 0;
             string per = "";
@@ -600,7 +595,7 @@ namespace QuadeVan.Controllers
 
             try
             {
-                var tipo_pago = db.PERSONA.Where(t => t.ID == socio).Select(t => t.TIPO_PAGO1.DIAS).FirstOrDefault();
+                var dias_pago = db.PERSONA.Where(t => t.ID == socio).Select(t => t.TIPO_PAGO1.DIAS).FirstOrDefault();
                 var forma_pres = db.PRESTAMO.Where(p => p.ID.ToString() == ptmo).Select(p => p.TIPO_PAGO).FirstOrDefault();
 
                 List<PRESTAMO_DETALLE> cuotas = db.PRESTAMO_DETALLE
@@ -619,11 +614,11 @@ namespace QuadeVan.Controllers
                                     }
                                     where d.SOCIO == socio
                                     && c.PERIODO == periodo
-                                    && c.TIPO_PAGO == tipo_pago
+                                    && c.TIPO_PAGO == dias_pago
                                     && c.APLICADO == "N"
                                     select d).ToList();
 
-                var fechaPagos = (from c
+                var cuotasPagadas = (from c
                                   in db.PRESTAMO_DETALLE
                                   where c.PAGADA == "S"
                                   && c.PRESTAMO.ToString() == ptmo
@@ -648,8 +643,8 @@ namespace QuadeVan.Controllers
                                        c.INTERES
                                    }).ToList();
 
-                var forma = db.PRESTAMO.Where(r => r.ID.ToString() == ptmo).Select(r => r.RETIRO).FirstOrDefault();
-                diasPermitidos = 365 / Convert.ToInt32(tipo_pago);
+                var retiro = db.PRESTAMO.Where(r => r.ID.ToString() == ptmo).Select(r => r.RETIRO).FirstOrDefault();
+                pagosAnio = 365 / Convert.ToInt32(dias_pago);
 
                 if (planilla_apl.Count > 0)
                 {
@@ -679,7 +674,7 @@ namespace QuadeVan.Controllers
                         DateTime.Now, "N", DateTime.Now, User.Identity.GetUserName(), 0, 0, ptmo, DBNull.Value);
                 }
 
-                if (fechaPagos.Count > diasPermitidos)
+                if (cuotasPagadas.Count > pagosAnio)
                 {
                     foreach (DataRow row in tb.Rows)
                     {
@@ -688,16 +683,16 @@ namespace QuadeVan.Controllers
                 }
                 else
                 {
-                    int count = fechaPagos.Count();
+                    int count = cuotasPagadas.Count();
 
-                    if (forma == "S")
+                    if (retiro == "S")
                     {
 
                         foreach (DataRow row in tb.Rows)
                         {
                             count = count + 1;
 
-                            if (count <= diasPermitidos)
+                            if (count <= pagosAnio)
                             {
                                 totalPeriodos += Convert.ToDecimal(row["INTERES"]);
                             }
@@ -715,7 +710,7 @@ namespace QuadeVan.Controllers
                         {
                             count = count + 1;
 
-                            if (count <= diasPermitidos)
+                            if (count <= pagosAnio)
                             {
                                 totalPeriodos += (0);
                             }
@@ -728,15 +723,15 @@ namespace QuadeVan.Controllers
                     }
                 }
 
-                decimal jorolote = interes + amort;
+                decimal total_planilla = interes + amort;
 
-                if (totalPeriodos > jorolote)
+                if (totalPeriodos > total_planilla)
                 {
-                    totalPeriodos = Math.Round(Convert.ToDecimal(totalPeriodos - jorolote),2);
+                    totalPeriodos = Math.Round(Convert.ToDecimal(totalPeriodos - total_planilla),2);
                 }
                 else
                 {
-                    totalPeriodos = Math.Round(Convert.ToDecimal(jorolote - totalPeriodos),2);
+                    totalPeriodos = Math.Round(Convert.ToDecimal(total_planilla - totalPeriodos),2);
                 }
 
                 status = true;
@@ -775,7 +770,7 @@ namespace QuadeVan.Controllers
                 {
                     var dato_socio = db.PERSONA.Where(s => s.ID == socio).FirstOrDefault();
 
-                    var tip_pag = db.PERIODO.Where(p => p.TIPO_PAGO == dato_socio.TIPO_PAGO && p.ID ==
+                    var periodo_actual = db.PERIODO.Where(p => p.TIPO_PAGO == dato_socio.TIPO_PAGO && p.ID ==
                     periodo).FirstOrDefault();
                   
                     var ahorros = Convert.ToDouble(SolicitudLogic.Ahorros(socio));
@@ -786,12 +781,12 @@ namespace QuadeVan.Controllers
 
                     double mon_cubre = 0;
 
-                    if (tip_pag == null)
+                    if (periodo_actual == null)
                     {
                         status = false;
                         msj = "El periodo no es válido ";
                     }
-                    else if (tip_pag.ESTADO == "C")
+                    else if (periodo_actual.ESTADO == "C")
                     {
                         status = false;
                         msj = "El periodo esta cerrado, favor comunicarse con su administrador!! ";
@@ -799,11 +794,11 @@ namespace QuadeVan.Controllers
 
                     else
                     {
-                        int v = db.APLICACION_AHORRO
+                        int aplicaciones_periodo = db.APLICACION_AHORRO
                         .Where(a => a.PERIODO.ToString() == periodo && a.TIPO_PAGO == dato_socio.TIPO_PAGO
                          && a.SOCIO == socio).Select(a => a.ROC).Count();
 
-                        if (v > 0)
+                        if (aplicaciones_periodo > 0)
                         {
                             status = false;
                             msj = "El socio ya hizo uso de su derecho de aplicar ahorros a su deudas en este periodo!";
@@ -849,21 +844,21 @@ namespace QuadeVan.Controllers
                                 tb.Columns.Add("PERIODO", typeof(string));
                                 tb.Columns.Add("ROW", typeof(string));
 
-                                var tipo_pago = db.PERSONA.Where(t => t.ID == socio).Select(t => t.TIPO_PAGO1.DIAS).FirstOrDefault();
+                                var dias_pago = db.PERSONA.Where(t => t.ID == socio).Select(t => t.TIPO_PAGO1.DIAS).FirstOrDefault();
 
-                                foreach (var listaptmo in aplication)
+                                foreach (var ptmo_aplicar in aplication)
                                 {
-                                    int tipFila = 0;
-                                    var datos_prestamo = db.PRESTAMO.Where(p => p.ID.ToString() == listaptmo.PRESTAMO).FirstOrDefault();
+                                    int pagosAnio = 0;
+                                    var datos_prestamo = db.PRESTAMO.Where(p => p.ID.ToString() == ptmo_aplicar.PRESTAMO).FirstOrDefault();
 
                                     List<PRESTAMO_DETALLE> cuotas = db.PRESTAMO_DETALLE
-                                    .Where(c => c.PAGADA == "N" && c.PRESTAMO.ToString() == listaptmo.PRESTAMO)
-                                    .OrderBy(x => x.ID).Take(listaptmo.CANT_CUOTAS).ToList();
+                                    .Where(c => c.PAGADA == "N" && c.PRESTAMO.ToString() == ptmo_aplicar.PRESTAMO)
+                                    .OrderBy(x => x.ID).Take(ptmo_aplicar.CANT_CUOTAS).ToList();
 
-                                    var fechaPagos = (from c
+                                    var cuotasPagadas = (from c
                                                       in db.PRESTAMO_DETALLE
                                                       where c.PAGADA == "S"
-                                                      && c.PRESTAMO.ToString() == listaptmo.PRESTAMO
+                                                      && c.PRESTAMO.ToString() == ptmo_aplicar.PRESTAMO
                                                       select new
                                                       {
                                                           c.ID,
@@ -875,7 +870,7 @@ namespace QuadeVan.Controllers
 
                                     var fechaPagos3 = (from c
                                                        in db.PRESTAMO_DETALLE
-                                                       where c.PRESTAMO.ToString() == listaptmo.PRESTAMO
+                                                       where c.PRESTAMO.ToString() == ptmo_aplicar.PRESTAMO
                                                        select new
                                                        {
                                                            c.ID,
@@ -885,13 +880,13 @@ namespace QuadeVan.Controllers
                                                            c.INTERES
                                                        }).ToList();
 
-                                    var forma = db.PRESTAMO.Where(r => r.ID.ToString() == listaptmo.PRESTAMO).Select(r => r.RETIRO).FirstOrDefault();
+                                    var retiro = db.PRESTAMO.Where(r => r.ID.ToString() == ptmo_aplicar.PRESTAMO).Select(r => r.RETIRO).FirstOrDefault();
 
                                     int id_cuota_planilla = 0;
                                     foreach (var q in cuotas.ToList())
                                     {
-                                        string per_cuota2 = db.spGetPeriodo(q.FECHA, datos_prestamo.TIPO_PAGO, 1)
-                                        .Select(p => p).FirstOrDefault();
+                                        string periodo_cuota = db.spGetPeriodo(q.FECHA, datos_prestamo.TIPO_PAGO, 1)
+                                        .FirstOrDefault();
 
                                         var info_cuota_plani = (from c in db.PLANILLA
                                                                 join d in db.PLANILLA_DETALLE
@@ -901,7 +896,7 @@ namespace QuadeVan.Controllers
                                                                 && c.APLICADO == "N"
                                                                 && d.SOCIO == socio
                                                                 && d.TIPO_PAGO == datos_prestamo.TIPO_PAGO
-                                                                && d.PERIODO == per_cuota2
+                                                                && d.PERIODO == periodo_cuota
                                                                 select d).FirstOrDefault();
 
                                         if (info_cuota_plani != null)
@@ -916,8 +911,8 @@ namespace QuadeVan.Controllers
                                     }
 
                                     cuotas = db.PRESTAMO_DETALLE
-                                  .Where(c => c.PAGADA == "N" && c.PRESTAMO.ToString() == listaptmo.PRESTAMO  && c.ID != id_cuota_planilla)
-                                  .OrderBy(x => x.ID).Take(listaptmo.CANT_CUOTAS).ToList();
+                                  .Where(c => c.PAGADA == "N" && c.PRESTAMO.ToString() == ptmo_aplicar.PRESTAMO  && c.ID != id_cuota_planilla)
+                                  .OrderBy(x => x.ID).Take(ptmo_aplicar.CANT_CUOTAS).ToList();
 
                                     if (cuotas.Count <= 0)
                                     {
@@ -927,22 +922,22 @@ namespace QuadeVan.Controllers
 
                                     else
                                     {
-                                        var f = db.CONSECUTIVOS.Where(x => x.TIPO == "CAJA" && x.TRANSACCION == 6)
+                                        var roc = db.CONSECUTIVOS.Where(x => x.TIPO == "CAJA" && x.TRANSACCION == (int)EnumTransaccionCaja.PTA_CAJA)
                                         .Select(p => p.ULTIMO_VALOR).FirstOrDefault();
 
                                         /*Si es nulo, se accesa al otro registro*/
-                                        if (f == null)
+                                        if (roc == null)
                                         {
-                                            f = db.CONSECUTIVOS.Where(x => x.TIPO == "CAJA" && x.TRANSACCION == null)
+                                            roc = db.CONSECUTIVOS.Where(x => x.TIPO == "CAJA" && x.TRANSACCION == null)
                                            .Select(p => p.ULTIMO_VALOR).FirstOrDefault();
                                         }
 
                                         if (cons != "")
                                         {
-                                            f = cons;
+                                            roc = cons;
                                         }
 
-                                        if (string.IsNullOrEmpty(f))
+                                        if (string.IsNullOrEmpty(roc))
                                         {
                                             status = false;
                                             msj = "Debe configurar un consecutivo para la Caja";
@@ -953,11 +948,11 @@ namespace QuadeVan.Controllers
                                             tb.Clear();
                                             using (var entity = new QuadeVanEntities())
                                             {
-                                                var ROW = new CAJA
+                                                var caja = new CAJA
                                                 {
-                                                    ID = f,
+                                                    ID = roc,
                                                     CONSECUTIVO = "RECUPERACION",
-                                                    TRANSACCION = 6,
+                                                    TRANSACCION = (int)EnumTransaccionCaja.PTA_CAJA,
                                                     FONDO = 7,
                                                     TIPO_CAMBIO = SolicitudLogic.GetTipoCambio(DateTime.Now),
                                                     SOCIO = socio,
@@ -974,13 +969,13 @@ namespace QuadeVan.Controllers
                                                     TIPO_PAGO = datos_prestamo.TIPO_PAGO
                                                 };
 
-                                                var T8 = new APLICACION_AHORRO
+                                                var aplicacion_ahorro = new APLICACION_AHORRO
                                                 {
                                                     PERIODO = periodo,
                                                     TIPO_PAGO = datos_prestamo.TIPO_PAGO,
                                                     SOCIO = socio,
-                                                    ROC = f,
-                                                    TRANSACCION_CAJA = 6,
+                                                    ROC = roc,
+                                                    TRANSACCION_CAJA = (int)EnumTransaccionCaja.PTA_CAJA,
                                                     CONSECUTIVO = "RECUPERACION"
                                                 };
 
@@ -992,59 +987,59 @@ namespace QuadeVan.Controllers
                                                         /*Un solo recibo, aplicación y débito de ahorro para todos los préstamos*/
                                                         if (cons == "")
                                                         {
-                                                            entity.CAJA.Add(ROW);
+                                                            entity.CAJA.Add(caja);
                                                             entity.SaveChanges();
 
-                                                            cons = f;
+                                                            cons = roc;
 
-                                                            entity.APLICACION_AHORRO.Add(T8);
+                                                            entity.APLICACION_AHORRO.Add(aplicacion_ahorro);
                                                             entity.SaveChanges();
 
-                                                            var pr = SolicitudLogic.ProximoCodigo(f, f.Length + 1);
+                                                            var proximo_roc = SolicitudLogic.ProximoCodigo(roc, roc.Length + 1);
 
-                                                            var J7 = entity.CONSECUTIVOS.Where(p => p.CONSECUTIVO == "RECUPERACION").FirstOrDefault();
+                                                            var consecutivo = entity.CONSECUTIVOS.Where(p => p.CONSECUTIVO == "RECUPERACION").FirstOrDefault();
 
-                                                            entity.Entry(J7).State = EntityState.Modified;
+                                                            entity.Entry(consecutivo).State = EntityState.Modified;
 
-                                                            J7.ULTIMO_VALOR = pr;
+                                                            consecutivo.ULTIMO_VALOR = proximo_roc;
 
                                                             entity.SaveChanges();
 
-                                                            var S = new AHORRO_DETALLE
+                                                            var ahorro_detalle = new AHORRO_DETALLE
                                                             {
                                                                 AHORRO = ahorro_id,
                                                                 TRANSACCION = "S",
                                                                 MONTO = tot_aplicar,
                                                                 MONEDA = 1,
                                                                 CONSECUTIVO = "RECUPERACION",
-                                                                TRANSACCION_CAJA = 6,
+                                                                TRANSACCION_CAJA = (int)EnumTransaccionCaja.PTA_CAJA,
                                                                 FECHA_TRANSACCION = DateTime.Now,
                                                                 EXTRAORDINARIO = false,
                                                                 USUARIO_TRANSACCION = User.Identity.GetUserName(),
-                                                                ROC = f,
+                                                                ROC = roc,
                                                                 PERIODO = periodo,
                                                                 TIPO_PAGO = datos_prestamo.TIPO_PAGO,
                                                                 CONCEPTO = "Aplicación de Ahorro " + motivo
                                                             };
 
-                                                            entity.AHORRO_DETALLE.Add(S);
+                                                            entity.AHORRO_DETALLE.Add(ahorro_detalle);
                                                             entity.AHORRO.Find(ahorro_id).SALDO_ACTUAL -= tot_aplicar;
                                                             entity.SaveChanges();
                                                         }
 
-                                                        tipFila = 365 / Convert.ToInt32(tipo_pago);
+                                                        pagosAnio = 365 / Convert.ToInt32(dias_pago);
 
-                                                        if (fechaPagos.Count >= tipFila)
+                                                        if (cuotasPagadas.Count >= pagosAnio)
                                                         {
 
                                                             foreach (var q in cuotas)
                                                             {
 
-                                                                var Row2 = new CAJA_DETALLE
+                                                                var caja_detalle = new CAJA_DETALLE
                                                                 {
-                                                                    TRANSACCION_CAJA = 6,
+                                                                    TRANSACCION_CAJA = (int)EnumTransaccionCaja.PTA_CAJA,
                                                                     CONSECUTIVO = "RECUPERACION",
-                                                                    ID_CAJA = f,
+                                                                    ID_CAJA = roc,
                                                                     CUOTA = q.CANT_CUOTA,
                                                                     CANTIDAD = q.AMORTIZACION,
                                                                     INTERES = 0,
@@ -1054,8 +1049,7 @@ namespace QuadeVan.Controllers
                                                                     TIPO_PAGO = datos_prestamo.TIPO_PAGO
                                                                 };
 
-                                                                entity.CAJA_DETALLE.Add(Row2);
-                                                                entity.CAJA_DETALLE.Add(Row2);
+                                                                entity.CAJA_DETALLE.Add(caja_detalle);
 
                                                                 entity.SaveChanges();
 
@@ -1066,9 +1060,9 @@ namespace QuadeVan.Controllers
                                                                 p.PAGADA  = "S";
                                                                 p.FECHA_PAGO  = DateTime.Now;
                                                                 p.USUARIO_PAGO  = User.Identity.GetUserName();
-                                                                p.ROC  = f;
+                                                                p.ROC  = roc;
                                                                 p.CONSECUTIVO  = "RECUPERACION";
-                                                                p.TRANSACCION_CAJA  = 6;
+                                                                p.TRANSACCION_CAJA  = (int)EnumTransaccionCaja.PTA_CAJA;
                                                                 /*Indica que el detalle no le 
                                                                  aplica interés, porque es una amortizacion extraordinaria*/
                                                                 p.APLICA_INTERES = false;
@@ -1079,20 +1073,20 @@ namespace QuadeVan.Controllers
 
                                                         else
                                                         {
-                                                            int count = fechaPagos.Count();
+                                                            int count = cuotasPagadas.Count();
                                                             
-                                                            if (forma == "S")
+                                                            if (retiro == "S")
                                                             {
 
                                                                 foreach (var q in cuotas)
                                                                 {
                                                                     count = count + 1;
 
-                                                                        var Row2 = new CAJA_DETALLE
+                                                                        var caja_detalle = new CAJA_DETALLE
                                                                         {
-                                                                            TRANSACCION_CAJA = 6,
+                                                                            TRANSACCION_CAJA = (int)EnumTransaccionCaja.PTA_CAJA,
                                                                             CONSECUTIVO = "RECUPERACION",
-                                                                            ID_CAJA = f,
+                                                                            ID_CAJA = roc,
                                                                             CUOTA = q.CANT_CUOTA,
                                                                             CANTIDAD = q.AMORTIZACION,
                                                                             INTERES = 0,
@@ -1102,8 +1096,7 @@ namespace QuadeVan.Controllers
                                                                             TIPO_PAGO = datos_prestamo.TIPO_PAGO
                                                                         };
 
-                                                                        entity.CAJA_DETALLE.Add(Row2);
-                                                                        entity.CAJA_DETALLE.Add(Row2);
+                                                                        entity.CAJA_DETALLE.Add(caja_detalle);
 
                                                                         entity.SaveChanges();
 
@@ -1116,9 +1109,9 @@ namespace QuadeVan.Controllers
                                                                         p.PAGADA = "S";
                                                                         p.FECHA_PAGO = DateTime.Now;
                                                                         p.USUARIO_PAGO = User.Identity.GetUserName();
-                                                                        p.ROC = f;
+                                                                        p.ROC = roc;
                                                                         p.CONSECUTIVO = "RECUPERACION";
-                                                                        p.TRANSACCION_CAJA = 6;
+                                                                        p.TRANSACCION_CAJA = (int)EnumTransaccionCaja.PTA_CAJA;
                                                                         /*Indica que el detalle no le 
                                                                      aplica interés, porque es una amortizacion extraordinaria*/
                                                                         p.APLICA_INTERES = false;
@@ -1134,14 +1127,14 @@ namespace QuadeVan.Controllers
                                                                 {
                                                                     count = count + 1;
 
-                                                                    if (count <= tipFila)
+                                                                    if (count <= pagosAnio)
                                                                     {
 
-                                                                        var Row2 = new CAJA_DETALLE
+                                                                        var caja_detalle = new CAJA_DETALLE
                                                                         {
-                                                                            TRANSACCION_CAJA = 6,
+                                                                            TRANSACCION_CAJA = (int)EnumTransaccionCaja.PTA_CAJA,
                                                                             CONSECUTIVO = "RECUPERACION",
-                                                                            ID_CAJA = f,
+                                                                            ID_CAJA = roc,
                                                                             CUOTA = q.CANT_CUOTA,
                                                                             CANTIDAD = q.CUOTA,
                                                                             INTERES = q.INTERES,
@@ -1151,8 +1144,7 @@ namespace QuadeVan.Controllers
                                                                             TIPO_PAGO = datos_prestamo.TIPO_PAGO
                                                                         };
 
-                                                                        entity.CAJA_DETALLE.Add(Row2);
-                                                                        entity.CAJA_DETALLE.Add(Row2);
+                                                                        entity.CAJA_DETALLE.Add(caja_detalle);
 
                                                                         entity.SaveChanges();
 
@@ -1164,9 +1156,9 @@ namespace QuadeVan.Controllers
                                                                         p.PAGADA = "S";
                                                                         p.FECHA_PAGO = DateTime.Now;
                                                                         p.USUARIO_PAGO = User.Identity.GetUserName();
-                                                                        p.ROC = f;
+                                                                        p.ROC = roc;
                                                                         p.CONSECUTIVO = "RECUPERACION";
-                                                                        p.TRANSACCION_CAJA = 6;
+                                                                        p.TRANSACCION_CAJA = (int)EnumTransaccionCaja.PTA_CAJA;
 
                                                                         entity.SaveChanges();
                                                                     }
@@ -1174,11 +1166,11 @@ namespace QuadeVan.Controllers
                                                                     else
                                                                     {
 
-                                                                        var Row2 = new CAJA_DETALLE
+                                                                        var caja_detalle = new CAJA_DETALLE
                                                                         {
-                                                                            TRANSACCION_CAJA = 6,
+                                                                            TRANSACCION_CAJA = (int)EnumTransaccionCaja.PTA_CAJA,
                                                                             CONSECUTIVO = "RECUPERACION",
-                                                                            ID_CAJA = f,
+                                                                            ID_CAJA = roc,
                                                                             CUOTA = q.CANT_CUOTA,
                                                                             CANTIDAD = q.AMORTIZACION,
                                                                             INTERES = 0,
@@ -1188,8 +1180,7 @@ namespace QuadeVan.Controllers
                                                                             TIPO_PAGO = datos_prestamo.TIPO_PAGO
                                                                         };
 
-                                                                        entity.CAJA_DETALLE.Add(Row2);
-                                                                        entity.CAJA_DETALLE.Add(Row2);
+                                                                        entity.CAJA_DETALLE.Add(caja_detalle);
 
                                                                         entity.SaveChanges();
 
@@ -1201,9 +1192,9 @@ namespace QuadeVan.Controllers
                                                                         p.PAGADA = "S";
                                                                         p.FECHA_PAGO = DateTime.Now;
                                                                         p.USUARIO_PAGO = User.Identity.GetUserName();
-                                                                        p.ROC =f;
+                                                                        p.ROC =roc;
                                                                         p.CONSECUTIVO = "RECUPERACION";
-                                                                        p.TRANSACCION_CAJA = 6;
+                                                                        p.TRANSACCION_CAJA = (int)EnumTransaccionCaja.PTA_CAJA;
                                                                         /*Indica que el detalle no le 
                                                                      aplica interés, porque es una amortizacion extraordinaria*/
                                                                         p.APLICA_INTERES = false;
@@ -1299,7 +1290,7 @@ namespace QuadeVan.Controllers
             {
                     var dato_socio = db.PERSONA.Where(s => s.ID == socio).FirstOrDefault();
 
-                    var tip_pag = db.PERIODO.Where(p => p.TIPO_PAGO == dato_socio.TIPO_PAGO && p.ID ==
+                    var periodo_actual = db.PERIODO.Where(p => p.TIPO_PAGO == dato_socio.TIPO_PAGO && p.ID ==
                     periodo).FirstOrDefault();
 
                     var ahorros = Convert.ToDouble(SolicitudLogic.Ahorros(socio));
@@ -1310,12 +1301,12 @@ namespace QuadeVan.Controllers
 
                     double mon_cubre = 0;
 
-                    if (tip_pag == null)
+                    if (periodo_actual == null)
                     {
                         status = false;
                         msj = "El periodo no es válido ";
                     }
-                    else if (tip_pag.ESTADO == "C")
+                    else if (periodo_actual.ESTADO == "C")
                     {
                         status = false;
                         msj = "El periodo esta cerrado, favor comunicarse con su administrador!! ";
@@ -1323,11 +1314,11 @@ namespace QuadeVan.Controllers
 
                     else
                     {
-                        int v = db.APLICACION_AHORRO
+                        int aplicaciones_periodo = db.APLICACION_AHORRO
                         .Where(a => a.PERIODO.ToString() == periodo && a.TIPO_PAGO == dato_socio.TIPO_PAGO
                          && a.SOCIO == socio).Select(a => a.ROC).Count();
 
-                        if (v > 0)
+                        if (aplicaciones_periodo > 0)
                         {
                             status = false;
                             msj = "El socio ya hizo uso de su derecho de aplicar ahorros a su deudas en este periodo!";
@@ -1358,13 +1349,13 @@ namespace QuadeVan.Controllers
                                 var tipo_pago = db.PERSONA.Where(t => t.ID == socio).Select(t => t.TIPO_PAGO1.DIAS).FirstOrDefault();
 
                                 var consec_particular = db.CONSECUTIVOS.Where(x => x.TIPO == "CAJA" && x.TRANSACCION == 9)
-                                            .Select(p => p).FirstOrDefault();
+                                            .FirstOrDefault();
 
                                 /*Si es nulo, se accesa al otro registro*/
                                 if (consec_particular == null)
                                 {
                                     consec_particular = db.CONSECUTIVOS.Where(x => x.TIPO == "CAJA" && x.TRANSACCION == null)
-                                   .Select(p => p).FirstOrDefault();
+                                   .FirstOrDefault();
                                 }
 
                                 if (consec_particular == null)
@@ -1377,7 +1368,7 @@ namespace QuadeVan.Controllers
                                 {
                                     using (var entity = new QuadeVanEntities())
                                     {
-                                        var ROW = new CAJA
+                                        var caja = new CAJA
                                         {
                                             ID = consec_particular.ULTIMO_VALOR,
                                             CONSECUTIVO = consec_particular.CONSECUTIVO,
@@ -1398,7 +1389,7 @@ namespace QuadeVan.Controllers
                                             TIPO_PAGO = dato_socio.TIPO_PAGO
                                         };
 
-                                        var T8 = new APLICACION_AHORRO
+                                        var aplicacion_ahorro = new APLICACION_AHORRO
                                         {
                                             PERIODO = periodo,
                                             TIPO_PAGO = dato_socio.TIPO_PAGO,
@@ -1413,26 +1404,26 @@ namespace QuadeVan.Controllers
                                             try
                                             {
 
-                                                entity.CAJA.Add(ROW);
+                                                entity.CAJA.Add(caja);
                                                 entity.SaveChanges();
 
                                                 cons = consec_particular.ULTIMO_VALOR;
                                                 proposito = consec_particular.CONSECUTIVO;
 
-                                                entity.APLICACION_AHORRO.Add(T8);
+                                                entity.APLICACION_AHORRO.Add(aplicacion_ahorro);
                                                 entity.SaveChanges();
 
-                                                var pr = SolicitudLogic.ProximoCodigo(consec_particular.ULTIMO_VALOR, consec_particular.ULTIMO_VALOR.Length + 1);
+                                                var proximo_roc = SolicitudLogic.ProximoCodigo(consec_particular.ULTIMO_VALOR, consec_particular.ULTIMO_VALOR.Length + 1);
 
-                                                var J7 = entity.CONSECUTIVOS.Where(p => p.CONSECUTIVO == consec_particular.CONSECUTIVO).FirstOrDefault();
+                                                var consecutivo = entity.CONSECUTIVOS.Where(p => p.CONSECUTIVO == consec_particular.CONSECUTIVO).FirstOrDefault();
 
-                                                entity.Entry(J7).State = EntityState.Modified;
+                                                entity.Entry(consecutivo).State = EntityState.Modified;
 
-                                                J7.ULTIMO_VALOR = pr;
+                                                consecutivo.ULTIMO_VALOR = proximo_roc;
 
                                                 entity.SaveChanges();
 
-                                                var S = new AHORRO_DETALLE
+                                                var ahorro_detalle = new AHORRO_DETALLE
                                                 {
                                                     AHORRO = ahorro_id,
                                                     TRANSACCION = "S",
@@ -1450,7 +1441,7 @@ namespace QuadeVan.Controllers
                                                     CHEQUE = cheque
                                                 };
 
-                                                entity.AHORRO_DETALLE.Add(S);
+                                                entity.AHORRO_DETALLE.Add(ahorro_detalle);
                                                 entity.AHORRO.Find(ahorro_id).SALDO_ACTUAL -= tot_aplicar;
                                                 entity.SaveChanges();
 
