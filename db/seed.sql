@@ -89,11 +89,11 @@ INSERT INTO "TIPO_PRESTAMO" ("ID", "DESCRIPCION", "USUARIO_CREACION", "FECHA_CRE
   (3, 'Préstamo caja rápida', 'sistema', now());
 
 -- States of applications and loans (PRESTAMO_SOLICITUD.ESTADO and PRESTAMO.ESTADO both point here).
--- 1 new application (Prestamo_SolicitudController.cs:366 and every insert, PrestamosController.8.cs:66),
+-- 1 new application (Prestamo_SolicitudController.cs:366 and every insert, PrestamosController.Reestructuracion.cs),
 -- 2 sent to the committee (creates APROBACION, Prestamo_SolicitudController.cs:1125), 5 denied (Edit offers
--- 2 and 5, :51), 4 approved and ready to formalize (PrestamosController.2.cs:36, 4.cs:58), 1/2/4/6 count as
--- open (:263, :489), 6 active loan (PrestamosController.5.cs:202, CajaRapidaController), 7 closed: paid off,
--- guarantor changed or restructured (CajaController.Create.cs, PrestamosController.7.cs:179, 8.cs:79).
+-- 2 and 5, :51), 4 approved and ready to formalize (PrestamosController.Listas.cs, FormalizacionForm.cs), 1/2/4/6 count as
+-- open (:263, :489), 6 active loan (PrestamosController.Formalizacion.cs, CajaRapidaController), 7 closed: paid off,
+-- guarantor changed or restructured (CajaController.Create.cs, PrestamosController.CambioFiador.cs, Reestructuracion.cs).
 -- 3 is named by nothing in src; it is the committee's rejection (the voting module is not in src).
 INSERT INTO "ESTADO_PRESTAMO" ("ID", "DESCRIPCION", "USUARIO_CREACION", "FECHA_CREACION") VALUES
   (1, 'Solicitud ingresada',               'sistema', now()),
@@ -104,7 +104,7 @@ INSERT INTO "ESTADO_PRESTAMO" ("ID", "DESCRIPCION", "USUARIO_CREACION", "FECHA_C
   (6, 'Activo',                            'sistema', now()),
   (7, 'Reestructurado o cancelado',        'sistema', now());
 
--- Deduction types: the loan forms offer 1 and 2 (CajaRapidaController.cs:119, PrestamosController.4.cs:83);
+-- Deduction types: the loan forms offer 1 and 2 (CajaRapidaController.cs:119, PrestamosController.FormalizacionForm.cs);
 -- withdrawals and PriceSmart loans force 1 (CajaRapidaController.cs:683/890/1364). The trigger in rules.sql
 -- opens each member's APORTACION with 1.
 INSERT INTO "TIPO_DEDUCCION" ("ID", "DESCRIPCION") VALUES
@@ -112,7 +112,7 @@ INSERT INTO "TIPO_DEDUCCION" ("ID", "DESCRIPCION") VALUES
   (2, 'Pago directo en caja');
 
 -- Loan settings per (TIPO_PRESTAMO, TIPO_PAGO): Prestamo_SolicitudController.cs:273-281 (PLAZO <= PLAZO_MAXIMO),
--- TablaAmortizacion :898-913 (INTERES, PLAZO_MINIMO, PLAZO_MAXIMO, CUOTA_X_YEAR), PrestamosController.5.cs:49-68,
+-- TablaAmortizacion :898-913 (INTERES, PLAZO_MINIMO, PLAZO_MAXIMO, CUOTA_X_YEAR), PrestamosController.Formalizacion.cs,
 -- CajaRapidaController.cs:64/923/1287. INTERES is % per instalment (i = INTERES/100); PLAZO in months
 -- (CUOTA_X_YEAR instalments a year) except type 3, whose PLAZO is the number of instalments.
 -- Regular 18 % a year, school 12 % a year, caja rápida 2 % per instalment (also the withdrawal commission,
