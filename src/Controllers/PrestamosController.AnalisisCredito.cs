@@ -1,14 +1,8 @@
-using QuadeVan.Models;
 using QuadeVan.Models.LogicaNegocio;
-using QuadeVan.Models.ViewModels;
 using DevExpress.Web.Mvc;
-using DevExpress.XtraReports.UI;
-using Newtonsoft.Json;
 using System;
 using System.Data;
-using System.Data.Entity;
 using System.Linq;
-using System.Web;
 using System.Web.Mvc;
 
 namespace QuadeVan.Controllers
@@ -19,14 +13,14 @@ namespace QuadeVan.Controllers
         public ActionResult RptAnalisisCredito(int Socio)
         {
             var aportaciones = SolicitudLogic.Aportaciones(Socio);
-            var ss = aportaciones.ToString("N2");
+            var aportacionesTexto = aportaciones.ToString("N2");
 
             var ahorro = db.AHORRO.Where(a => a.SOCIO == Socio).Select(a => a.SALDO_ACTUAL).FirstOrDefault();
             var AhorrosNormal = ahorro.ToString("N2");
 
-            var GastoSoporteML = Convert.ToDecimal(ss) + Convert.ToDecimal(AhorrosNormal);
+            var GastoSoporteML = Convert.ToDecimal(aportacionesTexto) + Convert.ToDecimal(AhorrosNormal);
 
-            decimal PrestamoSolicitado2 = SolicitudLogic.MontoPrestamo(Socio);
+            decimal PrestamoSolicitado = SolicitudLogic.MontoPrestamo(Socio);
 
             var socioS = db.PERSONA.Where(p => p.ID == Socio && p.FECHA_BAJA == null).FirstOrDefault();
             if (socioS == null)
@@ -38,21 +32,21 @@ namespace QuadeVan.Controllers
             var ca = CuotaAhorro.ToString("N2");
 
             var SalarioS = socioS.SALARIO;
-            var ss2 = SalarioS.ToString("N2");
+            var salarioTexto = SalarioS.ToString("N2");
 
-            var getPeriodo = db.spGetPeriodo(DateTime.Now.Date, socioS.TIPO_PAGO, 1).Select(p => p).FirstOrDefault();
+            var periodo = db.spGetPeriodo(DateTime.Now.Date, socioS.TIPO_PAGO, 1).FirstOrDefault();
 
-            var getMontoPeriodo = db.spGetAplicacionAhorro(Socio, getPeriodo, socioS.TIPO_PAGO).Select(p => p).FirstOrDefault();
+            var montoPeriodo = db.spGetAplicacionAhorro(Socio, periodo, socioS.TIPO_PAGO).FirstOrDefault();
 
             decimal montoAhorrado = 0;
-            if (getMontoPeriodo > 0)
+            if (montoPeriodo > 0)
             {
-                montoAhorrado = Convert.ToDecimal(getMontoPeriodo);
+                montoAhorrado = Convert.ToDecimal(montoPeriodo);
             }
 
-            decimal suma2 = ((Convert.ToDecimal(ca) + montoAhorrado) / Convert.ToDecimal(ss2)) * 100;
+            decimal porcentajeGasto = ((Convert.ToDecimal(ca) + montoAhorrado) / Convert.ToDecimal(salarioTexto)) * 100;
 
-            var RelacionGastoSM = suma2.ToString("N2") + "%";
+            var RelacionGastoSM = porcentajeGasto.ToString("N2") + "%";
 
             //Parameters
             report.Parameters[0].Value = Socio;
@@ -61,7 +55,7 @@ namespace QuadeVan.Controllers
             report.Parameters[1].Value = GastoSoporteML;
             report.Parameters[1].Visible = false;
 
-            report.Parameters[2].Value = PrestamoSolicitado2;
+            report.Parameters[2].Value = PrestamoSolicitado;
             report.Parameters[2].Visible = false;
 
             report.Parameters[3].Value = "Aun no funciona";

@@ -3,14 +3,11 @@ using System.Collections.Generic;
 using System.Data;
 using System.Data.Entity;
 using System.Linq;
-using System.Runtime.CompilerServices;
-using System.Web;
 using System.Web.Mvc;
 using Microsoft.AspNet.Identity;
 //Agrege Librerias de usuario 24/10/2019
 using QuadeVan.Models;
 using QuadeVan.Models.ViewModels;
-using DevExpress.Web.Mvc;
 
 namespace QuadeVan.Controllers
 {
@@ -38,7 +35,7 @@ namespace QuadeVan.Controllers
 
             DataColumn Col_APLICA_INTERES = dt.Columns.Add("APLICA_INTERES", typeof(bool));
 
-            DateTime FechaConvert = new DateTime();
+            DateTime fechaPrimeraCuota = new DateTime();
             DateTime FechaVencimiento = new DateTime();
             DateTime newFechaVencimiento = new DateTime();
             if (ModelState.IsValid)
@@ -50,12 +47,12 @@ namespace QuadeVan.Controllers
                 
                 int antg = int.Parse(antv.Antiguedad.ToString());
 
-                var antv1 = db.PERSONA.Where(x => x.ID == change.FIADOR_NEW).Select(s => new
+                var fiador = db.PERSONA.Where(x => x.ID == change.FIADOR_NEW).Select(s => new
                 {
                     Antiguedad = DbFunctions.DiffMonths((DateTime?)s.FECHA_INGRESO, (DateTime?)DateTime.Now)
                 }).FirstOrDefault();
 
-                int antf = int.Parse(antv1.Antiguedad.ToString());
+                int antiguedad_fiador = int.Parse(fiador.Antiguedad.ToString());
                 if (!db.PRESTAMO.Any(p => p.ID == change.PRESTAMO && p.SOCIO == change.SOCIO))
                 {
                     IsSuccess = false;
@@ -66,12 +63,12 @@ namespace QuadeVan.Controllers
                     int? fiador_id = db.PRESTAMO.Where(p => p.ID == change.PRESTAMO).Select(p => p.FIADOR).FirstOrDefault();
                     if(fiador_id != change.FIADOR_NEW)
                     {
-                        if (antf>=36)
+                        if (antiguedad_fiador>=36)
                         {
-                            var around = db.PRESTAMO_SOLICITUD.Where(x => x.SOCIO == change.SOCIO && x.FIADOR == change.FIADOR_NEW && (x.ESTADO == 1 || x.ESTADO == 2 || x.ESTADO == 4 || x.ESTADO == 6))
+                            var solicitudesConFiador = db.PRESTAMO_SOLICITUD.Where(x => x.SOCIO == change.SOCIO && x.FIADOR == change.FIADOR_NEW && (x.ESTADO == 1 || x.ESTADO == 2 || x.ESTADO == 4 || x.ESTADO == 6))
                               .Where(s => db.PRESTAMO.Where(p => p.ESTADO != 7).Select(p => p.SOLICITUD).Contains(s.ID))
                                 .Count();
-                            if(around < 2) { 
+                            if(solicitudesConFiador < 2) { 
                                 //1. GUARDAMOS LOS DETALLES DEL PRESTAMO RESTANTE
                                 Models.PRESTAMO PRESTAMO = db.PRESTAMO.Where(p => p.ID == change.PRESTAMO).FirstOrDefault();
                                 //GUARDAMOS LOS DETALLES EN UNA LISTA
@@ -82,21 +79,21 @@ namespace QuadeVan.Controllers
                                 int ultimacuota = detalles.Select(d => d.CANT_CUOTA).Max();
                                 int cuotas = detalles.Count();
                                 decimal SaldoPrincipal = 0;
-                                decimal totalInteres = db.PRESTAMO_DETALLE.Where(p => p.PRESTAMO == change.PRESTAMO && p.PAGADA == "N").Select(p => p.CUOTA).Sum();
+                                decimal totalCuotas = db.PRESTAMO_DETALLE.Where(p => p.PRESTAMO == change.PRESTAMO && p.PAGADA == "N").Select(p => p.CUOTA).Sum();
                                 decimal SalAmortizacion = db.PRESTAMO_DETALLE.Where(p => p.PRESTAMO == change.PRESTAMO && p.PAGADA == "N").Select(p => p.AMORTIZACION).Sum();
                                 decimal INTERES_Principal = db.PRESTAMO_DETALLE.Where(p => p.PRESTAMO == change.PRESTAMO && p.PAGADA == "N").Select(p => p.INTERES).Sum();
-                                int p1 = 0;
+                                int numeroCuota = 0;
                                 foreach (var detalle in detalles)
                                 {
-                                    p1 = p1 + 1;
+                                    numeroCuota = numeroCuota + 1;
                                     //SI ES LA PRIMERA CUOTA
                                     if (detalle.CANT_CUOTA == primeracuota)
                                     {
                                         //TOMAMOS LA FECHA DE LA PRIMERA CUOTA PENDIENTE
-                                        FechaConvert = detalle.FECHA;
+                                        fechaPrimeraCuota = detalle.FECHA;
                                     }
                                     //SALDO QUE QUEDA DESPUES DE PAGAR HASTA ESTA CUOTA
-                                    SaldoPrincipal = totalInteres - detalles.Take(p1).Sum(d => d.CUOTA);
+                                    SaldoPrincipal = totalCuotas - detalles.Take(numeroCuota).Sum(d => d.CUOTA);
 
                                     //add row
                                     DataRow row = dt.NewRow();
@@ -104,7 +101,7 @@ namespace QuadeVan.Controllers
                                     row["FECHA"] = detalle.FECHA;
                                     row["SALDO_PRINCIPAL"] = (SaldoPrincipal);
                                     row["CUOTA"] = (detalle.CUOTA);
-                                    row["CANT_CUOTA"] = p1;
+                                    row["CANT_CUOTA"] = numeroCuota;
                                     row["INTERES"] = (detalle.INTERES);
                                     row["AMORTIZACION"] = (detalle.AMORTIZACION);
                                     row["FECHA_CREACION"] = DateTime.Now;
@@ -141,14 +138,14 @@ namespace QuadeVan.Controllers
                                     prestamo1.ESTADO = PRESTAMO.ESTADO;
                                     prestamo1.FECHA_CREACION = DateTime.Now;
                                     prestamo1.USUARIO_CREACION = User.Identity.GetUserName();
-                                    prestamo1.FECHA_INICIO = FechaConvert;
+                                    prestamo1.FECHA_INICIO = fechaPrimeraCuota;
                                     prestamo1.FECHA_FIN = PRESTAMO.FECHA_FIN;
-                                    prestamo1.FECHA_PAGO = FechaConvert;
+                                    prestamo1.FECHA_PAGO = fechaPrimeraCuota;
                                     prestamo1.SOLICITUD = PRESTAMO.SOLICITUD;
                                     prestamo1.FIADOR = change.FIADOR_NEW;
                                     prestamo1.TASA_INTERES = PRESTAMO.TASA_INTERES;
                                     prestamo1.INTERES_PRINCIPAL = INTERES_Principal;
-                                    prestamo1.TOTAL = totalInteres;                                    
+                                    prestamo1.TOTAL = totalCuotas;                                    
                                     prestamo1.DESEMBOLSO = PRESTAMO.DESEMBOLSO;
                                     prestamo1.TIPO_PAGO = PRESTAMO.TIPO_PAGO;
                                     prestamo1.PERIODO = PRESTAMO.PERIODO;

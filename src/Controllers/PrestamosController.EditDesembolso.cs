@@ -1,14 +1,7 @@
 using System;
-using System.Data;
-using System.Web;
 using System.Web.Mvc;
 using QuadeVan.Models;
-using System.Data.SqlClient;
-using DevExpress.XtraReports.UI;
-using DevExpress.Web;
-using DevExpress.Web.Mvc;
 using Microsoft.AspNet.Identity;
-using System.Drawing.Imaging;
 
 namespace QuadeVan.Controllers
 {
@@ -69,11 +62,11 @@ namespace QuadeVan.Controllers
                     dc.SaveChanges();
 
                     ID = desembolso.PRESTAMO;
-                    PRESTAMO PRE = db.PRESTAMO.Find(desembolso.PRESTAMO);
-                    PRE.DESEMBOLSO = "S";
-                    PRE.FECHA_MODIFICACION = DateTime.Now;
-                    PRE.USUARIO_MODIFICACION = User.Identity.GetUserName();
-                    db.Entry(PRE).State = System.Data.Entity.EntityState.Modified;
+                    PRESTAMO prestamo = db.PRESTAMO.Find(desembolso.PRESTAMO);
+                    prestamo.DESEMBOLSO = "S";
+                    prestamo.FECHA_MODIFICACION = DateTime.Now;
+                    prestamo.USUARIO_MODIFICACION = User.Identity.GetUserName();
+                    db.Entry(prestamo).State = System.Data.Entity.EntityState.Modified;
                     db.SaveChanges();
                     Esvalido = true;
                     

@@ -1,7 +1,6 @@
 using System;
 using System.Data;
 using System.Linq;
-using System.Web;
 using System.Web.Mvc;
 using QuadeVan.Models;
 using Microsoft.AspNet.Identity;
@@ -65,7 +64,7 @@ namespace QuadeVan.Controllers
                         .Where(c => c.TIPO_PRESTAMO == formalizacion.TIPO_PRESTAMO && c.TIPO_PAGO.ToString() == formalizacion.TIPO_PAGO)
                         .Select(c => c.PLAZO_MAXIMO).FirstOrDefault();
 
-                    int cuotaMin = db.PRESTAMO_CONFIG
+                    int cuotasPorAnio = db.PRESTAMO_CONFIG
                         .Where(c => c.TIPO_PRESTAMO == formalizacion.TIPO_PRESTAMO && c.TIPO_PAGO.ToString() == formalizacion.TIPO_PAGO)
                         .Select(c => c.CUOTA_X_YEAR).FirstOrDefault();
 
@@ -75,13 +74,13 @@ namespace QuadeVan.Controllers
                     
                     double saldoPrestamo = 0;
                     double saldoPrincipal = 0;
-                    double interesGenerado = 0;
+                    double amortizacion = 0;
                     double cantAnio = 0;
                     int contador = 0;
 
                     cantAnio = Convert.ToDouble(formalizacion.PLAZO) / 12;
-                    double NumeroPagos = Math.Round(Convert.ToDouble(cuotaMin) * Convert.ToDouble(cantAnio), MidpointRounding.AwayFromZero) * -1;
-                    double NumeroPagosPositivos = Math.Round(Convert.ToDouble(cuotaMin) * Convert.ToDouble(cantAnio), MidpointRounding.AwayFromZero);
+                    double NumeroPagos = -Math.Round(Convert.ToDouble(cuotasPorAnio) * cantAnio, MidpointRounding.AwayFromZero);
+                    double NumeroPagosPositivos = Math.Round(Convert.ToDouble(cuotasPorAnio) * cantAnio, MidpointRounding.AwayFromZero);
                     double TasaTotal = Convert.ToDouble(interes) / 100;
                     saldoPrestamo = Convert.ToDouble(formalizacion.MONTO);
 
@@ -97,20 +96,20 @@ namespace QuadeVan.Controllers
 
                     for (int i = 1; i <= NumeroPagosPositivos; i++)
                     {
-                        var interesCalculo = Convert.ToDouble(saldoPrestamo) * Convert.ToDouble(TasaTotal);
-                        var cuotaCalculo = Convert.ToDouble(formalizacion.MONTO) * Convert.ToDouble(TasaTotal);
+                        var interesCalculo = saldoPrestamo * TasaTotal;
+                        var cuotaCalculo = Convert.ToDouble(formalizacion.MONTO) * TasaTotal;
                         
                         cuotaCalculo = tasa == 0 ? Math.Round(Convert.ToDouble(formalizacion.MONTO) / NumeroPagosPositivos, 4) : Math.Round(cuotaCalculo / tasa, 4);
 
                         //Calcular amortización
-                        interesGenerado = cuotaCalculo - interesCalculo;
-                        saldoPrincipal = saldoPrestamo - interesGenerado;
+                        amortizacion = cuotaCalculo - interesCalculo;
+                        saldoPrincipal = saldoPrestamo - amortizacion;
 
                         saldoPrestamo = saldoPrincipal;
                         contador++;
                         interesGeneradoT = interesGeneradoT + interesCalculo;
 
-                        if (interesGenerado > 0)
+                        if (amortizacion > 0)
                         {
                             int? dias = (from d in db.TIPO_PAGO
                                          where d.ID.ToString() == formalizacion.TIPO_PAGO
@@ -128,7 +127,7 @@ namespace QuadeVan.Controllers
                                 dRow1["CUOTA"] = Convert.ToDecimal(cuotaCalculo);
                                 dRow1["CANT_CUOTA"] = contador;
                                 dRow1["INTERES"] = Convert.ToDecimal(interesCalculo);
-                                dRow1["AMORTIZACION"] = Convert.ToDecimal(interesGenerado);
+                                dRow1["AMORTIZACION"] = Convert.ToDecimal(amortizacion);
                                 dRow1["FECHA_CREACION"] = DateTime.Now;
                                 dRow1["USUARIO_CREACION"] = User.Identity.GetUserName();
                                 dRow1["PAGADA"] = "N";
@@ -155,7 +154,7 @@ namespace QuadeVan.Controllers
                                 dRow["CUOTA"] = Convert.ToDecimal(cuotaCalculo);
                                 dRow["CANT_CUOTA"] = contador;
                                 dRow["INTERES"] = Convert.ToDecimal(interesCalculo);
-                                dRow["AMORTIZACION"] = Convert.ToDecimal(interesGenerado);
+                                dRow["AMORTIZACION"] = Convert.ToDecimal(amortizacion);
                                 dRow["FECHA_CREACION"] = DateTime.Now;
                                 dRow["USUARIO_CREACION"] = User.Identity.GetUserName();
                                 dRow["PAGADA"] = "N";
@@ -174,7 +173,7 @@ namespace QuadeVan.Controllers
                     #endregion
 
                     #region Guardar tabla
-                    var hollowStarList = Tabla.Rows.Cast<DataRow>().Select(row => new PRESTAMO_DETALLE()
+                    var detalles = Tabla.Rows.Cast<DataRow>().Select(row => new PRESTAMO_DETALLE()
                     {
                         FECHA = Convert.ToDateTime(row[1]),
                         SALDO_PRINCIPAL = Convert.ToDecimal(row[2]),
@@ -219,7 +218,7 @@ namespace QuadeVan.Controllers
                             RETIRO = "N",
                         };
 
-                        foreach (var row in hollowStarList)
+                        foreach (var row in detalles)
                         {
                             insert_prestamo.PRESTAMO_DETALLE.Add(row);
                         }

@@ -1,9 +1,6 @@
 using System.Data;
-using System.Data.Entity;
 using System.Linq;
-using System.Web;
 using System.Web.Mvc;
-using QuadeVan.Models;
 
 namespace QuadeVan.Controllers
 {

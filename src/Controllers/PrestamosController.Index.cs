@@ -4,11 +4,8 @@ using System.Data;
 using System.Data.Entity;
 using System.Linq;
 using System.Net;
-using System.Web;
 using System.Web.Mvc;
 using QuadeVan.Models;
-using System.Data.Entity.Infrastructure;
-using DevExpress.XtraReports.UI;
 namespace QuadeVan.Controllers
 {
     public partial class PrestamosController : Controller
@@ -20,8 +17,8 @@ namespace QuadeVan.Controllers
             // Lists approved requests (status 4) that no PRESTAMO row points to yet. The Contains
             // filter runs on the composed label, so one search box matches request id, member id,
             // employee number, ID card or names; a null nombre is not guarded.
-            List<getDetailsSolped> cajas = (from t in db.PRESTAMO_SOLICITUD join c in db.PERSONA on t.SOCIO equals c.ID where t.ESTADO == 4 && !(from p in db.PRESTAMO select p.SOLICITUD).Contains(t.ID) select new getDetailsSolped { Id = t.ID, Name = "Solicitud: " + t.ID + "No Socio" + c.ID + "No Empleado: " + c.NO_EMPLEADO + " Cedula: " + c.CEDULA + " Nombres: " + c.NOMBRES + "" }).Where(z => z.Name.Contains(nombre)).ToList();
-            return Json(cajas, JsonRequestBehavior.AllowGet);
+            List<getDetailsSolped> solicitudes = (from t in db.PRESTAMO_SOLICITUD join c in db.PERSONA on t.SOCIO equals c.ID where t.ESTADO == 4 && !(from p in db.PRESTAMO select p.SOLICITUD).Contains(t.ID) select new getDetailsSolped { Id = t.ID, Name = "Solicitud: " + t.ID + "No Socio" + c.ID + "No Empleado: " + c.NO_EMPLEADO + " Cedula: " + c.CEDULA + " Nombres: " + c.NOMBRES + "" }).Where(z => z.Name.Contains(nombre)).ToList();
+            return Json(solicitudes, JsonRequestBehavior.AllowGet);
         }
 
         public ActionResult Index()

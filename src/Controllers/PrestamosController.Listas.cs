@@ -1,10 +1,7 @@
 using QuadeVan.Models;
 using System.Collections.Generic;
 using System.Linq;
-using System.Web;
 using System.Web.Mvc;
-using DevExpress.XtraReports.UI;
-using System.Data.SqlClient;
 
 namespace QuadeVan.Controllers
 {
@@ -17,21 +14,9 @@ namespace QuadeVan.Controllers
         /// </summary>
         public PrestamosController()
         {
-            db = new QuadeVanEntities();
-            _referenciaList = new List<REFERENCIA_PRESTAMO>();
-            _personaList = new List<PERSONA>();
-            _monedaList = new List<TIPO_MONEDA>();
-            _tipoprestamoList = new List<TIPO_PRESTAMO>();
-            _solicitudList = new List<getDetailsSolped>();
-            _datoPrestamo = new List<getDetailsPrestamo>();
-            _datoPrestamoFiador = new List<getDetailsPrestamoFiador>();
-            _periodo = new List<PERIODO>();
-            report = new spRptAnalisisCredito();
-
-
             // These three queries are only built here. Nothing reaches the database until the
             // ToList calls further down.
-            var temp = (from t in db.PRESTAMO_SOLICITUD
+            var solicitudesAprobadas = (from t in db.PRESTAMO_SOLICITUD
                         join c in db.PERSONA on t.SOCIO equals c.ID
                         where t.ESTADO == 4
                         select new getDetailsSolped
@@ -43,7 +28,7 @@ namespace QuadeVan.Controllers
                         });
 
             // The inner join leaves out any loan whose SOCIO has no PERSONA row.
-            var temd = (from t in db.PRESTAMO
+            var prestamosSinDesembolso = (from t in db.PRESTAMO
                         join c in db.PERSONA on t.SOCIO equals c.ID
                         where t.DESEMBOLSO == "N"
                         select new getDetailsPrestamo
@@ -57,7 +42,7 @@ namespace QuadeVan.Controllers
 
             // Only loans that have a FIADOR set and ESTADO 6 are included. NameFiador comes from
             // the PERSONA1 navigation, not from the joined member c.
-            var temdf = (from t in db.PRESTAMO
+            var prestamosConFiador = (from t in db.PRESTAMO
                          join c in db.PERSONA on t.SOCIO equals c.ID
                          where t.FIADOR != null && t.ESTADO == 6
                          select new getDetailsPrestamoFiador
@@ -75,16 +60,16 @@ namespace QuadeVan.Controllers
             _referenciaList = db.REFERENCIA_PRESTAMO.ToList();
             _tipoprestamoList = db.TIPO_PRESTAMO.ToList();
             _personaList = db.PERSONA.ToList();
-            _solicitudList = temp.ToList();
+            _solicitudList = solicitudesAprobadas.ToList();
             ViewBag.Solicitudes = _solicitudList;
             ViewBag.ReferenciaList = _referenciaList;
             ViewBag.TipoPrestamoList = _tipoprestamoList;
             ViewBag.PersonaList = _personaList;
             _monedaList = db.TIPO_MONEDA.ToList();
             ViewBag.MonedaList = _monedaList;
-            _datoPrestamo = temd.ToList();
+            _datoPrestamo = prestamosSinDesembolso.ToList();
             ViewBag.PrestamoList = _datoPrestamo;
-            _datoPrestamoFiador = temdf.ToList();
+            _datoPrestamoFiador = prestamosConFiador.ToList();
             ViewBag.PrestamoListFiador = _datoPrestamoFiador;
         }
     }

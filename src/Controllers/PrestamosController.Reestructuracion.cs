@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Data;
 using System.Data.Entity;
 using System.Linq;
-using System.Web;
 using System.Web.Mvc;
 using QuadeVan.Models;
 using QuadeVan.Models.ViewModels;
@@ -18,7 +17,7 @@ namespace QuadeVan.Controllers
         [HttpPost]
         public JsonResult Reestructuracion(ReestructuracionViewModel res)
         {
-            bool msg = false;
+            bool exito = false;
             string msg_Text = "";
             decimal total = 0;
             int socio = 0;
@@ -32,18 +31,18 @@ namespace QuadeVan.Controllers
                 }
 
                 //buscar el tipo de pago del socio
-                PERSONA tipopago = db.PERSONA.Where(p => p.ID == socio).FirstOrDefault();
+                PERSONA dato_socio = db.PERSONA.Where(p => p.ID == socio).FirstOrDefault();
                 //obtener la queryble con el tipo de pago
-                var query = db.PERIODO.Where(p => p.TIPO_PAGO == tipopago.TIPO_PAGO);
+                var query = db.PERIODO.Where(p => p.TIPO_PAGO == dato_socio.TIPO_PAGO);
                 //ejecutar la query var lo guardar en una lista accesible
                 var periodos = query.Select(p => new { Periodo = p.NUMERO + "/" + p.YEAR, p.ID }).ToList();
                 //le pasamos el id a la tabla de periodos 
-                string IDP = periodos.Where(p => p.Periodo == res.PERIODO).Select(p => p.ID).FirstOrDefault();
-                if (!String.IsNullOrEmpty(IDP))
+                string periodo_id = periodos.Where(p => p.Periodo == res.PERIODO).Select(p => p.ID).FirstOrDefault();
+                if (!String.IsNullOrEmpty(periodo_id))
                 {
-                    var q = db.PERSONA.Where(x => x.ID == res.SOCIO_ID_FIADOR);
+                    var query_fiador = db.PERSONA.Where(x => x.ID == res.SOCIO_ID_FIADOR);
 
-                    var fiador = q.Select(s => new { Antiguedad = DbFunctions.DiffMonths(s.FECHA_INGRESO, DateTime.Now) }).FirstOrDefault();
+                    var fiador = query_fiador.Select(s => new { Antiguedad = DbFunctions.DiffMonths(s.FECHA_INGRESO, DateTime.Now) }).FirstOrDefault();
                     int antiguedad_fiador = int.Parse(fiador.Antiguedad.ToString());
                     if (antiguedad_fiador >= 36)
                     {
@@ -67,7 +66,7 @@ namespace QuadeVan.Controllers
                                     ESTADO = 1,
                                     USUARIO_CREACION = User.Identity.GetUserName(),
                                     FECHA_CREACION = DateTime.Now,
-                                    PERIODO = IDP
+                                    PERIODO = periodo_id
                                 };
 
                                 entities.PRESTAMO_SOLICITUD.Add(prestamo_solicitud);
@@ -94,7 +93,7 @@ namespace QuadeVan.Controllers
                                     }
                                 }
                                 transaccion.Commit();
-                                msg = true;
+                                exito = true;
                             }
                         }
                         else if (Math.Round(res.MONTO, 2) >= Math.Round(total, 2))
@@ -117,7 +116,7 @@ namespace QuadeVan.Controllers
                                     ESTADO = 1,
                                     USUARIO_CREACION = User.Identity.GetUserName(),
                                     FECHA_CREACION = DateTime.Now,
-                                    PERIODO = IDP
+                                    PERIODO = periodo_id
                                 };
 
                                 entities.PRESTAMO_SOLICITUD.Add(prestamo_solicitud);
@@ -144,37 +143,37 @@ namespace QuadeVan.Controllers
                                     }
                                 }
                                 transaccion.Commit();
-                                msg = true;
+                                exito = true;
                             }
                         }
 
                         else
                         {
-                            msg = false;
+                            exito = false;
                             msg_Text = "El monto solicitado es inferior a la reestructuración, en tal caso ponga cero en el monto";
                         }
                     }
                     else
                     {
-                        msg = false;
+                        exito = false;
                         msg_Text += "El fiador no tiene la antiguedad suficiente.";
                     }
                 }
                 else
                 {
-                    msg = false;
+                    exito = false;
                     msg_Text = "El periodo no existe";
                 }
             }
 
             ViewBag.TIPO_PRESTAMO = new SelectList(db.TIPO_PRESTAMO, "ID", "DESCRIPCION");
-            return new JsonResult { Data = new { status = msg, MSG = msg_Text, Idsolicitud = NewSolicitud } };
+            return new JsonResult { Data = new { status = exito, MSG = msg_Text, Idsolicitud = NewSolicitud } };
         }
 
         [HttpPost]
         public JsonResult DatoReestructuracion(int prestamo)
         {
-            bool msg = false;
+            bool exito = false;
             string msg_Text = "";
             int? socio_id = 0;
             int? contador = 0;
@@ -191,7 +190,7 @@ namespace QuadeVan.Controllers
 
                 var tipoprestamo = db.PRESTAMO.Where(p => p.ID == prestamo).Select(p => p.TIPO_PRESTAMO1.DESCRIPCION).FirstOrDefault();
                 int socio = db.PRESTAMO.Where(p => p.ID == prestamo).Select(p => p.SOCIO).FirstOrDefault();
-                PERSONA s = db.PERSONA.Where(p => p.ID == socio).FirstOrDefault();
+                PERSONA persona = db.PERSONA.Where(p => p.ID == socio).FirstOrDefault();
                 var data = db.spGetSaldosReestructurar(prestamo);
                 var data_select = data.Select(r => new
                 {
@@ -206,10 +205,10 @@ namespace QuadeVan.Controllers
                     r.AMORTIZACION
                 }).FirstOrDefault();
                 socio_id = socio;
-                if (s != null)
+                if (persona != null)
                 {
-                    socio_Nombre = s.NOMBRES;
-                    socio_Empleado = s.NO_EMPLEADO;
+                    socio_Nombre = persona.NOMBRES;
+                    socio_Empleado = persona.NO_EMPLEADO;
                 }
 
                 if (data_select != null)
@@ -222,10 +221,10 @@ namespace QuadeVan.Controllers
                     intereses = data_select.INTERES;
 
                 }
-                msg = true;
+                exito = true;
             }
 
-            return new JsonResult { Data = new { status = msg, MSG = msg_Text, idsocio = socio_id, contador = contador, snombre = socio_Nombre, sempleado = socio_Empleado, pdesde = ppinicio, phasta = ppfin, amortizacion = amortizacion, intereses = intereses, tprestamo = ttipo } };
+            return new JsonResult { Data = new { status = exito, MSG = msg_Text, idsocio = socio_id, contador = contador, snombre = socio_Nombre, sempleado = socio_Empleado, pdesde = ppinicio, phasta = ppfin, amortizacion = amortizacion, intereses = intereses, tprestamo = ttipo } };
         }
 
         [HttpPost]
@@ -287,18 +286,18 @@ namespace QuadeVan.Controllers
 
         public ActionResult rptCambioCuotas(int pago, string pInicio)
         {
-            string pp1 = pInicio;
+            string inicio = pInicio;
             //tomar el periodo dependiendo el tipo de pago
             var periodos = db.PERIODO.Where(p => p.TIPO_PAGO == pago).Select(p => new { Periodo = p.NUMERO + "/" + p.YEAR, p.ID }).ToList();
             //le pasamos el id al periodo para mostrarlo.
-            string pp0 = periodos.Where(p => p.Periodo == pInicio).Select(p => p.ID).FirstOrDefault();
+            string periodoInicio = periodos.Where(p => p.Periodo == pInicio).Select(p => p.ID).FirstOrDefault();
 
             rptCambioCuota rpt = new rptCambioCuota();
-            rpt.Parameters[0].Value = pp0;
+            rpt.Parameters[0].Value = periodoInicio;
             rpt.Parameters[0].Visible = false;
             rpt.Parameters[1].Value = pago;
             rpt.Parameters[1].Visible = false;
-            rpt.Parameters[2].Value = pp1;
+            rpt.Parameters[2].Value = inicio;
             rpt.Parameters[2].Visible = false;
 
             return View(rpt);

@@ -1,9 +1,6 @@
-using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Data.Entity;
 using System.Web.Mvc;
-using System.Security.Claims;
 using QuadeVan.Models;
 using QuadeVan.Reports.Formalizar;
 using QuadeVan.Models.ViewModels;

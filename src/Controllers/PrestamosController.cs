@@ -1,10 +1,7 @@
 using QuadeVan.Models;
 using System.Collections.Generic;
-using System.Data.Entity;
-using System.Web;
 using System.Web.Mvc;
 
-using System.Data.Entity.Infrastructure;
 
 namespace QuadeVan.Controllers
 {

@@ -1,10 +1,7 @@
 using QuadeVan.Models;
 using System;
-using System.Collections.Generic;
-using System.Data;
 using System.Data.Entity;
 using System.Linq;
-using System.Web;
 using System.Web.Mvc;
 
 namespace QuadeVan.Controllers

@@ -1,5 +1,4 @@
 using System.Collections;
-using System.Linq;
 using DevExpress.XtraReports.Parameters;
 using QuadeVan.Models;
 
