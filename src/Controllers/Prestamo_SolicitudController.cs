@@ -3,17 +3,13 @@ using System.Collections.Generic;
 using System.Data;
 using System.Data.Entity;
 using System.Linq;
-using System.Web;
 using System.Web.Mvc;
 using QuadeVan.Models;
 using QuadeVan.Reports.Solicitud;
 using Microsoft.AspNet.Identity;
 using System.Net;
-using System.Web.UI;
-using DevExpress.XtraReports.UI;
 using QuadeVan.Models.LogicaNegocio;
 using QuadeVan.Models.ViewModels;
-using System.Data.SqlClient;
 
 namespace QuadeVan.Controllers
 {
@@ -48,7 +44,7 @@ namespace QuadeVan.Controllers
             _personaList = db.PERSONA.ToList();
             // Only states 2 and 5 are offered in the state drop-down, so the Edit screen can only
             // move a request into one of those two states.
-            _estadoprestamoList = db.ESTADO_PRESTAMO.Where(e => e.ID == 2 || e.ID == 5).ToList(); ;
+            _estadoprestamoList = db.ESTADO_PRESTAMO.Where(e => e.ID == 2 || e.ID == 5).ToList();
 
 
             ViewBag.ReferenciaList = _referenciaList;
@@ -159,7 +155,7 @@ namespace QuadeVan.Controllers
             double diferencia_25_mayor;
             double diferencia_25_menor;
             double capacidad_pago;
-            decimal montoPrestamo;
+            decimal tipoCambio;
             double diferencia = 0;
             decimal amortizacion = 0;
             double cuotaFija = 0;
@@ -219,16 +215,16 @@ namespace QuadeVan.Controllers
                         capacidad_pago = 0;
 
                         // This is the sale rate of an exchange-rate row dated today, matched by
-                        // year, month and day so the time part is ignored. Despite its name,
-                        // montoPrestamo is not read again after this check.
-                        montoPrestamo = db.TIPO_CAMBIO.Where(t => t.FECHA.Year == DateTime.Now.Year && t.FECHA.Month == DateTime.Now.Month && t.FECHA.Day == DateTime.Now.Day).Select(t => t.VENTA).FirstOrDefault();
+                        // year, month and day so the time part is ignored. The
+                        // rate is not read again after this check.
+                        tipoCambio = db.TIPO_CAMBIO.Where(t => t.FECHA.Year == DateTime.Now.Year && t.FECHA.Month == DateTime.Now.Month && t.FECHA.Day == DateTime.Now.Day).Select(t => t.VENTA).FirstOrDefault();
 
                         // With no rate entered for today, the value is forced to 1 and a warning
                         // is added, but validation goes on. This warning does not block the
                         // request.
-                        if (montoPrestamo <= 0)
+                        if (tipoCambio <= 0)
                         {
-                            montoPrestamo = 1;
+                            tipoCambio = 1;
                             msg += "No han ingresado el tipo de cambio del día";
                         }
 
@@ -260,11 +256,11 @@ namespace QuadeVan.Controllers
                                         // guarantor that are in state 1, 2, 4 or 6 and already
                                         // have a PRESTAMO not in state 7. Requests with no
                                         // PRESTAMO row yet are not counted.
-                                        var estado_fiador = db.PRESTAMO_SOLICITUD.Where(x => x.SOCIO == solicitud.SOCIO && x.FIADOR == solicitud.FIADOR && (x.ESTADO == 1 || x.ESTADO == 2 || x.ESTADO == 4 || x.ESTADO == 6)).Where(s => db.PRESTAMO.Where(p => p.ESTADO != 7).Select(p => p.SOLICITUD).Contains(s.ID)).Count();
+                                        var cant_fiador = db.PRESTAMO_SOLICITUD.Where(x => x.SOCIO == solicitud.SOCIO && x.FIADOR == solicitud.FIADOR && (x.ESTADO == 1 || x.ESTADO == 2 || x.ESTADO == 4 || x.ESTADO == 6)).Where(s => db.PRESTAMO.Where(p => p.ESTADO != 7).Select(p => p.SOLICITUD).Contains(s.ID)).Count();
 
                                         // The guarantor may back at most two such loans for the
                                         // same member. A count of 2 or more rejects the request.
-                                        if (estado_fiador < 2)
+                                        if (cant_fiador < 2)
                                         {
 
                                             // The loan type and payment type pair must have a
@@ -873,7 +869,7 @@ namespace QuadeVan.Controllers
         /// </summary>
         public System.Data.DataTable TablaAmortizacion(int Tipo_Pago, int Socio, int Tipo_Prestamo, decimal Monto, int Plazo, DateTime fechas)
         {
-            double C = 0.00;
+            double tasa = 0.00;
             double power = 1;
             System.Data.DataTable tempData = new System.Data.DataTable();
             System.Data.DataColumn AMPRESTAMO = tempData.Columns.Add("PRESTAMO", typeof(int));
@@ -897,8 +893,8 @@ namespace QuadeVan.Controllers
             double Monto_Apr = 0;
             double N_Cuota = 0;
             double I_pagar = 0;
-            double S_Ppal = 0;
-            double A_Ppal = 0;
+            double Amortizacion = 0;
+            double Cuota_Fija = 0;
 
             double fracion_meses = 0;
             double total_meses_max = 0;
@@ -915,9 +911,9 @@ namespace QuadeVan.Controllers
             if (Tipo_Prestamo == 3)
             {
                 fracion_meses = Convert.ToDouble(Plazo);
-                // N_Cuota is the negative installment count, used as the exponent in (1 + C)^-n
+                // N_Cuota is the negative installment count, used as the exponent in (1 + tasa)^-n
                 // below.
-                N_Cuota = Math.Round(Convert.ToDouble(fracion_meses), MidpointRounding.AwayFromZero) * -1;
+                N_Cuota = -Math.Round(Convert.ToDouble(fracion_meses), MidpointRounding.AwayFromZero);
                 cant_plazo = Convert.ToInt32(Math.Round(Convert.ToDouble(fracion_meses), MidpointRounding.AwayFromZero));
             }
             else
@@ -926,7 +922,7 @@ namespace QuadeVan.Controllers
                 // CUOTA_X_YEAR. For example, 18 months with 24 installments a year gives 1.5 × 24
                 // = 36 installments.
                 fracion_meses = Convert.ToDouble(Plazo) / 12;
-                N_Cuota = Math.Round(Convert.ToDouble(Cuota_anio) * Convert.ToDouble(fracion_meses), MidpointRounding.AwayFromZero) * -1;
+                N_Cuota = -Math.Round(Convert.ToDouble(Cuota_anio) * Convert.ToDouble(fracion_meses), MidpointRounding.AwayFromZero);
                 cant_plazo = Convert.ToInt32(Math.Round(Convert.ToDouble(Cuota_anio) * Convert.ToDouble(fracion_meses), MidpointRounding.AwayFromZero));
 
                 // The count is capped at the most allowed by PLAZO_MAXIMO. For example, a maximum
@@ -934,23 +930,23 @@ namespace QuadeVan.Controllers
                 // to 48.
                 total_meses_max = Convert.ToDouble(Plazo_apertura_max) / 12;
 
-                double val_min_max = Convert.ToDouble(total_meses_max) * Convert.ToDouble(Cuota_anio);
+                double max_cuotas = Convert.ToDouble(total_meses_max) * Convert.ToDouble(Cuota_anio);
 
-                val_min_max = Math.Round(Convert.ToDouble(val_min_max), MidpointRounding.AwayFromZero);
+                max_cuotas = Math.Round(Convert.ToDouble(max_cuotas), MidpointRounding.AwayFromZero);
 
-                if (cant_plazo > val_min_max)
+                if (cant_plazo > max_cuotas)
                 {
-                    cant_plazo = (int)val_min_max;
-                    N_Cuota = val_min_max * -1;
+                    cant_plazo = (int)max_cuotas;
+                    N_Cuota = -max_cuotas;
                 }
             }
 
-            C = Convert.ToDouble(TASA_INTERES) / 100;
+            tasa = Convert.ToDouble(TASA_INTERES) / 100;
             Monto_Apr = Convert.ToDouble(Monto);
 
-            // This is the annuity discount factor (1 + C)^-n. power = 1 − (1 + C)^-n is the
+            // This is the annuity discount factor (1 + tasa)^-n. power = 1 − (1 + tasa)^-n is the
             // denominator of the fixed-payment formula.
-            double D_tasa = Math.Pow((1 + C), N_Cuota);
+            double D_tasa = Math.Pow((1 + tasa), N_Cuota);
 
             power = 1 - D_tasa;
 
@@ -959,21 +955,21 @@ namespace QuadeVan.Controllers
             for (int i = 1; i <= cant_plazo; i++)
             {
                 //$B$12*$F$8
-                I_pagar = Convert.ToDouble(Monto_Apr) * Convert.ToDouble(C);
+                I_pagar = Convert.ToDouble(Monto_Apr) * Convert.ToDouble(tasa);
 
                 // The installment uses the original Monto, so it stays the same for every row. For
                 // example, 10,000 at 1% over 12 gives 100 / (1 − 1.01^-12) = 100 / 0.112551 =
                 // 888.4879. In row 1 that is interest 100, principal 788.4879 and balance
                 // 9,211.5121.
-                var Ppal = Convert.ToDouble(Monto) * Convert.ToDouble(C);
+                var Interes_Monto = Convert.ToDouble(Monto) * Convert.ToDouble(tasa);
 
                // Rounding to 4 decimals keeps a small residue in the balance after the last row
                // instead of exactly zero.
-               A_Ppal =  Math.Round(Ppal / power, 4);
+               Cuota_Fija =  Math.Round(Interes_Monto / power, 4);
 
-                S_Ppal = A_Ppal - I_pagar;
+                Amortizacion = Cuota_Fija - I_pagar;
 
-                Monto_Apr = Monto_Apr - S_Ppal;
+                Monto_Apr = Monto_Apr - Amortizacion;
                 //$P$1 +1
                 cuent_pp_cuota++;
 
@@ -982,8 +978,8 @@ namespace QuadeVan.Controllers
                 startD = fechas;
 
                 // Rows are added only while the principal part is positive. With a rate of 0, the
-                // division is 0/0, S_Ppal is NaN, this test is false and the table has no rows.
-                if (S_Ppal > 0)
+                // division is 0/0, Amortizacion is NaN, this test is false and the table has no rows.
+                if (Amortizacion > 0)
                 {
                     var Cant_dias = db.TIPO_PAGO.Where(d => d.ID == Tipo_Pago).Select(d => d.DIAS).FirstOrDefault();
 
@@ -995,10 +991,10 @@ namespace QuadeVan.Controllers
                         row["PRESTAMO"] = 0;
                         row["FECHA"] = fechas;
                         row["SALDO_PRINCIPAL"] = Convert.ToDecimal(Monto_Apr);
-                        row["CUOTA"] = Convert.ToDecimal(A_Ppal);
+                        row["CUOTA"] = Convert.ToDecimal(Cuota_Fija);
                         row["CANT_CUOTA"] = cuent_pp_cuota;
                         row["INTERES"] = Convert.ToDecimal(I_pagar);
-                        row["AMORTIZACION"] = Convert.ToDecimal(S_Ppal);
+                        row["AMORTIZACION"] = Convert.ToDecimal(Amortizacion);
                         row["FECHA_CREACION"] = DateTime.Now;
                         row["USUARIO_CREACION"] = User.Identity.GetUserName();
                         row["PAGADA"] = "N";
@@ -1025,10 +1021,10 @@ namespace QuadeVan.Controllers
                         row["PRESTAMO"] = 0;
                         row["FECHA"] = prox_fecha;
                         row["SALDO_PRINCIPAL"] = Convert.ToDecimal(Monto_Apr);
-                        row["CUOTA"] = Convert.ToDecimal(A_Ppal);
+                        row["CUOTA"] = Convert.ToDecimal(Cuota_Fija);
                         row["CANT_CUOTA"] = cuent_pp_cuota;
                         row["INTERES"] = Convert.ToDecimal(I_pagar);
-                        row["AMORTIZACION"] = Convert.ToDecimal(S_Ppal);
+                        row["AMORTIZACION"] = Convert.ToDecimal(Amortizacion);
                         row["FECHA_CREACION"] = DateTime.Now;
                         row["USUARIO_CREACION"] = User.Identity.GetUserName();
                         row["PAGADA"] = "N";
@@ -1216,7 +1212,7 @@ namespace QuadeVan.Controllers
         public JsonResult Disponibilidad_Credito(Consulta_CreditoViewModels model)
         {
             bool succe = false;
-            double Saldo_Actual = 0;
+            double Faltante_Capacidad = 0;
             double Capacidad_Credito = 0;
             double cap_ahorro = 0;
             double Deuda_Tot_Cliente = 0;
@@ -1229,7 +1225,7 @@ namespace QuadeVan.Controllers
             double Cuota_Pago = 0;
             double Cap_Pago_aux = 0;
             string message = "";
-            string Fecha1 = "";
+            string Fec_Inicial = "";
             string Fec_Final = "";
             int idPrestamoTemp = 0;
             DateTime Fec_Pago_Cuota = new DateTime();
@@ -1664,7 +1660,7 @@ namespace QuadeVan.Controllers
                     // Despite its name, Monto_Cuota is reset here to the average interest per
                     // installment, and it is sent as CtaMensual.
                     Monto_Cuota = Interes_Total / Cuotas;
-                    Fecha1 = Fec_Pago_Cuota.ToString("dd/MM/yyyy");
+                    Fec_Inicial = Fec_Pago_Cuota.ToString("dd/MM/yyyy");
                     Fec_Final = Fec_Ultima_Cuota.ToString("dd/MM/yyyy");
 
                     Cap_Pago_aux = Capacidad_Credito;
@@ -1674,7 +1670,7 @@ namespace QuadeVan.Controllers
                     // stays 0 when the installment fits. For example, 4,600 − 4,500 = 100.
                     if (Cap_Pago_aux < Cuota_Pago)
                     {
-                        Saldo_Actual = Cuota_Pago - Cap_Pago_aux;
+                        Faltante_Capacidad = Cuota_Pago - Cap_Pago_aux;
 
                     }
                     //Si la consulta no tira nada es error
@@ -1683,7 +1679,7 @@ namespace QuadeVan.Controllers
 
                         // The rate shown on the temp loan comes from the same config row as the
                         // schedule's: loan type and the member's payment type.
-                        var by_tipo_prestamo = db.PRESTAMO_CONFIG.Where(i => i.TIPO_PRESTAMO == model.TipoPrestamo && i.TIPO_PAGO == dato_socio.TIPO_PAGO).Select(i => i.INTERES).FirstOrDefault();
+                        var tasa_interes = db.PRESTAMO_CONFIG.Where(i => i.TIPO_PRESTAMO == model.TipoPrestamo && i.TIPO_PAGO == dato_socio.TIPO_PAGO).Select(i => i.INTERES).FirstOrDefault();
 
                         // These columns are read by position and follow the order set in
                         // TablaAmortizacion. Index 0, PRESTAMO, is skipped because the detail rows
@@ -1703,7 +1699,7 @@ namespace QuadeVan.Controllers
                         }).ToList();
                         //Creamos el prestamo temporal
 
-                        PRESTAMO_TEMP op = new PRESTAMO_TEMP()
+                        PRESTAMO_TEMP prestamo_temp = new PRESTAMO_TEMP()
                         {
                             SOCIO = model.Socio,
                             TIPO_PRESTAMO = model.TipoPrestamo,
@@ -1719,7 +1715,7 @@ namespace QuadeVan.Controllers
                             FECHA_FIN = Fec_Ultima_Cuota,
                             FECHA_PAGO = fecha_periodo,
                             SOLICITUD = 0,
-                            TASA_INTERES = by_tipo_prestamo,
+                            TASA_INTERES = tasa_interes,
                             INTERES_PRINCIPAL = Convert.ToDecimal(Interes_Total),
                             TOTAL = Convert.ToDecimal(Monto_Prestamo) + Convert.ToDecimal(Interes_Total),
                             DESEMBOLSO = "N",
@@ -1728,9 +1724,9 @@ namespace QuadeVan.Controllers
 
                         };
 
-                        foreach (PRESTAMO_DETALLE_TEMP dt in Det_Temp)
+                        foreach (PRESTAMO_DETALLE_TEMP detalle in Det_Temp)
                         {
-                            op.PRESTAMO_DETALLE_TEMP.Add(dt);
+                            prestamo_temp.PRESTAMO_DETALLE_TEMP.Add(detalle);
                         }
                         //Grabamos en la base de datos
                         using (var context = new QuadeVanEntities())
@@ -1739,9 +1735,9 @@ namespace QuadeVan.Controllers
 
                             try
                             {
-                                context.PRESTAMO_TEMP.Add(op);
+                                context.PRESTAMO_TEMP.Add(prestamo_temp);
                                 context.SaveChanges();
-                                idPrestamoTemp = op.ID;
+                                idPrestamoTemp = prestamo_temp.ID;
                                 succe = true;
                                 transaction.Commit();
                             }
@@ -1778,13 +1774,13 @@ namespace QuadeVan.Controllers
                     CapPago = Cap_Pago_aux,
                     CuotaPago = Cuota_Pago,
                     tempKey = idPrestamoTemp,
-                    CreditoDisp = Saldo_Actual,
+                    CreditoDisp = Faltante_Capacidad,
                     Monto = Monto_Prestamo.ToString("N2"),
                     Inter = Interes_Total.ToString("N2"),
                     CtaMensual = Monto_Cuota.ToString("N2"),
                     CtaMensCant = Monto_Cuota_Aux.ToString("N2"),
                     InteresCta = Mont_Cuota.ToString("N2"),
-                    FechaPrimerPago = Fecha1,
+                    FechaPrimerPago = Fec_Inicial,
                     FechaUltimaCuota = Fec_Final
                 }
             };
@@ -1804,25 +1800,25 @@ namespace QuadeVan.Controllers
             string Salario = "";
             string Cuota_Ahorro = "";
             string ingreso_empresa = "";
-            string Fecha_Inicio = "";
+            string Periodo_Inicio = "";
             string Saldo_Ahorro = "";
             string aportacion_periodo = "";
             string Cap_Pago_aux = "";
             string Cuota_Sugerida = "";
-            string cuotaFija = "";
+            string derecho = "";
             string cap_ahorro = "";
-            string fish = "";
+            string aportacion_monto = "";
             string deuda_monto = "";
             int Antiguedad = 0;
-            decimal div;
-            decimal CT = 0;
-            string PrestamoID = "";
+            decimal capacidadPago;
+            decimal porSalario = 0;
+            string PeriodoID = "";
             string PeriodoRecPrest = "";
             decimal ahorrosXPeriodo = 0;
             decimal aportacionesXPeriodo = 0;
             decimal aportacionTotal = 0;
             decimal saldoAhorroActual = 0;
-            decimal capacidadDisponible = 0;
+            decimal cuotaPrestamoPeriodo = 0;
             decimal totalAyudaFuneral = 0;
             decimal ahorroAplicado = 0;
 
@@ -1849,10 +1845,10 @@ namespace QuadeVan.Controllers
                     ingreso_empresa = dato.FECHA_INGRESO.ToString("dd/MM/yyyy");
 
                     //Obtenemos el periodo de apertura de pago segun el tipo de pago del socio
-                    Fecha_Inicio = db.spGetPeriodo(DateTime.Now.Date, dato.TIPO_PAGO, 2).Select(p => p).FirstOrDefault();
+                    Periodo_Inicio = db.spGetPeriodo(DateTime.Now.Date, dato.TIPO_PAGO, 2).FirstOrDefault();
                     // Without an open period, only identity, salary and quota are filled in. All
                     // the capacity figures keep their defaults.
-                    if (string.IsNullOrEmpty(Fecha_Inicio))
+                    if (string.IsNullOrEmpty(Periodo_Inicio))
                     {
                         msg = "No a aperturado un periodo válido";
                         succe = false;
@@ -1861,10 +1857,10 @@ namespace QuadeVan.Controllers
                     else
                     {
                         //Periodo de recepcion de la solicitud
-                        PeriodoRecPrest = db.spGetPeriodo(dato.FECHA_INGRESO, dato.TIPO_PAGO, 2).Select(p => p).FirstOrDefault();
+                        PeriodoRecPrest = db.spGetPeriodo(dato.FECHA_INGRESO, dato.TIPO_PAGO, 2).FirstOrDefault();
                         //Obtenemos la deuda de aportacion del socio
                         ahorrosXPeriodo = QuadeVan.Models.LogicaNegocio.SolicitudLogic.Aportaciones(Socio);
-                        fish = ahorrosXPeriodo.ToString("N2");
+                        aportacion_monto = ahorrosXPeriodo.ToString("N2");
                         //Obtenemos el ahorro del socio
                         ahorrosXPeriodo = db.AHORRO.Where(a => a.SOCIO == Socio).Select(a => a.SALDO_ACTUAL).FirstOrDefault();
                         Saldo_Ahorro = ahorrosXPeriodo.ToString("N2");
@@ -1878,9 +1874,9 @@ namespace QuadeVan.Controllers
                         }).FirstOrDefault();
 
                         Antiguedad = int.Parse(antiguedad.Antiguedad.ToString());
-                        var antiguedadLetras = db.spGetAntiguedadLetras(Socio).Select(p => p).FirstOrDefault();
+                        var antiguedadLetras = db.spGetAntiguedadLetras(Socio).FirstOrDefault();
                         //Obtenemos el periodo al cual esta asociado el socio
-                        PrestamoID = db.spGetPeriodo(DateTime.Now.Date, dato.TIPO_PAGO, 1).Select(p => p).FirstOrDefault();
+                        PeriodoID = db.spGetPeriodo(DateTime.Now.Date, dato.TIPO_PAGO, 1).FirstOrDefault();
 
                         //Obtenemos el periodo por tipo de pago
                         var get_period_by_id = db.PERIODO.Where(p => p.TIPO_PAGO == dato.TIPO_PAGO);
@@ -1891,9 +1887,9 @@ namespace QuadeVan.Controllers
                             ID = p.ID
                         }).ToList();
                         //Obetenemos la fecha del periodo de referencia
-                        string[] fecha1 = Fecha_Inicio.Split('/');
+                        string[] fecha1 = Periodo_Inicio.Split('/');
                         //Obtenemos los periodos asociados al socio de acuerdo al tipo de pago
-                        var ppT = db.PERIODO.Where(p => p.ID.ToString() == PrestamoID && p.TIPO_PAGO == dato.TIPO_PAGO).FirstOrDefault();
+                        var ppT = db.PERIODO.Where(p => p.ID.ToString() == PeriodoID && p.TIPO_PAGO == dato.TIPO_PAGO).FirstOrDefault();
 
                         //Si la cuenta esta cerrada, calculamos el proximo periodo
                         if (ppT.ESTADO == "C")
@@ -1908,12 +1904,12 @@ namespace QuadeVan.Controllers
                                 {
                                     anio = Convert.ToInt32(ppT.YEAR) + 1;
                                     var PeriodoByYear = list_periodo.Where(p => p.Periodo == "01/" + anio).FirstOrDefault();
-                                    // From here PrestamoID holds the ID of the found period, which
-                                    // ToString turns into text, while Fecha_Inicio holds its
+                                    // From here PeriodoID holds the ID of the found period, which
+                                    // ToString turns into text, while Periodo_Inicio holds its
                                     // NUMERO/YEAR text. A missing next period leaves PeriodoByYear
                                     // null and this line throws.
-                                    PrestamoID = PeriodoByYear.ID;
-                                    Fecha_Inicio = PeriodoByYear.Periodo;
+                                    PeriodoID = PeriodoByYear.ID;
+                                    Periodo_Inicio = PeriodoByYear.Periodo;
                                 }
                                 else
                                 {
@@ -1932,8 +1928,8 @@ namespace QuadeVan.Controllers
                                     string prox_periodo = prox_cant + "/" + anio;
 
                                     var PeriodoByYear = list_periodo.Where(p => p.Periodo == prox_periodo).FirstOrDefault();
-                                    PrestamoID = PeriodoByYear.ID;
-                                    Fecha_Inicio = PeriodoByYear.Periodo;
+                                    PeriodoID = PeriodoByYear.ID;
+                                    Periodo_Inicio = PeriodoByYear.Periodo;
                                 }
 
                             }
@@ -1947,8 +1943,8 @@ namespace QuadeVan.Controllers
                                 {
                                     anio = Convert.ToInt32(ppT.YEAR) + 1;
                                     var PeriodoByYear = list_periodo.Where(p => p.Periodo == "01/" + anio).FirstOrDefault();
-                                    PrestamoID = PeriodoByYear.ID;
-                                    Fecha_Inicio = PeriodoByYear.Periodo;
+                                    PeriodoID = PeriodoByYear.ID;
+                                    Periodo_Inicio = PeriodoByYear.Periodo;
                                 }
                                 else
                                 {
@@ -1963,103 +1959,103 @@ namespace QuadeVan.Controllers
                                     string prox_periodo = prox_cant + "/" + anio;
 
                                     var PeriodoByYear = list_periodo.Where(p => p.Periodo == prox_periodo).FirstOrDefault();
-                                    PrestamoID = PeriodoByYear.ID;
-                                    Fecha_Inicio = PeriodoByYear.Periodo;
+                                    PeriodoID = PeriodoByYear.ID;
+                                    Periodo_Inicio = PeriodoByYear.Periodo;
                                 }
                             }
                         }
                         //Obtenemos la capacidad de pago del socio por el periodo
-                        capacidadDisponible = SolicitudLogic.PrestamoXPeriodo(Socio, PrestamoID, dato.TIPO_PAGO);
+                        cuotaPrestamoPeriodo = SolicitudLogic.PrestamoXPeriodo(Socio, PeriodoID, dato.TIPO_PAGO);
                         //Obtenemos la deuda de aportaciones del socio por el periodo
-                        aportacionesXPeriodo = SolicitudLogic.AportacionesXPeriodo(Socio, PrestamoID);
+                        aportacionesXPeriodo = SolicitudLogic.AportacionesXPeriodo(Socio, PeriodoID);
                         aportacion_periodo = aportacionesXPeriodo.ToString("N2");
 
                         // The tier text here must match the Derecho values the simulator POST
-                        // accepts. Members under 2 months get no tier, and tipo below stays 0
+                        // accepts. Members under 2 months get no tier, and montoDerecho below stays 0
                         // before the debt is subtracted.
                         if (Antiguedad >= 2 && Antiguedad < 12)
                         {
-                            cuotaFija = "1x1";
+                            derecho = "1x1";
                         }
                         else if (Antiguedad >= 12 && Antiguedad < 36)
                         {
-                            cuotaFija = "1.5x1";
+                            derecho = "1.5x1";
                         }
                         else if (Antiguedad >= 36)
                         {
-                            cuotaFija = "2x1";
+                            derecho = "2x1";
                         }
 
-                        decimal tipo = 0;
+                        decimal montoDerecho = 0;
 
                         // fecha is only used to look up the exchange rate, and tipoCambio is not
                         // used after that.
-                        DateTime fecha = db.PERIODO.Where(f => f.ID.ToString() == PrestamoID).Select(f => f.FECHA_HASTA).FirstOrDefault();
+                        DateTime fecha = db.PERIODO.Where(f => f.ID.ToString() == PeriodoID).Select(f => f.FECHA_HASTA).FirstOrDefault();
                         decimal tipoCambio = SolicitudLogic.GetTipoCambio(fecha);
                         // Funeral aid installments still unpaid for this member in the target
                         // period are subtracted from the 40% figure below.
-                        List<decimal> dep_funl = db.AYUDA_FUNERAL_DET.Where(f => f.PERIODO.ToString() == PrestamoID && f.SOCIO == Socio && f.PAGADO == "N").Select(f => f.MONTO).ToList();
+                        List<decimal> dep_funl = db.AYUDA_FUNERAL_DET.Where(f => f.PERIODO.ToString() == PeriodoID && f.SOCIO == Socio && f.PAGADO == "N").Select(f => f.MONTO).ToList();
                         if (dep_funl.Count > 0)
                             totalAyudaFuneral = dep_funl.Sum();
 
                         // The savings already applied in this period raise the suggested quota
                         // percentage.
-                        var aplicaAhorros = db.spGetAplicacionAhorro(Socio, PrestamoID, dato.TIPO_PAGO).Select(p => p).FirstOrDefault();
+                        var aplicaAhorros = db.spGetAplicacionAhorro(Socio, PeriodoID, dato.TIPO_PAGO).FirstOrDefault();
                         if (aplicaAhorros > 0)
                         {
                             ahorroAplicado = Convert.ToDecimal(aplicaAhorros);
                         }
 
                         //Obtenemos mediante el socio y periodo de pago el saldo del ahorro aplicado
-                        var montoPagoAyudaFuneral = db.AHORRO.Join(db.AHORRO_DETALLE, a => a.ID, b => b.AHORRO, (a, b) => new
+                        var montoAhorroPeriodo = db.AHORRO.Join(db.AHORRO_DETALLE, a => a.ID, b => b.AHORRO, (a, b) => new
                         {
                             a,
                             b
-                        }).Where(h => h.a.SOCIO == Socio && h.b.PERIODO == PrestamoID && h.b.TRANSACCION == "E" && h.b.EXTRAORDINARIO == false).Select(h => h.b.MONTO).FirstOrDefault();
+                        }).Where(h => h.a.SOCIO == Socio && h.b.PERIODO == PeriodoID && h.b.TRANSACCION == "E" && h.b.EXTRAORDINARIO == false).Select(h => h.b.MONTO).FirstOrDefault();
 
                         // The savings balance enters the figures only when the member has a
                         // regular "E" savings transaction in the target period. Otherwise
                         // saldoAhorroActual stays 0, and CP and the savings right fall to
                         // contributions minus debt.
-                        if (montoPagoAyudaFuneral > 0)
+                        if (montoAhorroPeriodo > 0)
                         {
                             saldoAhorroActual = Convert.ToDecimal(Saldo_Ahorro);
                         }
 
                         //formula para calculo de capacidad de credito
-                        aportacionTotal = Convert.ToDecimal(fish);
+                        aportacionTotal = Convert.ToDecimal(aportacion_monto);
                         // CP = contributions + savings counted − loan debt. For example, 500 +
                         // 10,000 − 2,000 = 8,500. The amounts are parsed back from their "N2"
                         // strings in the current culture.
-                        div = aportacionTotal + saldoAhorroActual - Convert.ToDecimal(deuda_monto);
+                        capacidadPago = aportacionTotal + saldoAhorroActual - Convert.ToDecimal(deuda_monto);
 
 
-                        Cap_Pago_aux = div.ToString("N2");
+                        Cap_Pago_aux = capacidadPago.ToString("N2");
 
-                        if (cuotaFija == "1x1")
+                        if (derecho == "1x1")
                         {
-                            tipo = saldoAhorroActual * 1;
+                            montoDerecho = saldoAhorroActual * 1;
                         }
-                        else if (cuotaFija == "1.5x1")
+                        else if (derecho == "1.5x1")
                         {
-                            tipo = saldoAhorroActual * Convert.ToDecimal(1.5);
+                            montoDerecho = saldoAhorroActual * 1.5m;
                         }
-                        else if (cuotaFija == "2x1")
+                        else if (derecho == "2x1")
                         {
-                            tipo = saldoAhorroActual * (2);
+                            montoDerecho = saldoAhorroActual * 2;
                         }
 
                         // The savings right is the savings counted times the tier multiple, minus
                         // current debt. For example, 10,000 × 1.5 − 2,000 = 13,000.
-                        tipo = tipo - Convert.ToDecimal(deuda_monto);
+                        montoDerecho = montoDerecho - Convert.ToDecimal(deuda_monto);
 
-                        cap_ahorro = tipo.ToString("N2");
+                        cap_ahorro = montoDerecho.ToString("N2");
 
-                        CT = Convert.ToDecimal(dato.SALARIO) * Convert.ToDecimal(0.4);
+                        porSalario = dato.SALARIO * 0.4m;
                         // PorSalario is 40% of salary minus what is already committed in the
                         // period: loan installments, savings quota, contributions and funeral aid.
                         // For example, 8,000 − 1,500 − 1,000 − 500 − 0 = 5,000.
-                        CT = CT - capacidadDisponible - Convert.ToDecimal(Cuota_Ahorro) - Convert.ToDecimal(aportacion_periodo) - totalAyudaFuneral;
+                        porSalario = porSalario - cuotaPrestamoPeriodo - Convert.ToDecimal(Cuota_Ahorro) - Convert.ToDecimal(aportacion_periodo) - totalAyudaFuneral;
 
                         // The suggested quota is the savings quota plus the applied savings, as a
                         // percentage of salary. For example, (1,000 + 200) / 20,000 × 100 = 6.00%.
@@ -2087,16 +2083,16 @@ namespace QuadeVan.Controllers
                     Salario = Salario,
                     Cuota_Ahorro = Cuota_Ahorro,
                     ingreso_empresa = ingreso_empresa,
-                    FechaPrestamo = Fecha_Inicio,
+                    FechaPrestamo = Periodo_Inicio,
                     fish = aportacionTotal.ToString("N2"),
                     SaldoAhorro = saldoAhorroActual.ToString("N2"),
                     deudaXPrestamo = deuda_monto,
                     AportXPeriodo = aportacion_periodo,
                     PeriodoRecPrest,
                     Antiguedad = Antiguedad,
-                    cuotaFija = cuotaFija,
+                    cuotaFija = derecho,
                     saldoaAhrro = cap_ahorro,
-                    PorSalario = CT,
+                    PorSalario = porSalario,
                     CP = Cap_Pago_aux,
                     Cuota_Sugerida
                 }

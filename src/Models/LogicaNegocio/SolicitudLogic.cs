@@ -1,10 +1,7 @@
-using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Linq;
-using System.Web;
-using System.Web.Mvc;
 
 namespace QuadeVan.Models.LogicaNegocio
 {
@@ -54,10 +51,10 @@ namespace QuadeVan.Models.LogicaNegocio
         public string Cedula(string Cedula, int Tipo)
         {
             string CedulaMsg = "NO EXISTE";
-            var list = (from p in db.BENEFICIARIOS where p.CEDULA == Cedula && p.TIPO_BENEFICIARIO == Tipo select p.CEDULA).FirstOrDefault();
-            if (!string.IsNullOrEmpty(list))
+            var cedulaEncontrada = (from p in db.BENEFICIARIOS where p.CEDULA == Cedula && p.TIPO_BENEFICIARIO == Tipo select p.CEDULA).FirstOrDefault();
+            if (!string.IsNullOrEmpty(cedulaEncontrada))
             {
-                if (list != Cedula)
+                if (cedulaEncontrada != Cedula)
                 {
                     CedulaMsg = "DIFERENTE";
                 }
@@ -94,7 +91,7 @@ namespace QuadeVan.Models.LogicaNegocio
         {
             decimal Valor = 0;
             QuadeVanEntities db = new QuadeVanEntities();
-            int quincena = 0;
+            int PagosAnio = 0;
             var Detalle = (from c in db.PRESTAMO_DETALLE where c.PAGADA == "N" && c.PRESTAMO.ToString() == ptmo
                            select new
                            {
@@ -116,15 +113,15 @@ namespace QuadeVan.Models.LogicaNegocio
                          where c.PRESTAMO.ToString() == ptmo
                          select new { c.ID, c.CUOTA, c.CANT_CUOTA, c.AMORTIZACION, c.INTERES }).ToList();
 
-            var Tipo = (from t in db.PERSONA where t.ID == socio select t.TIPO_PAGO1.DIAS).FirstOrDefault();
-            var Prestamo = (from p in db.PRESTAMO where p.ID.ToString() == ptmo select p.TIPO_PAGO).FirstOrDefault();
-            var TPrestamo = (from t in db.TIPO_PAGO where t.ID == Prestamo select t.DIAS).FirstOrDefault();
+            var Dias = (from t in db.PERSONA where t.ID == socio select t.TIPO_PAGO1.DIAS).FirstOrDefault();
+            var TipoPagoPrestamo = (from p in db.PRESTAMO where p.ID.ToString() == ptmo select p.TIPO_PAGO).FirstOrDefault();
+            var DiasPrestamo = (from t in db.TIPO_PAGO where t.ID == TipoPagoPrestamo select t.DIAS).FirstOrDefault();
 
 
 
             // Throws DivideByZeroException when the member's payment type has DIAS equal to 0,
-            // including when the member is not found and Tipo is 0.
-            quincena = 365 / Convert.ToInt32(Tipo);
+            // including when the member is not found and Dias is 0.
+            PagosAnio = 365 / Convert.ToInt32(Dias);
 
 
 
