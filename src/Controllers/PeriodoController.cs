@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using System.Data;
 using System.Linq;
 using System.Net;
-using System.Web;
 using System.Web.Mvc;
 using Microsoft.AspNet.Identity;
 using System.Data.Entity;
@@ -55,7 +54,6 @@ namespace QuadeVan.Controllers
 
             bool SUCCESS = false;
             string result = "";
-            int r = 0;
 
 
             if (ModelState.IsValid)
@@ -63,23 +61,23 @@ namespace QuadeVan.Controllers
                 // Despite the name, this action deletes a period. The period may only be removed
                 // when none of these seven detail tables has a row with the same period and pay
                 // type.
-                var periodos = (from e in db.AHORRO_DETALLE where e.PERIODO == id && e.TIPO_PAGO == tipopago select e).Select(p => p);
+                var ahorros = (from e in db.AHORRO_DETALLE where e.PERIODO == id && e.TIPO_PAGO == tipopago select e);
 
-                var cuotas = (from e in db.APORTACION_DETALLE where e.PERIODO == id && e.TIPO_PAGO == tipopago select e).Select(p => p);
+                var aportaciones = (from e in db.APORTACION_DETALLE where e.PERIODO == id && e.TIPO_PAGO == tipopago select e);
 
-                var ayuda_funeral = (from e in db.AYUDA_FUNERAL_DET where e.PERIODO == id && e.TIPO_PAGO == tipopago select e).Select(p => p);
+                var ayuda_funeral = (from e in db.AYUDA_FUNERAL_DET where e.PERIODO == id && e.TIPO_PAGO == tipopago select e);
 
-                var caja = (from e in db.CAJA_DETALLE where e.PERIODO == id && e.TIPO_PAGO == tipopago select e).Select(p => p);
+                var caja = (from e in db.CAJA_DETALLE where e.PERIODO == id && e.TIPO_PAGO == tipopago select e);
 
-                var aplicacion = (from e in db.APLICACION_AHORRO where e.PERIODO == id && e.TIPO_PAGO == tipopago select e).Select(p => p);
+                var aplicacion = (from e in db.APLICACION_AHORRO where e.PERIODO == id && e.TIPO_PAGO == tipopago select e);
 
-                var planilla = (from e in db.PLANILLA where e.PERIODO == id && e.TIPO_PAGO == tipopago select e).Select(p => p);
+                var planilla = (from e in db.PLANILLA where e.PERIODO == id && e.TIPO_PAGO == tipopago select e);
 
-                var prestamo = (from e in db.PRESTAMO_DETALLE where e.PERIODO == id && e.TIPO_PAGO == tipopago select e).Select(p => p);
+                var prestamo = (from e in db.PRESTAMO_DETALLE where e.PERIODO == id && e.TIPO_PAGO == tipopago select e);
 
                 // The deletion is refused and the user gets a message. Nothing is removed in this
                 // case.
-                if (periodos.Count() > 0 || cuotas.Count() > 0 || ayuda_funeral.Count() > 0 || caja.Count() > 0 || aplicacion.Count()>0 || planilla.Count() > 0 || prestamo.Count()>0)
+                if (ahorros.Count() > 0 || aportaciones.Count() > 0 || ayuda_funeral.Count() > 0 || caja.Count() > 0 || aplicacion.Count()>0 || planilla.Count() > 0 || prestamo.Count()>0)
                 {
                     SUCCESS = false;
                     result = "El periodo no puede ser eliminado , ya tiene registros asociados";
@@ -104,7 +102,6 @@ namespace QuadeVan.Controllers
         {
             bool SUCCESS = false;
             string result = "";
-            int r = 0;
 
             if (ModelState.IsValid)
             {
@@ -227,7 +224,7 @@ namespace QuadeVan.Controllers
 
                                 descripcion = "PP." + numero + "/" + pERIODO.YEAR + " a pagar el " + FECHA.ToString("dd/MM/yyyy");
 
-                                PERIODO P = new PERIODO
+                                PERIODO nuevoPeriodo = new PERIODO
                                 {
                                     ID = id,
                                     NUMERO = numero,
@@ -242,7 +239,7 @@ namespace QuadeVan.Controllers
                                     DESCRIPCION = descripcion
                                 };
 
-                                context.PERIODO.Add(P);
+                                context.PERIODO.Add(nuevoPeriodo);
                                 // Each period is saved on its own. If a later insert fails, the
                                 // periods already saved stay in the table. A retry is then
                                 // rejected by the year check, because periods for that year and
@@ -257,20 +254,20 @@ namespace QuadeVan.Controllers
                             DateTime inicia = new DateTime();
                             DateTime FECHA_HASTA = new DateTime();
                             DateTime siguiente = new DateTime();
-                            string id="";
                             string numero="";
+                            string id="";
                             string descripcion="";
 
                             if (k < 10)
                             {
-                                id = "0" + k.ToString();
+                                numero = "0" + k.ToString();
                             }
                             else
                             {
-                                id = k.ToString();
+                                numero = k.ToString();
                             }
 
-                            numero = id + pERIODO.YEAR.ToString();
+                            id = numero + pERIODO.YEAR.ToString();
 
                             // Period 02 runs from the day after period 01 ends to the end of that
                             // month. For example, if period 01 ends on 15 Jan, period 02 runs 16
@@ -286,12 +283,12 @@ namespace QuadeVan.Controllers
 
                             FECHA = FECHA_HASTA;
 
-                            descripcion = "PP." + id + "/" + pERIODO.YEAR + " a pagar el " + FECHA.ToString("dd/MM/yyyy");
+                            descripcion = "PP." + numero + "/" + pERIODO.YEAR + " a pagar el " + FECHA.ToString("dd/MM/yyyy");
 
                             PERIODO per1 = new PERIODO
                             {
-                                ID = numero,
-                                NUMERO = id,
+                                ID = id,
+                                NUMERO = numero,
                                 YEAR = pERIODO.YEAR,
                                 FECHA_DESDE = inicia,
                                 FECHA_HASTA = FECHA_HASTA,
@@ -316,15 +313,15 @@ namespace QuadeVan.Controllers
 
                                 if (k < 10)
                                 {
-                                    id = "0" + k.ToString();
+                                    numero = "0" + k.ToString();
 
                                 }
                                 else
                                 {
-                                    id = k.ToString();
+                                    numero = k.ToString();
                                 }
 
-                                numero = id + pERIODO.YEAR.ToString();
+                                id = numero + pERIODO.YEAR.ToString();
 
                                 // The odd period runs from the 1st to the 15th of the month after
                                 // the previous period. For example, period 03 runs 1 Feb to 15
@@ -334,12 +331,12 @@ namespace QuadeVan.Controllers
                                 FECHA_HASTA = new DateTime(inicia.Year, inicia.Month, 15);
                                 FECHA = FECHA_HASTA;
 
-                                descripcion = "PP." + id + "/" + pERIODO.YEAR + " a pagar el " + FECHA.ToString("dd/MM/yyyy");
+                                descripcion = "PP." + numero + "/" + pERIODO.YEAR + " a pagar el " + FECHA.ToString("dd/MM/yyyy");
 
-                                PERIODO P1 = new PERIODO
+                                PERIODO periodoImpar = new PERIODO
                                 {
-                                    ID = numero,
-                                    NUMERO = id,
+                                    ID = id,
+                                    NUMERO = numero,
                                     YEAR = pERIODO.YEAR,
                                     FECHA_DESDE = inicia,
                                     FECHA_HASTA = FECHA_HASTA,
@@ -351,7 +348,7 @@ namespace QuadeVan.Controllers
                                     DESCRIPCION = descripcion
                                 };
 
-                                context.PERIODO.Add(P1);
+                                context.PERIODO.Add(periodoImpar);
                                 context.SaveChanges();
 
                                 // The even period runs from the 16th to the end of the same month,
@@ -368,20 +365,20 @@ namespace QuadeVan.Controllers
 
                                 if (k < 10)
                                 {
-                                    id = "0" + k.ToString();
+                                    numero = "0" + k.ToString();
                                 }
                                 else
                                 {
-                                    id = k.ToString();
+                                    numero = k.ToString();
                                 }
 
-                                numero = id + pERIODO.YEAR.ToString();
-                                descripcion = "PP." + id + "/" + pERIODO.YEAR + " a pagar el " + FECHA.ToString("dd/MM/yyyy");
+                                id = numero + pERIODO.YEAR.ToString();
+                                descripcion = "PP." + numero + "/" + pERIODO.YEAR + " a pagar el " + FECHA.ToString("dd/MM/yyyy");
 
-                                PERIODO P2 = new PERIODO
+                                PERIODO periodoPar = new PERIODO
                                 {
-                                    ID = numero,
-                                    NUMERO = id,
+                                    ID = id,
+                                    NUMERO = numero,
                                     YEAR = pERIODO.YEAR,
                                     FECHA_DESDE = inicia,
                                     FECHA_HASTA = FECHA_HASTA,
@@ -393,7 +390,7 @@ namespace QuadeVan.Controllers
                                     DESCRIPCION = descripcion
                                 };
 
-                                context.PERIODO.Add(P2);
+                                context.PERIODO.Add(periodoPar);
                                 context.SaveChanges();
 
                             }

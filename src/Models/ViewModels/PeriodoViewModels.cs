@@ -1,6 +1,5 @@
 using System;
 using System.ComponentModel.DataAnnotations;
-using System.Web;
 
 namespace QuadeVan.Models.ViewModels
 {
