@@ -2,13 +2,11 @@ using System;
 using System.Data;
 using System.Data.Entity;
 using System.Linq;
-using System.Web;
 using System.Web.Mvc;
 using QuadeVan.Models;
 using QuadeVan.Models.ViewModels;
 using QuadeVan.Models.LogicaNegocio;
 using Microsoft.AspNet.Identity;
-using DevExpress.XtraReports.UI;
 
 namespace QuadeVan.Controllers
 {
@@ -20,7 +18,6 @@ namespace QuadeVan.Controllers
         /// released in Dispose.
         /// </summary>
         private QuadeVanEntities db = new QuadeVanEntities();
-        private SolicitudLogic util = new SolicitudLogic();
         // GET: Cierre
         public ActionResult Bono_Educativo()
         {
@@ -91,21 +88,21 @@ namespace QuadeVan.Controllers
                         reserva = (bono.excedente * .12M);
                         if (reserva > 0)
                         {
-                            //Conteo de socio activo con antigüedad mayor a un año
-                            int socActivosMayorAnio = db.DIAS_ACTIVOS(bono.fiscal).Select(s => s).Count();
+                            //Conteo de socios activos (todas las antigüedades)
+                            int cantSocActivos = db.DIAS_ACTIVOS(bono.fiscal).Count();
 
-                            var socActivos = db.DIAS_ACTIVOS(bono.fiscal).Select(s => s).ToList(); 
+                            var socActivos = db.DIAS_ACTIVOS(bono.fiscal).ToList(); 
                             // The reserve is split equally across every row returned by
                             // DIAS_ACTIVOS, before pro-rating by days. If no rows come back, this
                             // divides by zero. Example: 1,200.00 across 40 members gives 30.00
                             // each.
-                            bonoSocio = reserva / socActivosMayorAnio;
+                            bonoSocio = reserva / cantSocActivos;
                             int consecutivo = 0;
                             string completo = "";
                             foreach (var op in socActivos)
                             {
                                 int dias_activo = Convert.ToInt32(op.DIAS_ACTIVO);
-                                int socio = Convert.ToInt32(op.SOCIO);
+                                int socio = op.SOCIO;
                                 // Days are divided by a fixed 365. A member with 400 days gets a
                                 // factor above 1, so their PORCENT_BONO is over 100 and they
                                 // receive more than the base share. Example: 146 days gives 0.4,
@@ -218,11 +215,11 @@ namespace QuadeVan.Controllers
                                         USUARIO_CREACION = User.Identity.GetUserName(),
                                         APLICADO = "N",
                                         RESERVA_EDUCACION = reserva,
-                                        CANT_SOCIO_ACTV = socActivosMayorAnio
+                                        CANT_SOCIO_ACTV = cantSocActivos
                                     };
-                                    foreach (var o in results)
+                                    foreach (var detalle in results)
                                     {
-                                        cierre.CIERRE_DETALLE.Add(o);
+                                        cierre.CIERRE_DETALLE.Add(detalle);
                                     }
 
                                     contexto.CIERRE.Add(cierre);
@@ -338,7 +335,7 @@ namespace QuadeVan.Controllers
                     {
                         // The fiscal year is passed as a string to both procedures, while CIERRE
                         // filters on it as a number.
-                        var listado = db.spListarTotalSocioCalculoExcedente(bono.fiscal.ToString()).Select(s => s).ToList();
+                        var listado = db.spListarTotalSocioCalculoExcedente(bono.fiscal.ToString()).ToList();
 
                         var total = db.spListarTotalCalculoExcedente(bono.fiscal.ToString()).ToList();
                         decimal totalAhorro = 0;
@@ -371,7 +368,7 @@ namespace QuadeVan.Controllers
                             // combined total. Example: 600/300/100 of a 1,000 total with a
                             // 5,000.00 surplus gives 3,000.00, 1,500.00 and 500.00. A year with
                             // nothing to distribute has no total row, so this loop does not run.
-                            subtotal = Convert.ToDecimal(ahorro + aporte + interes);
+                            subtotal = ahorro + aporte + interes;
                             porcentAhorroTotal = (ahorro / subtotal ) * 100;
                             porcentAporteTotal = (aporte / subtotal) * 100;
                             porcentInteresTotal = (interes / subtotal) * 100;
@@ -387,9 +384,9 @@ namespace QuadeVan.Controllers
                         foreach (var op in listado)
                         {
                             int socio = op.SOCIO;
-                            decimal ahorro = Convert.ToDecimal(op.AHORRO);
-                            decimal aporte = Convert.ToDecimal(op.APORTACION);
-                            decimal interes = Convert.ToDecimal(op.INTERES);
+                            decimal ahorro = op.AHORRO;
+                            decimal aporte = op.APORTACION;
+                            decimal interes = op.INTERES;
                             consecutivo++;
                             System.Data.DataRow dataRow = data.NewRow();
                             dataRow["LINEA"] = consecutivo;
@@ -457,9 +454,9 @@ namespace QuadeVan.Controllers
                                     APLICADO = "N",
                                     RESERVA_EDUCACION = 0
                                 };
-                                foreach (var o in results)
+                                foreach (var detalle in results)
                                 {
-                                    cierre.CIERRE_DETALLE.Add(o);
+                                    cierre.CIERRE_DETALLE.Add(detalle);
                                 }
                                 contexto.CIERRE.Add(cierre);
                                 contexto.SaveChanges();

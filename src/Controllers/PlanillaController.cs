@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Linq;
-using System.Web;
 using System.Web.Mvc;
 using QuadeVan.Models;
 using QuadeVan.Models.LogicaNegocio;
@@ -87,9 +86,9 @@ namespace QuadeVan.Controllers
                 if (!string.IsNullOrEmpty(PeriodoInicio))
                 {
                     // "C" marks a closed period, and a closed period can never be regenerated.
-                    string Old_estado = db.PERIODO.Where(p => p.ID == PeriodoInicio && p.TIPO_PAGO == planilla.pago).Select(p => p.ESTADO).FirstOrDefault<string>();
+                    string estado = db.PERIODO.Where(p => p.ID == PeriodoInicio && p.TIPO_PAGO == planilla.pago).Select(p => p.ESTADO).FirstOrDefault<string>();
 
-                    if (Old_estado == "C")
+                    if (estado == "C")
                     {
                         ok = false;
                         mensaje = "El periodo se encuentra cerrado";
@@ -145,13 +144,13 @@ namespace QuadeVan.Controllers
 
                                     // LINEA numbers the members 1, 2, 3… in the order the member
                                     // query returns them. It restarts at 1 for every generation.
-                                    int NumChk = 0;
+                                    int linea = 0;
                                     foreach (PERSONA per in datos)
                                     {
                                         // Members only enter the list when they belong to this pay
                                         // type and have no FECHA_BAJA, so discharged members never
                                         // get a line.
-                                        NumChk += 1;
+                                        linea += 1;
 
                                         //APORTACIONES///////////////////////////////////////////////////////////
                                         decimal DataAportacion = db.spObtener_Deducciones_Aportacion(PeriodoInicio).Where(a => a.SOCIO == per.ID).Select(a => a.MONTO).FirstOrDefault();
@@ -165,7 +164,7 @@ namespace QuadeVan.Controllers
 
                                         DataRow row = Result.NewRow();
                                         row["PERIODO"] = PeriodoInicio;
-                                        row["LINEA"] = NumChk;
+                                        row["LINEA"] = linea;
                                         row["SOCIO"] = per.ID;
                                         row["CUOTA_AHORRO"] = per.CUOTA_AHORRO;
                                         // The contribution is divided by the selling rate and
@@ -207,7 +206,7 @@ namespace QuadeVan.Controllers
                                         // Convert.To* relies on every column having been filled
                                         // above. A DBNull left in a row would make the conversion
                                         // throw.
-                                        var Registro = Result.Rows.Cast<DataRow>().Select(row => new PLANILLA_DETALLE
+                                        var detalles = Result.Rows.Cast<DataRow>().Select(row => new PLANILLA_DETALLE
                                         {
                                             PERIODO = row["PERIODO"].ToString(),
                                             LINEA = Convert.ToInt32(row["LINEA"]),
@@ -238,7 +237,7 @@ namespace QuadeVan.Controllers
                                             // attached through the navigation collection, so
                                             // header and lines are inserted by the single
                                             // SaveChanges below.
-                                            PLANILLA Planilla = new PLANILLA()
+                                            PLANILLA encabezado = new PLANILLA()
                                             {
                                                 PERIODO = PeriodoInicio,
                                                 TIPO_PAGO = planilla.pago,
@@ -246,11 +245,11 @@ namespace QuadeVan.Controllers
                                                 FECHA_CREACION = DateTime.Now,
                                                 USUARIO_CREACION = User.Identity.GetUserName()
                                             };
-                                            foreach (PLANILLA_DETALLE detalle in Registro)
+                                            foreach (PLANILLA_DETALLE detalle in detalles)
                                             {
-                                                Planilla.PLANILLA_DETALLE.Add(detalle);
+                                                encabezado.PLANILLA_DETALLE.Add(detalle);
                                             }
-                                            entity.PLANILLA.Add(Planilla);
+                                            entity.PLANILLA.Add(encabezado);
                                             entity.SaveChanges();
 
                                             // ok is set only after SaveChanges returns. A failed
@@ -316,7 +315,7 @@ namespace QuadeVan.Controllers
                 // The procedure returns one row per member and deduction. TIPO selects the posting
                 // section (AHORRO, APORTACION, RAPIDA, REGULAR, ESCOLAR, FUNERAL). LINEA and
                 // APLICACION identify the record to mark paid.
-                List<spAplicacionPlanilla_Result> Detalle = db.spAplicacionPlanilla(PeriodoInicio, NewTipoCambio, planilla.pago).Select(a => a).ToList();
+                List<spAplicacionPlanilla_Result> Detalle = db.spAplicacionPlanilla(PeriodoInicio, NewTipoCambio, planilla.pago).ToList();
 
                 // When the procedure returns no rows, nothing is posted, the header stays
                 // unapplied, and the reply has status false with an empty message.
@@ -333,14 +332,14 @@ namespace QuadeVan.Controllers
                             using (QuadeVanEntities entity = new QuadeVanEntities())
                             {
                                 // The fund comes from the configured cash transaction. If that
-                                // configuration row is missing, FONDO is null and reading
-                                // FONDO.FONDO throws.
-                                TRANSACCION_CAJA FONDO = db.TRANSACCION_CAJA.Where(f => f.ID_TRANSACCION_CAJA == (int)EnumTransaccionCaja.DEPOSITO_AHORRO).FirstOrDefault();
+                                // configuration row is missing, transaccion_caja is null and reading
+                                // transaccion_caja.FONDO throws.
+                                TRANSACCION_CAJA transaccion_caja = db.TRANSACCION_CAJA.Where(f => f.ID_TRANSACCION_CAJA == (int)EnumTransaccionCaja.DEPOSITO_AHORRO).FirstOrDefault();
 
                                 CAJA caja = new CAJA
                                 {
                                     TRANSACCION = (int)EnumTransaccionCaja.DEPOSITO_AHORRO,
-                                    FONDO = FONDO.FONDO,
+                                    FONDO = transaccion_caja.FONDO,
                                     TIPO_CAMBIO = NewTipoCambio,
                                     SOCIO = det.SOCIO,
                                     CORDOBA = 0.0M,
@@ -399,12 +398,12 @@ namespace QuadeVan.Controllers
                             //Debitar el pago en cuenta de aporte
                             using (QuadeVanEntities entity = new QuadeVanEntities())
                             {
-                                TRANSACCION_CAJA FONDO = db.TRANSACCION_CAJA.Where(f => f.ID_TRANSACCION_CAJA == (int)EnumTransaccionCaja.APORTACION).FirstOrDefault();
+                                TRANSACCION_CAJA transaccion_caja = db.TRANSACCION_CAJA.Where(f => f.ID_TRANSACCION_CAJA == (int)EnumTransaccionCaja.APORTACION).FirstOrDefault();
 
                                 CAJA caja = new CAJA
                                 {
                                     TRANSACCION = (int)EnumTransaccionCaja.APORTACION,
-                                    FONDO = FONDO.FONDO,
+                                    FONDO = transaccion_caja.FONDO,
                                     TIPO_CAMBIO = NewTipoCambio,
                                     SOCIO = det.SOCIO,
                                     CORDOBA = Convert.ToDecimal(det.CUOTA),
@@ -470,12 +469,12 @@ namespace QuadeVan.Controllers
                             //Debitar el pago en cuenta de 6
                             using (QuadeVanEntities entity = new QuadeVanEntities())
                             {
-                                TRANSACCION_CAJA FONDO = db.TRANSACCION_CAJA.Where(f => f.ID_TRANSACCION_CAJA == (int)EnumTransaccionCaja.PTA_CAJA).FirstOrDefault();
+                                TRANSACCION_CAJA transaccion_caja = db.TRANSACCION_CAJA.Where(f => f.ID_TRANSACCION_CAJA == (int)EnumTransaccionCaja.PTA_CAJA).FirstOrDefault();
 
                                 CAJA caja = new CAJA
                                 {
                                     TRANSACCION = (int)EnumTransaccionCaja.PTA_CAJA,
-                                    FONDO = FONDO.FONDO,
+                                    FONDO = transaccion_caja.FONDO,
                                     TIPO_CAMBIO = NewTipoCambio,
                                     SOCIO = det.SOCIO,
                                     CORDOBA = 0.0M,
@@ -535,12 +534,12 @@ namespace QuadeVan.Controllers
                             using (QuadeVanEntities entity = new QuadeVanEntities())
                             {
                                 // Uses the same PTA_CAJA fund as the rapid-loan section.
-                                TRANSACCION_CAJA FONDO = db.TRANSACCION_CAJA.Where(f => f.ID_TRANSACCION_CAJA == (int)EnumTransaccionCaja.PTA_CAJA).FirstOrDefault();
+                                TRANSACCION_CAJA transaccion_caja = db.TRANSACCION_CAJA.Where(f => f.ID_TRANSACCION_CAJA == (int)EnumTransaccionCaja.PTA_CAJA).FirstOrDefault();
 
                                 CAJA caja = new CAJA
                                 {
                                     TRANSACCION = (int)EnumTransaccionCaja.PTA_CAJA,
-                                    FONDO = FONDO.FONDO,
+                                    FONDO = transaccion_caja.FONDO,
                                     TIPO_CAMBIO = NewTipoCambio,
                                     SOCIO = det.SOCIO,
                                     CORDOBA = 0.0M,
@@ -599,12 +598,12 @@ namespace QuadeVan.Controllers
                             //Debitar el pago en cuenta de 6
                             using (QuadeVanEntities entity = new QuadeVanEntities())
                             {
-                                TRANSACCION_CAJA FONDO = db.TRANSACCION_CAJA.Where(f => f.ID_TRANSACCION_CAJA == (int)EnumTransaccionCaja.PTA_CAJA).FirstOrDefault();
+                                TRANSACCION_CAJA transaccion_caja = db.TRANSACCION_CAJA.Where(f => f.ID_TRANSACCION_CAJA == (int)EnumTransaccionCaja.PTA_CAJA).FirstOrDefault();
 
                                 CAJA caja = new CAJA
                                 {
                                     TRANSACCION = (int)EnumTransaccionCaja.PTA_CAJA,
-                                    FONDO = FONDO.FONDO,
+                                    FONDO = transaccion_caja.FONDO,
                                     TIPO_CAMBIO = NewTipoCambio,
                                     SOCIO = det.SOCIO,
                                     CORDOBA = 0.0M,
@@ -662,11 +661,11 @@ namespace QuadeVan.Controllers
                             using (QuadeVanEntities entity = new QuadeVanEntities())
                             {
                                 // Funeral aid posts under PTA_FUNERAL and is receipted in CORDOBA.
-                                TRANSACCION_CAJA FONDO = db.TRANSACCION_CAJA.Where(f => f.ID_TRANSACCION_CAJA == (int)EnumTransaccionCaja.PTA_FUNERAL).FirstOrDefault();
+                                TRANSACCION_CAJA transaccion_caja = db.TRANSACCION_CAJA.Where(f => f.ID_TRANSACCION_CAJA == (int)EnumTransaccionCaja.PTA_FUNERAL).FirstOrDefault();
                                 CAJA caja = new CAJA
                                 {
                                     TRANSACCION = (int)EnumTransaccionCaja.PTA_FUNERAL,
-                                    FONDO = FONDO.FONDO,
+                                    FONDO = transaccion_caja.FONDO,
                                     TIPO_CAMBIO = NewTipoCambio,
                                     SOCIO = det.SOCIO,
                                     CORDOBA = Convert.ToDecimal(det.CUOTA),
@@ -699,7 +698,7 @@ namespace QuadeVan.Controllers
                                 // The aid line is matched by period, member, unpaid state and the
                                 // occurrence in APLICACION. If none matches, entity2 is null and
                                 // the assignment throws.
-                                AYUDA_FUNERAL_DET entity2 = db.AYUDA_FUNERAL_DET.Where(a => a.PERIODO == PeriodoInicio && a.SOCIO == det.SOCIO && a.PAGADO == "N" && a.SOCIO_OCURRENCIA == det.APLICACION).FirstOrDefault(); ;
+                                AYUDA_FUNERAL_DET entity2 = db.AYUDA_FUNERAL_DET.Where(a => a.PERIODO == PeriodoInicio && a.SOCIO == det.SOCIO && a.PAGADO == "N" && a.SOCIO_OCURRENCIA == det.APLICACION).FirstOrDefault();
                                 entity2.PAGADO = "S";
                                 entity2.FECHA_PAGO = fecha_pago;
                                 entity2.USUARIO_PAGO = User.Identity.GetUserName();                                
@@ -713,11 +712,11 @@ namespace QuadeVan.Controllers
 
                     // This is reached only when every section finished without an exception.
                     // Setting APLICADO "S" is what later makes Generar refuse this period.
-                    PLANILLA planilla2 = db.PLANILLA.Where(b => b.PERIODO == PeriodoInicio && b.TIPO_PAGO == planilla.pago).FirstOrDefault();
-                    db.Entry(planilla2).State = System.Data.Entity.EntityState.Modified;
-                    planilla2.APLICADO = "S";
-                    planilla2.FECHA_APLICACION = DateTime.Now;
-                    planilla2.USUARIO_APLICACION = User.Identity.GetUserName();
+                    PLANILLA encabezado = db.PLANILLA.Where(b => b.PERIODO == PeriodoInicio && b.TIPO_PAGO == planilla.pago).FirstOrDefault();
+                    db.Entry(encabezado).State = System.Data.Entity.EntityState.Modified;
+                    encabezado.APLICADO = "S";
+                    encabezado.FECHA_APLICACION = DateTime.Now;
+                    encabezado.USUARIO_APLICACION = User.Identity.GetUserName();
                     db.SaveChanges();
 
                     ok = true;

@@ -1,14 +1,11 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Web;
 using System.Web.Mvc;
 using QuadeVan.Models.ViewModels;
 using QuadeVan.Models;
 using QuadeVan.Models.LogicaNegocio;
-using System.Data.SqlClient;
 using System.Data;
-using System.Runtime;
 
 namespace QuadeVan.Controllers
 {
@@ -50,20 +47,20 @@ namespace QuadeVan.Controllers
             DataColumn colCreditoDolar = dtAsientoMV.Columns.Add("CREDITO_DOLAR", typeof(decimal));
 
             DataTable dtRevalorizacionReporte = new DataTable();
-            DataColumn col1 = dtRevalorizacionReporte.Columns.Add("SOCIO", typeof(int));
-            DataColumn dtRevalorizacionPrestamos = dtRevalorizacionReporte.Columns.Add("PRESTAMOS", typeof(string));
-            DataColumn dtRevalorizacionInteres = dtRevalorizacionReporte.Columns.Add("INTERES", typeof(decimal));
-            DataColumn dtRevalorizacionAhorro = dtRevalorizacionReporte.Columns.Add("AHORRO", typeof(decimal));
-            DataColumn dtRevalorizacionApor = dtRevalorizacionReporte.Columns.Add("APORTACION", typeof(decimal));
+            DataColumn colSocio = dtRevalorizacionReporte.Columns.Add("SOCIO", typeof(int));
+            DataColumn colPrestamos = dtRevalorizacionReporte.Columns.Add("PRESTAMOS", typeof(string));
+            DataColumn colInteres = dtRevalorizacionReporte.Columns.Add("INTERES", typeof(decimal));
+            DataColumn colAhorro = dtRevalorizacionReporte.Columns.Add("AHORRO", typeof(decimal));
+            DataColumn colAportacion = dtRevalorizacionReporte.Columns.Add("APORTACION", typeof(decimal));
 
             DataTable dtRevalorizacionGN = new DataTable();
             DataColumn fechaInicioGN = dtRevalorizacionGN.Columns.Add("FECHA_INICIO", typeof(DateTime));
             DataColumn fechaFinalGN = dtRevalorizacionGN.Columns.Add("FECHA_FIN", typeof(DateTime));
-            DataColumn socIoGN = dtRevalorizacionGN.Columns.Add("SOCIO_ID", typeof(int));
-            DataColumn agenCiaGN = dtRevalorizacionGN.Columns.Add("AGENCIA", typeof(int));
-            DataColumn revaLoriZaciOn = dtRevalorizacionGN.Columns.Add("REVALORIZACION", typeof(decimal));
-            DataColumn tcusDDatE = dtRevalorizacionGN.Columns.Add("TIPO_CAMBIO_D", typeof(decimal));
-            DataColumn tcusDLater = dtRevalorizacionGN.Columns.Add("TIPO_CAMBIO_H", typeof(decimal));
+            DataColumn colSocioGN = dtRevalorizacionGN.Columns.Add("SOCIO_ID", typeof(int));
+            DataColumn colAgenciaGN = dtRevalorizacionGN.Columns.Add("AGENCIA", typeof(int));
+            DataColumn colRevalorizacionGN = dtRevalorizacionGN.Columns.Add("REVALORIZACION", typeof(decimal));
+            DataColumn colTipoCambioDesdeGN = dtRevalorizacionGN.Columns.Add("TIPO_CAMBIO_D", typeof(decimal));
+            DataColumn colTipoCambioHastaGN = dtRevalorizacionGN.Columns.Add("TIPO_CAMBIO_H", typeof(decimal));
             DataColumn tipo = dtRevalorizacionGN.Columns.Add("TIPO", typeof(string));
 
             if (reva.DESDE.CompareTo(reva.HASTA) == 1)
@@ -92,7 +89,7 @@ namespace QuadeVan.Controllers
                         decimal prestamo = SolicitudLogic.MontoSoloPrestamo(item.ID);
                         decimal InteresCuota = SolicitudLogic.MontoInteresea(item.ID);
 
-                        decimal AhorroSaldoFechaIniUSD = 0;
+                        decimal AportacionSaldoFechaIni = 0;
                         decimal AportacionHistorialUSD = 0;
                         decimal PrestamoSaldoFechaIniUSD = 0;
                         decimal InteresSaldoFechaIniUSD = 0;
@@ -103,7 +100,7 @@ namespace QuadeVan.Controllers
                         AportacionHistorial = (Aportacion / TCUSDDate);
                         AportacionSaldoFechaFin = (Aportacion / TCUSDLastDate);
 
-                        AhorroSaldoFechaIniUSD = (AportacionHistorial * TCUSDDate);
+                        AportacionSaldoFechaIni = (AportacionHistorial * TCUSDDate);
                         AportacionHistorialUSD = (AportacionSaldoFechaFin * TCUSDLastDate);
 
                         PrestamoSaldoFechaIni = (prestamo * TCUSDDate);
@@ -116,7 +113,7 @@ namespace QuadeVan.Controllers
                         if (Diferencia < 0)
                             Diferencia *= -1;
 
-                        AportacionSaldoFechaFin = AhorroSaldoFechaIniUSD - AportacionHistorialUSD;
+                        AportacionSaldoFechaFin = AportacionSaldoFechaIni - AportacionHistorialUSD;
                         if (AportacionSaldoFechaFin < 0)
                             AportacionSaldoFechaFin *= -1;
 
