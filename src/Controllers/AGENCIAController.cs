@@ -1,14 +1,10 @@
 using System;
-using System.Collections.Generic;
-using System.Data;
 using System.Data.Entity;
 using System.Linq;
 using System.Net;
-using System.Web;
 using QuadeVan.Models.ViewModels;
 using System.Web.Mvc;
 using QuadeVan.Models;
-using QuadeVan.Repository;
 using Microsoft.AspNet.Identity;
 
 namespace QuadeVan.Controllers

@@ -1,10 +1,7 @@
 using QuadeVan.Models;
-using System;
-using System.Collections.Generic;
 using System.Data;
 using System.Data.Entity;
 using System.Linq;
-using System.Web;
 using System.Web.Mvc;
 
 namespace QuadeVan.Controllers
@@ -57,13 +54,13 @@ namespace QuadeVan.Controllers
         {
             if (ModelState.IsValid)
             {
-                int MES = tIPO_CAMBIO.FECHA.Month;
-                int DIA = tIPO_CAMBIO.FECHA.Day;
-                int Anio = tIPO_CAMBIO.FECHA.Year;
+                int mes = tIPO_CAMBIO.FECHA.Month;
+                int dia = tIPO_CAMBIO.FECHA.Day;
+                int anio = tIPO_CAMBIO.FECHA.Year;
 
-                int exis = (from t in db.TIPO_CAMBIO where t.FECHA.Year == Anio && t.FECHA.Month == MES && t.FECHA.Day == DIA select t.ID).Count();
+                int existentes = (from t in db.TIPO_CAMBIO where t.FECHA.Year == anio && t.FECHA.Month == mes && t.FECHA.Day == dia select t.ID).Count();
                 
-                if (exis > 0)
+                if (existentes > 0)
                 {
                     ModelState.AddModelError("exist", "Ya existe un tipo de cambio para esta fecha");
                     return View(tIPO_CAMBIO);

@@ -1,6 +1,3 @@
-using QuadeVan.Models;
-using System.Web;
-
 namespace QuadeVan.Controllers
 {
     /// <summary>

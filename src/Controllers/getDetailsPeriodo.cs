@@ -1,8 +1,3 @@
-using QuadeVan.Models;
-using System.Data.Entity;
-using System.Web;
-using System.Web.Mvc;
-
 namespace QuadeVan.Controllers
 {
     class getDetailsPeriodo

@@ -117,9 +117,9 @@ namespace QuadeVan.Reports
         {
             var p = db.PRESTAMO.FirstOrDefault(x => x.ID == prestamo);
             if (p == null) return new object[0];
-            var socio = db.PERSONA.Where(s => s.ID == p.SOCIO).Select(s => s.NOMBRES).FirstOrDefault();
+            var nombres = db.PERSONA.Where(s => s.ID == p.SOCIO).Select(s => s.NOMBRES).FirstOrDefault();
             return db.PRESTAMO_DETALLE.Where(d => d.PRESTAMO == p.ID).OrderBy(d => d.CANT_CUOTA).ToList()
-                .Select(d => new { PRESTAMO = p.ID, p.SOCIO, NOMBRES = socio, p.MONTO, p.TASA_INTERES, d.CANT_CUOTA, d.FECHA, d.CUOTA, d.AMORTIZACION, d.INTERES, d.SALDO_PRINCIPAL, d.PAGADA });
+                .Select(d => new { PRESTAMO = p.ID, p.SOCIO, NOMBRES = nombres, p.MONTO, p.TASA_INTERES, d.CANT_CUOTA, d.FECHA, d.CUOTA, d.AMORTIZACION, d.INTERES, d.SALDO_PRINCIPAL, d.PAGADA });
         }
 
         /// <summary>The loan with its member and guarantor (name, ID card, address) and the lawyer of spPersonal who

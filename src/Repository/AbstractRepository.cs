@@ -3,8 +3,6 @@ using System;
 using System.Collections.Generic;
 using System.Data.Entity;
 using System.Data.Entity.Migrations;
-using System.Data.Entity.Validation;
-using System.Data.Entity.Infrastructure;
 using System.Linq;
 using System.Security.Principal;
 
@@ -15,11 +13,11 @@ namespace QuadeVan.Repository
     /// </summary>
     public class AbstractRepository<T> where T : AbstractEntity
     {
-        private readonly IPrincipal USER;
+        private readonly IPrincipal _user;
 
         public AbstractRepository(IPrincipal user)
         {
-            USER = user;
+            _user = user;
         }
 
         public List<T> GetAll()
@@ -38,8 +36,8 @@ namespace QuadeVan.Repository
                 var dbSet = db.Set<T>();
                 // ToList loads every row into memory before Skip/Take, so paging happens
                 // client-side; page is zero-based (pagesize 10, page 2 skips 20 rows).
-                IEnumerable<T> select = dbSet.ToList().Select(x => x);
-                return select.Skip(pagesize * (page)).Take(pagesize).ToList();
+                IEnumerable<T> rows = dbSet.ToList();
+                return rows.Skip(pagesize * page).Take(pagesize).ToList();
             }
         }
 
@@ -51,7 +49,7 @@ namespace QuadeVan.Repository
                 // First throws InvalidOperationException when no row has ID equal to i; it does
                 // not return null.
                 var filter = dbSet.ToList().Where(x => x.ID == i);
-                return (T) filter.First();
+                return filter.First();
             }
         }
 
@@ -63,10 +61,10 @@ namespace QuadeVan.Repository
                 // Matching uses T's Equals on the freshly loaded instances, so a passed object
                 // only matches if Equals is overridden or it compares equal by that override.
                 var filter = dbSet.ToList().Where(x => x.Equals(obj));
-                var o = (T)filter.First();
-                dbSet.Remove(o);
+                var entity = filter.First();
+                dbSet.Remove(entity);
                 db.SaveChanges();
-                return (0);
+                return 0;
             }
         }  
 
@@ -78,23 +76,23 @@ namespace QuadeVan.Repository
                 var dbSet = db.Set<T>();
                 // The audit fields are set first: for an existing row AddOrUpdate copies obj's
                 // values into the tracked row and does not attach obj itself.
-                SetAuditoriaModificacion(obj, USER);
+                SetAuditoriaModificacion(obj, _user);
                 dbSet.AddOrUpdate(obj);
                 db.SaveChanges();
-                return (0);
+                return 0;
             }
         }
 
-        private void SetAuditoriaCreacion(T obj, IPrincipal u)
+        private void SetAuditoriaCreacion(T obj, IPrincipal user)
         {
-            obj.USUARIO_CREACION = u.Identity.Name;
+            obj.USUARIO_CREACION = user.Identity.Name;
             obj.FECHA_CREACION = DateTime.Now;
         }
 
 
-        private void SetAuditoriaModificacion(T obj, IPrincipal u)
+        private void SetAuditoriaModificacion(T obj, IPrincipal user)
         {
-            obj.USUARIO_MODIFICACION = u.Identity.Name;
+            obj.USUARIO_MODIFICACION = user.Identity.Name;
             obj.FECHA_MODIFICACION = DateTime.Now;
         }
         public int Add(T obj)
@@ -103,7 +101,7 @@ namespace QuadeVan.Repository
             {
                 try { 
                     var dbSet = db.Set<T>();
-                    SetAuditoriaCreacion(obj, USER);
+                    SetAuditoriaCreacion(obj, _user);
                     dbSet.Add(obj);
                     // Validation is turned off, so entity validation errors never stop the insert.
                     db.Configuration.ValidateOnSaveEnabled = false;
@@ -116,7 +114,7 @@ namespace QuadeVan.Repository
                     throw;
                 }
 
-                return (0);
+                return 0;
             }
         }
     }

@@ -41,8 +41,8 @@ function tabla(el, filas) {
     el.innerHTML = '';
     if (!filas.length) { el.createTHead().insertRow().insertCell().textContent = 'Sin datos'; return; }
     var campos = Object.keys(filas[0]);
-    var th = el.createTHead().insertRow();
-    campos.forEach(function (c) { th.appendChild(document.createElement('th')).textContent = c; });
+    var encabezado = el.createTHead().insertRow();
+    campos.forEach(function (c) { encabezado.appendChild(document.createElement('th')).textContent = c; });
     var tb = el.createTBody();
     filas.forEach(function (f) {
         var tr = tb.insertRow();
