@@ -285,8 +285,6 @@ namespace QuadeVan.Controllers
                                         context.AYUDA_FUNERAL_DET.Add(det);
                                         context.SaveChanges();
 
-
-
                                         ViewBag.Mensaje = "$( window ).load(function() { Funeraria();}); ";
                                     }
 
@@ -341,8 +339,6 @@ namespace QuadeVan.Controllers
 
                                         context.AYUDA_FUNERAL_DET.Add(det);
                                         context.SaveChanges();
-
-
 
                                         ViewBag.Mensaje = "$( window ).load(function() { Funeraria();}); ";
                                     }
